@@ -1,0 +1,60 @@
+using System; // For checking return type of variables
+using UnityEngine; // We're using GameObjects a lot to power the Dialogue script language
+namespace Dialogue {
+
+#region NonStandardCommand
+/// <summary> Play an emotion directly </summary>
+/// <remarks> Not present in the standard Dialogue dialect, so only included for use by the build-in conversation script.
+/// </remarks>
+public class Cmd_EMOTION : IScriptCommand
+{
+	private string emotion;
+	public Cmd_EMOTION(string a)
+	{
+		emotion = a;
+	}
+	
+	public bool Run(Conversation state)
+	{
+		// Always returns true, so an emotion never ends the card's processing.
+		state.PlayEmotion(emotion);
+		
+		return true;
+	}
+	
+	
+	public override string ToString()
+	{
+		return string.Format("EMOTION #{0} // EMOTION constant\n (Note: This message has been copied from the ANIMATION cmd and may not make any sence)", emotion);
+	}
+}
+
+/// <summary>Plays emotion indrectly </summary>
+/// <remarks> Not present in the standard Dialogue dialect, so only included for use by the build-in conversation script.
+/// </remarks>
+public class Cmd_EMOTION_var : IScriptCommand
+{
+	private string varName;
+	public Cmd_EMOTION_var(string v)
+	{
+		// Unlike the other _var commands, this name is not run through FormatVarName and is not
+		// looked up as a variable.
+		varName = v;
+	}
+	
+	public bool Run(Conversation state)
+	{
+		// Passes the variable's name itself, not its stored value, so it behaves like the constant
+		// form.
+		state.PlayEmotion(varName);
+		
+		return true;
+		
+	}
+	public override string ToString()
+	{
+		return string.Format("EMOTION {0} // EMOTION variable\n (Note: This message has been copied from the ANIMATION cmd and may not make any sence)", varName);
+	}
+}
+#endregion
+}

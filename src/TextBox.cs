@@ -1,0 +1,140 @@
+using System.Collections;
+using UnityEngine;
+
+/// <summary>
+/// Modal window with a scrolling text and a close button; open boxes are tracked in a static list.
+/// </summary>
+public class TextBox : GUIBehaviour
+{
+  public GUIStyle background;
+  public GUIStyle textStyle;
+  
+  private const int margin = 30;
+  private const int scrollWidth = 15;
+  private const int buttonHeight = 20;
+  private Rect boxR;
+  private string text;
+  private string title;
+  private string buttonText;
+  private CallBack callBack;
+  private Vector2 notebookScrollPos;
+  private float textScroll = -1f;
+  private static ArrayList boxes = new ArrayList();
+  private static GUISkin skin = null;
+  
+  public static ArrayList textBoxes
+  {
+    get
+    {
+      // Returns a copy so callers can close boxes while they walk the list.
+      return boxes.Clone() as ArrayList;
+    }
+  }
+  
+  public static void SetSkin(GUISkin skin)
+  {
+    TextBox.skin = skin;
+  }
+
+  public override bool DoGUI(Event e)
+  {
+    // Only draws outside play mode, and fills in placeholder text every frame.
+    if (Application.isPlaying)
+      return false;
+    
+    // Testtext!
+    text = 
+      "Blah blah blah blah dorem ipsum" + 
+      "Blah blah blah blah dorem ipsum" + 
+      "Blah blahblah dorem ipsum" + 
+      "Blah blahblah dorem ipsum" + 
+      "Blah blahblah dorem ipsum" + 
+      "Blah blah blah blah dorem ipsum a\n" +
+      "Blah blah blah blah dorem ipsum\n\n\n\t" + 
+      "Blah blah blah blah dorem ipsum" + 
+      "Blah blah blah blah dorem ipsum" + 
+      "Blah blah blah blah dorem ipsum\n" + 
+      "Blah blah blah blah dorem ipsum\n\n\n\t" + 
+      "Blah blah blah blah dorem ipsum" + 
+      "Blah blah blah blah dorem ipsum" + 
+      "Blah blah blah blah dorem ipsum\n" + 
+      "Blah blah blah blah dorem ipsum\n\n\n\t" + 
+      "Blah blah blah blah dorem ipsum" + 
+      "Blah blah blah blah dorem ipsum" + 
+      "Blah blah blah blah dorem ipsum\n" + 
+      "Blah blah blah blah dorem ipsum\n\n\n\t" + 
+      "Blah blah blah blah dorem ipsum" + 
+      "Blah blah blah blah dorem ipsum" + 
+      "Blah blah blah blah dorem ipsum\n" + 
+      "Blah blah blah blah dorem ipsum\n\n\n\t" + 
+      "Blah blah blah blah dorem ipsum" + 
+      "Blah blah blah blah dorem ipsum" + 
+      "Blah blah blah blah dorem ipsum\n" + 
+      "Blah blah blah blah dorem ipsum\n\n\n\t" + 
+      "Blah blah blah blah dorem ipsum" + 
+      "Blah blah blah blah dorem ipsum" + 
+      "Blah blah blah blah dorem ipsum\n" + 
+      "Blah blah blah blah dorem ipsum\n\n\n\t" + 
+      "Blah blah blah blah dorem ipsum" + 
+      "Blah blah blah blah dorem ipsum" + 
+      "Blah blah blah blah dorem ipsum\n";
+    return Draw(e);
+  }
+  
+  public bool Draw(Event e)
+  {
+    if (skin != null)
+      GUI.skin = skin;
+    
+    // A fixed 710x574 window centred on the screen; integer division can be off by half a pixel.
+    Rect r = new Rect((Screen.width-710)/2, (Screen.height-574)/2, 710, 574);
+    
+   
+    GUILayout.BeginFixedWindow(r, title, background);
+    
+
+    GUILayout.BeginScrolling(ref notebookScrollPos, GUILayout.Height(400));
+    
+    GUILayout.Label(text, textStyle);
+    
+
+    GUILayout.EndScrolling();
+    
+    GUILayout.Space(20);
+    
+    GUILayout.Horizontal();
+    GUILayout.FlexiSpace();
+    
+
+    if (GUILayout.ActionButton(Local.GUI["CLOSE"]))
+    {
+      // The box is removed before the callback runs; callBack must be set, or the call throws.
+      Close();
+      callBack();
+    }
+    GUILayout.Space(40);
+    
+    
+    GUILayout.End();
+    GUILayout.EndWindow();
+    
+    return true;
+    
+
+  }
+  
+  public void Close()
+  {
+    boxes.Remove(this);
+    
+    // Only this component is destroyed when the object has other behaviours; otherwise the whole
+    // object goes.
+    if (
+      GetComponentsInChildren(typeof(MonoBehaviour)).Length > 1)
+      Destroy(this);
+    else
+      Destroy(gameObject);
+  }
+  
+  public delegate void CallBack();
+}

@@ -1,0 +1,51 @@
+using UnityEngine;
+
+public class TrustMeter : MonoBehaviour {
+
+	bool isInConversation;
+	
+	Font font;
+	
+	// Use this for initialization
+	void Start () {
+	
+	}
+	/// <summary>
+	/// Shows the global temperature and, during a conversation, the trust value; a missing variable
+	/// shows as 0.
+	/// </summary>
+	void OnDoGUI(Event e)
+	{
+		Handles.font = font;
+		string msg = "";
+		
+		float temp = 0;
+		object tempPreO = (object)ConversationManager.get.globalVariables["g_temp"];
+		
+		if (tempPreO != null)
+			temp = (float)tempPreO;
+		else
+			temp = 0.0f;
+		
+		msg = string.Format("Temp: {0}", temp);
+		
+		if (isInConversation)
+		{
+			float trust = 0;
+			object trustPreO = (object)ConversationManager.get.parser.variables[Utilities.FormatVarName("trust")];
+			
+			if (trustPreO != null)
+				trust = (float)trustPreO;
+			else
+				trust = 0.0f;
+				
+			
+			msg += string.Format("\nTillid: {0}", trust);
+		}
+		
+		
+		
+		guiText.text = msg;
+	}
+	
+}
