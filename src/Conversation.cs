@@ -118,7 +118,8 @@ public enum GameMode
 	BACKGROUND = 6,
 	EXTRO = 7,
 	MENU = 8,
-	GAMEOVER=9
+	GAMEOVER=9,
+	EDITMODE=10
 }
 public enum GameLevel
 {

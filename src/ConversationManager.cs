@@ -10,7 +10,8 @@ public class ConversationEventArgs : EventArgs
 		talking, //the player is talking as normal
 		playing, //the player is playing as normal
 		cutscene, //a cutscene has started (or is currently running)
-		advanceTalk //the player has pressed to skip text
+		advanceTalk, //the player has pressed to skip text
+		cancelled
 	}
 	public Type type;
     

@@ -68,7 +68,7 @@ public class ExplosionAction : Action
 		
 		// Iterates over a clone because Emancipate and Destroy may change the manager's list
 		// during the loop.
-		foreach(NPC n in (NPCManager.Instance.GetNPCs().Clone() as System.Collections.ArrayList) )
+		foreach(NPC n in (NPCManager.get.GetNPCs().Clone() as System.Collections.ArrayList) )
 		{
 			// Compares squared distances to avoid a square root; radius 25 means any NPC within
 			// 625 squared units is hit.

@@ -44,7 +44,7 @@ public class FacePointAction : Action
 		//face the point
 		if (LookAtPlayer)
 		{
-			npc.transform.LookAt(PersPlayer.Instance.transform.position);
+			npc.transform.LookAt(PersPlayer.get.transform.position);
 		}
 		else
 		{

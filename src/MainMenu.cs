@@ -619,4 +619,80 @@ public partial class MainMenu : GUIBehaviour{
         menuPlace = place;
     }
 
+
+    /// <summary>
+    /// The load page: the saved profiles on the left, the saves of the chosen one on the right. The
+    /// chosen save is loaded into MissionLoader and the mission choice opens. A save whose data was
+    /// blanked by DeleteProfile is shown disabled.
+    /// </summary>
+    bool DoLoadProfile()
+    {
+        GUI.DrawAspectTexture(background, 4f / 3, true);
+
+        CenterView("");
+        if (BeginBackground(Local.GUI["LoadProfile"]))
+        {
+            if (characterName == null)
+            {
+                characterName = "";
+            }
+
+            Rect profileRect = new Rect(30, 110, 367, 401);
+            if (GUILayout.BeginFixedWindow(profileRect, "", loadGameList, GUILayout.Spacing(7)))
+            {
+                foreach (string profileName in GameProfile.GetProfileList())
+                {
+                    selected = (characterName == profileName);
+                    if (GUILayout.ToggleButton(ref selected, profileName, loadButton))
+                    {
+                        characterName = profileName;
+                        selectedSave = "";
+                        loadScrollPos = Vector2.zero;
+                    }
+                }
+            }
+            GUILayout.EndWindow();
+
+            if (characterName != "")
+            {
+                Rect saveRect = new Rect(428, 110, 367, 401);
+                if (GUILayout.BeginFixedWindow(saveRect, "", loadGameList))
+                {
+                    if (GUILayout.BeginScrolling(ref loadScrollPos))
+                    {
+                        foreach (string savePath in GameProfile.GetSaveGameList(characterName))
+                        {
+                            string save = Utilities.GetDirectoryName(savePath);
+                            bool valid = PlayerPrefs.GetString(savePath + "/settings.gcp") != "";
+                            selected = (selectedSave == save);
+                            if (GUILayout.ToggleButton(ref selected, save, valid ? loadButton : loadButtonDis) && valid)
+                            {
+                                selectedSave = save;
+                            }
+                        }
+                    }
+                    GUILayout.EndScrolling();
+                }
+                GUILayout.EndWindow();
+            }
+
+            bool canLoad = characterName != "" && selectedSave != null && selectedSave != "";
+            if (GUI.ActionButton(continueRect, Local.GUI["LoadProfile"], canLoad ? mmButton : mmButtonDis) && canLoad)
+            {
+                GameProfile profile = new GameProfile(characterName);
+                profile.LoadProfile(selectedSave);
+                MissionLoader.get.currentProfile = profile;
+                MissionLoader.get.currentSave = selectedSave;
+                menuPlace = MenuPlace.chooseMission;
+            }
+        }
+        EndBackground();
+
+        BackToMainButton();
+
+        GUI.PopClip();
+
+        return true;
+    }
+
 }

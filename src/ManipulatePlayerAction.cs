@@ -57,47 +57,47 @@ public class ManipulatePlayerAction : Action
 		case PlayerManipulationType.TELEPORT:
 			// Order matters: move, snap to ground, reset state, then re-resolve the path node from
 			// the snapped position.
-			PersPlayer.Instance.transform.position = point;
-			PersPlayer.Instance.SnapToGround();
-			PersPlayer.Instance.SetState(PlayerState.IDLE);
-			PersPlayer.Instance.currentNode = PathFinder.Instance.GetNodeFromPosition(PersPlayer.Instance.transform.position);
+			PersPlayer.get.transform.position = point;
+			PersPlayer.get.SnapToGround();
+			PersPlayer.get.SetState(PlayerState.IDLE);
+			PersPlayer.get.currentNode = PathFinder.get.GetNodeFromPosition(PersPlayer.get.transform.position);
 			// Clears existing NPCs and repopulates around the new location.
 			NPC.MassPseudoKill();
-			NPCManager.Instance.PopulateWorld(0.5f);
+			NPCManager.get.PopulateWorld(0.5f);
 			break;
 		case PlayerManipulationType.WALK_TO:
-			if (run) { PersPlayer.Instance.SetState(PlayerState.RUN); }
-			else { PersPlayer.Instance.SetState(PlayerState.WALK); }
-			PersPlayer.Instance.SetTarget(point);
+			if (run) { PersPlayer.get.SetState(PlayerState.RUN); }
+			else { PersPlayer.get.SetState(PlayerState.WALK); }
+			PersPlayer.get.SetTarget(point);
 			break;
 		case PlayerManipulationType.DEACTIVATE:
-			PersPlayer.Instance.Disabled = true;
+			PersPlayer.get.Disabled = true;
 			break;
 		case PlayerManipulationType.ACTIVATE:
-			PersPlayer.Instance.Disabled = false;
+			PersPlayer.get.Disabled = false;
 			break;
 		case PlayerManipulationType.SHOW:
-			PersPlayer.Instance.isVisible = true;
+			PersPlayer.get.isVisible = true;
 			// The visibility flag is set at once, while the actual show or hide is queued as an
 			// ObjectAction on this NPC.
-			npc.AddToQueue(new ObjectAction(ObjectActionType.SHOW, PersPlayer.Instance.gameObject), true);
+			npc.AddToQueue(new ObjectAction(ObjectActionType.SHOW, PersPlayer.get.gameObject), true);
 			break;
 		case PlayerManipulationType.HIDE:
-			PersPlayer.Instance.isVisible = false;
-			npc.AddToQueue(new ObjectAction(ObjectActionType.HIDE, PersPlayer.Instance.gameObject), true);
+			PersPlayer.get.isVisible = false;
+			npc.AddToQueue(new ObjectAction(ObjectActionType.HIDE, PersPlayer.get.gameObject), true);
 			break;
 		case PlayerManipulationType.CHANGE_TEXTURE:
-			GameObject playerBody = Utilities.GetObjectByTag(PersPlayer.Instance.gameObject, objectTag.ToString());
+			GameObject playerBody = Utilities.GetObjectByTag(PersPlayer.get.gameObject, objectTag.ToString());
 			if (playerBody != null)
 			{
 				ChangePlayerTexture(playerBody);
 			}
 			else
 			{
-				Debug.LogWarning("No object with tag: " + objectTag + " found in the hierachy on " + PersPlayer.Instance.name);
+				Debug.LogWarning("No object with tag: " + objectTag + " found in the hierachy on " + PersPlayer.get.name);
 			}
 			//Also change textures of the standin copies of the player
-			foreach (NPC standIn in NPCManager.Instance.GetNPCs())
+			foreach (NPC standIn in NPCManager.get.GetNPCs())
 			{
 				if (standIn.spriteName == SpriteName.playerStandIn)
 				{
@@ -120,9 +120,9 @@ public class ManipulatePlayerAction : Action
 		// teleport.
 		if (applyRotation)
 		{
-			PersPlayer.Instance.transform.LookAt(facePoint);
+			PersPlayer.get.transform.LookAt(facePoint);
 			// Keeps only the yaw so the player stays upright.
-			PersPlayer.Instance.transform.eulerAngles = new Vector3(0f,PersPlayer.Instance.transform.eulerAngles.y,0f);
+			PersPlayer.get.transform.eulerAngles = new Vector3(0f,PersPlayer.get.transform.eulerAngles.y,0f);
 		}
 	}
 	
@@ -133,7 +133,7 @@ public class ManipulatePlayerAction : Action
 		{
 			// Picks the male texture only when the global variable is exactly 1; any other value
 			// uses the female one. A missing key or non-float value will throw.
-			if ((float)ConversationManager.Instance.globalVariables[Utilities.FormatVarName("g_maleAvatar")] == 1) 
+			if ((float)ConversationManager.get.globalVariables[Utilities.FormatVarName("g_maleAvatar")] == 1) 
 			{rndr.material.mainTexture = newTextureMale;}
 			else
 			{rndr.material.mainTexture = newTextureFemale;}

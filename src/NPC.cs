@@ -5,7 +5,7 @@ using System.Collections;
 public class NPC : Timeline
 {
 
-	public SpriteName spriteName = null;
+	public SpriteName spriteName = SpriteName.none;
 	
 	
 	// This queue contains actions the agent is in the process of and has to perform.

@@ -519,4 +519,100 @@ public partial class NavigationPath
 	}
 
 	private GameObject[] cachedStaticObstacles;
+
+	public NavigationPath(Vector3 target)
+	{
+		path = new ArrayList();
+		edgesInPath = new ArrayList();
+		targetPoint = target;
+		// How far a path keeps off the corners of a static obstacle.
+		staticAvoidanceDistance = 0.5f;
+	}
+
+	/// <summary>
+	/// Called every frame: moves t on along the gate points, the last of which is the target, at
+	/// speed units a second on the ground plane, keeping its height and facing its way. Returns
+	/// true once t stands at the target.
+	/// </summary>
+	public bool UpdatePosition(Transform t, float speed)
+	{
+		if (gatePoints == null)
+			PostProcess(t, t.position);
+
+		float step = speed * Time.deltaTime;
+		Vector3 pos = t.position;
+		while (currentGatePoint < gatePoints.Count)
+		{
+			currentTargetPoint = (Vector3)gatePoints[currentGatePoint];
+			Vector3 way = new Vector3(currentTargetPoint.x - pos.x, 0, currentTargetPoint.z - pos.z);
+			float distance = way.magnitude;
+			if (distance > step)
+			{
+				pos += way * (step / distance);
+				t.position = pos;
+				t.rotation = Quaternion.LookRotation(way);
+				return false;
+			}
+			step -= distance;
+			pos.x = currentTargetPoint.x;
+			pos.z = currentTargetPoint.z;
+			if (distance > 0)
+				t.rotation = Quaternion.LookRotation(way);
+			lastTargetPoint = currentTargetPoint;
+			lastPoint = currentGatePoint;
+			currentGatePoint++;
+		}
+		t.position = pos;
+		return true;
+	}
+
+	/// <summary>
+	/// Whether the segment crosses the ground-plane outline (renderer bounds) of one of the
+	/// obstacles. The obstacle crossed nearest the start fills obstacle, with the outline edges
+	/// the segment crosses, nearest first (only the nearest with nearestLineOnly).
+	/// </summary>
+	private bool Obstructed(Vector2 startPoint, Vector2 endPoint, GameObject[] obstacles, ref Obstacle obstacle, bool nearestLineOnly)
+	{
+		bool found = false;
+		float nearest = float.PositiveInfinity;
+		foreach (GameObject go in obstacles)
+		{
+			if (go == null)
+				continue;
+			Bounds b = Utilities.GetRendererBounds(go);
+			Vector2[] corners = {
+				new Vector2(b.min.x, b.min.z), new Vector2(b.max.x, b.min.z),
+				new Vector2(b.max.x, b.max.z), new Vector2(b.min.x, b.max.z) };
+			ArrayList hits = new ArrayList();
+			for (int i = 0; i < 4; i++)
+			{
+				Vector2 intersection = Vector2.zero;
+				Vector2 c = corners[i], d = corners[(i + 1) % 4];
+				if (Utilities.LineIntersection(startPoint, endPoint, c, d, ref intersection))
+					hits.Add(new IntersectedLine(c, d, intersection));
+			}
+			if (hits.Count == 0)
+				continue;
+			hits.Sort(new NearestFirst(startPoint));
+			float distance = (((IntersectedLine)hits[0]).intersection - startPoint).magnitude;
+			if (distance >= nearest)
+				continue;
+			nearest = distance;
+			found = true;
+			obstacle = new Obstacle(go);
+			for (int i = 0; i < (nearestLineOnly ? 1 : hits.Count); i++)
+				obstacle.AddLine((IntersectedLine)hits[i]);
+		}
+		return found;
+	}
+
+	private class NearestFirst : IComparer
+	{
+		private Vector2 from;
+		public NearestFirst(Vector2 from) { this.from = from; }
+		public int Compare(object a, object b)
+		{
+			return (((IntersectedLine)a).intersection - from).magnitude.CompareTo((((IntersectedLine)b).intersection - from).magnitude);
+		}
+	}
 }

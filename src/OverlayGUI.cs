@@ -191,11 +191,11 @@ public class OverlayGUI : GUIBehaviour
 						if (GUILayout.ToggleButton(ref tempValue, Local.GUI["GraphicQuality"+i], settingsToggle))
 						{
 						QualitySettings.currentLevel = (QualityLevel)i;
-						if(NPCManager.Exists)
+						if(NPCManager.get != null)
 						{
 							// More quality means more random walkers: level 0 gives 5 and level 4
 							// gives 25.
-							NPCManager.sharedInstance.maxRandomWalkers = 5 + 5 * i;
+							NPCManager.get.maxRandomWalkers = 5 + 5 * i;
 						}
 						}
 					}
@@ -207,7 +207,7 @@ public class OverlayGUI : GUIBehaviour
 				if(GUILayout.ActionButton(Local.GUI["ReturnToGame"]))
 				{
 					// Returning clears Disabled, which every menu button below sets.
-					PersPlayer.sharedInstance.Disabled = false;
+					PersPlayer.get.Disabled = false;
 					MissionManager.gameMode = GameMode.PLAYING;
 				}
 				if(GUILayout.ActionButton(Local.GUI["AbortToMenu"]))
@@ -248,7 +248,7 @@ public class OverlayGUI : GUIBehaviour
 				{
 					// Each menu button disables the player before it changes the game mode, so
 					// player input stops while that screen is open.
-					PersPlayer.sharedInstance.Disabled = true;
+					PersPlayer.get.Disabled = true;
 					MissionManager.gameMode = GameMode.MENU;					
 				}
 				
@@ -257,33 +257,33 @@ public class OverlayGUI : GUIBehaviour
 				// setting to false here sets the buttton back to normal color
 				if(GUILayout.ActionButton(Local.GUI["NOTEBOOK"], !flashNotebook ? menuCaption : flashMenu) || Input.GetKeyDown("n"))
 				{
-					if( PersPlayer.sharedInstance != null )
+					if( PersPlayer.get != null )
 					{
 						flashNotebook = false;
-						PersPlayer.sharedInstance.Disabled = true;
+						PersPlayer.get.Disabled = true;
 						MissionManager.gameMode = GameMode.NOTEBOOK;
 					}
 				}
 				
 				if(GUILayout.ActionButton(Local.GUI["MAP"], !flashMap ? menuCaption : flashMenu) || Input.GetKeyDown("m"))
 				{
-					if( PersPlayer.sharedInstance != null && MiniMap.sharedInstance != null )
+					if( PersPlayer.get != null && MiniMap.get != null )
 					{
 						flashMap = false;
-						PersPlayer.sharedInstance.Disabled = true;
+						PersPlayer.get.Disabled = true;
 						MissionManager.gameMode = GameMode.MINIMAP;
 					}
 				}
 					
 				if(GUILayout.ActionButton(Local.GUI["HELP"], menuCaption))
 				{
-					PersPlayer.sharedInstance.Disabled = true;
+					PersPlayer.get.Disabled = true;
 					// The game is paused while help is open; CloseHelp switches back to PLAYING
 					// but does not reset timeScale.
 					Time.timeScale = 0.0f;
 					MissionManager.gameMode = GameMode.BACKGROUND;
 					
-					TextBox.Create(new Vector2(710, 574), "", LocalizationManager.sharedInstance.helpText.text, Local.STR["CONTINUE"], CloseHelp);
+					TextBox.Create(new Vector2(710, 574), "", LocalizationManager.get.helpText.text, Local.STR["CONTINUE"], CloseHelp);
 				}
 			
 			GUILayout.End();
@@ -295,7 +295,7 @@ public class OverlayGUI : GUIBehaviour
 	/// </summary>
 	void CloseHelp()
 	{
-		PersPlayer.sharedInstance.Disabled = false;
+		PersPlayer.get.Disabled = false;
 		MissionManager.gameMode = GameMode.PLAYING;
 	}
 
@@ -311,7 +311,7 @@ public class OverlayGUI : GUIBehaviour
 		{
 			// The conversation's trust value runs from -5 to 5. Adding 5 gives 0 to 10, which
 			// matches kMaxTrust. A missing variable counts as the middle value of 5.
-			value = ConversationManager.sharedInstance.parser.variables[Utilities.FormatVarName("trust")];
+			value = ConversationManager.get.parser.variables[Utilities.FormatVarName("trust")];
 			if(value != null)
 			{
 				trust = (float)value + 5;
@@ -333,7 +333,7 @@ public class OverlayGUI : GUIBehaviour
 				}
 				else
 				{
-					s = ConversationManager.sharedInstance.npc.npcName;
+					s = ConversationManager.get.npc.npcName;
 				}
 
 				Rect r = new Rect(19,27,200,20);
@@ -421,9 +421,9 @@ public class OverlayGUI : GUIBehaviour
 		{
 			// These global variables are unboxed straight to float, so each must hold a float
 			// value.
-			isrAmount = (float)ConversationManager.sharedInstance.globalVariables["g_israeli_alignment"];
-			palAmount = (float)ConversationManager.sharedInstance.globalVariables["g_palestinian_alignment"];
-			playerLevel = (float)ConversationManager.sharedInstance.globalVariables["g_player_level"];
+			isrAmount = (float)ConversationManager.get.globalVariables["g_israeli_alignment"];
+			palAmount = (float)ConversationManager.get.globalVariables["g_palestinian_alignment"];
+			playerLevel = (float)ConversationManager.get.globalVariables["g_player_level"];
 		}
 		
 		GUI.BeginWindow(SnapRect(alignmentR), GUI.Content.none, "window");
@@ -442,13 +442,13 @@ public class OverlayGUI : GUIBehaviour
 			GUI.Label(r, Local.GUI["ALIGNMENT"]);
 		
 			r = new Rect(15,31,113,20);
-			SeriousGUI.ProgressBar(r, isrAmount/kMaxAlign, alignment1Bar, SeriousGUI.sharedInstance.alignmentThumb);
+			SeriousGUI.ProgressBar(r, isrAmount/kMaxAlign, alignment1Bar, SeriousGUI.get.alignmentThumb);
 			
 			r = new Rect(130,31, 10, 20);
 			GUI.Box(r, GUI.Content.none, "AlignIsrFlag");
 			
 			r = new Rect(15,9,113,20);
-			SeriousGUI.ProgressBar(r, palAmount/kMaxAlign, alignment2Bar, SeriousGUI.sharedInstance.alignmentThumb);		
+			SeriousGUI.ProgressBar(r, palAmount/kMaxAlign, alignment2Bar, SeriousGUI.get.alignmentThumb);		
 			
 			r = new Rect(130,9, 10, 20);
 			GUI.Box(r, GUI.Content.none, "AlignPalFlag");		
@@ -488,10 +488,10 @@ public class OverlayGUI : GUIBehaviour
 	
 
 			
-			if(MissionScoreKeeper.sharedInstance != null)
+			if(MissionScoreKeeper.get != null)
 			{
-				score = MissionScoreKeeper.sharedInstance.currentScore;
-				maxScore = MissionScoreKeeper.sharedInstance.totalScore;
+				score = MissionScoreKeeper.get.currentScore;
+				maxScore = MissionScoreKeeper.get.totalScore;
 			}
 		
 			Rect r = new Rect(15, 5, scoreR.width, scoreR.height);
@@ -515,7 +515,7 @@ public class OverlayGUI : GUIBehaviour
 			
 		Rect r = new Rect(15,28,80, 20);
 		GUI.Label(r, Local.GUI["ROTATION"]);
-		if(PersCamera.sharedInstance!=null)
+		if(PersCamera.get!=null)
 		{
 		//draw rotation arrow - hack to pop in buttons
 			r = new Rect(9, 7, 32,16);
@@ -524,29 +524,29 @@ public class OverlayGUI : GUIBehaviour
 			{
 				// The rotation step scales with frame time, so holding the button turns at 0.2
 				// radians per second.
-				PersCamera.sharedInstance.angle -= kRotateSpeed*Time.deltaTime;
+				PersCamera.get.angle -= kRotateSpeed*Time.deltaTime;
 			}
 			
 			//and right
 			r = new Rect(41, 7, 32,16);
 			if ( GUI.HoldButton( r, new GUI.Content( rotateRight ), GUISkin.none ) )
 			{
-				PersCamera.sharedInstance.angle += kRotateSpeed*Time.deltaTime;
+				PersCamera.get.angle += kRotateSpeed*Time.deltaTime;
 			}
 		
 		
 			//limit rotation to between 0 and TAU
-			PersCamera.sharedInstance.angle = Mathf.Repeat(PersCamera.sharedInstance.angle, Mathf.PI*2);
+			PersCamera.get.angle = Mathf.Repeat(PersCamera.get.angle, Mathf.PI*2);
 		
 			
 			//draw the zoom slider
-			zoom = PersCamera.sharedInstance.targetZoom;
+			zoom = PersCamera.get.targetZoom;
 			r = new Rect(95, 7, 80, 19);
 			if ( GUI.HorizontalScrollbar(r, ref zoom, 0.0f, 
-				PersCamera.sharedInstance.minZoom, PersCamera.sharedInstance.maxZoom, 
+				PersCamera.get.minZoom, PersCamera.get.maxZoom, 
 				"Zoom") )
 			{
-				PersCamera.sharedInstance.ZoomTo(zoom);
+				PersCamera.get.ZoomTo(zoom);
 			}
 		}
 		else
@@ -658,14 +658,14 @@ public class OverlayGUI : GUIBehaviour
 	
 	void Start()
 	{
-		MissionManager.sharedInstance.MissionEvent += new MissionEventHandler( Signal );
-		ConversationManager.sharedInstance.ConversationEvent += new ConversationEventHandler( OnConversationEvent );
+		MissionManager.get.MissionEvent += new MissionEventHandler( Signal );
+		ConversationManager.get.ConversationEvent += new ConversationEventHandler( OnConversationEvent );
 	}
 	
 	void OnDisable()
 	{
 		// Only the mission handler is removed here; the conversation handler added in Start stays
 		// attached.
-		MissionManager.sharedInstance.MissionEvent -= new MissionEventHandler( Signal );
+		MissionManager.get.MissionEvent -= new MissionEventHandler( Signal );
 	}
 }

@@ -471,7 +471,7 @@ public class PathFinder : MonoBehaviour
         endNode = GetNodeFromPosition(targetPoint);
         if (startNode == null || endNode == null)
         {
-            handler(null, startPoint, targetPoint, costFactor);
+            handler(null);
             // The flag is never set back here, so searching stays true and the queue stops after
             // this exit.
             yield break;
@@ -521,11 +521,11 @@ public class PathFinder : MonoBehaviour
 
         if (found)
         {
-            handler(endNode.ExtractPath(targetPoint), startPoint, targetPoint, costFactor);
+            handler(endNode.ExtractPath(targetPoint));
         }
         else
         {
-            handler(null, startPoint, targetPoint, costFactor);
+            handler(null);
         }
         searching = false;
     }

@@ -1,13 +1,6 @@
 using UnityEngine;
 using System.Collections;
 
-public enum PlayerState{
-    WALK,
-    RUN,
-    TALK,
-    IDLE,
-}
-
 [AddComponentMenu("Character/Player")]
 public class PersPlayer : MonoBehaviour {
 

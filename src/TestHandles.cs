@@ -147,7 +147,7 @@ public class TestHandles : MonoBehaviour
 				// parallel to the view plane.
 				Camera current = Camera.current;
 				Vector3 cameraPoint = current.WorldToScreenPoint(pos);
-				Vector3 newPosition = current.ScreenToWorldPoint(e.delta + cameraPoint);
+				Vector3 newPosition = current.ScreenToWorldPoint((Vector3)e.delta + cameraPoint);
 				pos = newPosition;
 				return true;
 			}
@@ -259,7 +259,7 @@ public class TestHandles : MonoBehaviour
 				foreach (var point in points)
 				{
 					Vector3 screenPos = Camera.current.WorldToScreenPoint(pointsToWorldTransform.MultiplyPoint(point));
-					float distance = Vector3.SqrMagnitude(screenPos - e.mousePosition);	
+					float distance = Vector3.SqrMagnitude((Vector2)screenPos - e.mousePosition);	
 					if (nearest > distance)
 					{
 						nearestIdx = idx;

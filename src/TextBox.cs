@@ -31,6 +31,21 @@ public class TextBox : GUIBehaviour
     }
   }
   
+  /// <summary>
+  /// Opens a box of the given size, centred on the screen; IngameGUI draws the open boxes.
+  /// </summary>
+  public static TextBox Create(Vector2 size, string title, string text, string buttonText, CallBack callBack)
+  {
+    TextBox box = new GameObject("TextBox").AddComponent(typeof(TextBox)) as TextBox;
+    box.boxR = new Rect((Screen.width - size.x) / 2, (Screen.height - size.y) / 2, size.x, size.y);
+    box.title = title;
+    box.text = text;
+    box.buttonText = buttonText;
+    box.callBack = callBack;
+    boxes.Add(box);
+    return box;
+  }
+
   public static void SetSkin(GUISkin skin)
   {
     TextBox.skin = skin;

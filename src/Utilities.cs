@@ -463,7 +463,7 @@ public static class Utilities
 	
 	//////////////////////// NEW METODES
 	#region newMethods
-	public static Vector3 GetZeroPosition(Vector3 point)
+	public static Vector3 GetZeroPosition(this Vector3 point)
 	{
 		point.y = 0;
 		return point;

@@ -1,8 +1,5 @@
 using UnityEngine;
 
-public delegate void OnBecameVisibleDelegate();
-public delegate void OnBecameInvisibleDelegate();
-
 public class VisibilityNotifier : MonoBehaviour
 {
 	public OnBecameVisibleDelegate becameVisible;

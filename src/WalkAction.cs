@@ -208,12 +208,12 @@ public class WalkAction : Action {
 
 	public override void DrawGizmo( ref Vector3 lastPoint, ref int stackNr ) {
 		if( points.Length > 0 )
-			DrawCube( lastPoint, !run ? Color.white : Color.cyan );
+			DrawCube( lastPoint, !run ? Color.white : Color.cyan, 0.3f, 0 );
 
 		if( walkStrait ) {
 			foreach( Vector3 v3 in points ) {
 				Vector3 execPos = local ? owner.TransformPoint( v3 ) : v3;
-				DrawLine( lastPoint, execPos, !run ? Color.white : Color.cyan );
+				DrawLine( lastPoint, execPos, !run ? Color.white : Color.cyan, 0 );
 				lastPoint = execPos;
 			}
 		} else {
@@ -221,7 +221,7 @@ public class WalkAction : Action {
 				path.Draw( );
 				foreach( Vector3 v3 in path.gatePoints ) {
 					Vector3 newPos = v3;
-					DrawLine( lastPoint, newPos, !run ? Color.white : Color.cyan );
+					DrawLine( lastPoint, newPos, !run ? Color.white : Color.cyan, 0 );
 					lastPoint = newPos;
 				}
 			}

@@ -611,7 +611,8 @@ namespace UnityEngine
 		}
 	}
 
-	/// What the engine's serializer gives a new or cloned component.
+	/// What the engine's serializer gives a new or cloned component: the scripts' [Serializable]
+	/// classes and the engine's own (GUIStyle) are made and copied by value.
 	internal static class Serializer
 	{
 		static bool Serialized(FieldInfo f)
@@ -621,8 +622,7 @@ namespace UnityEngine
 
 		static bool IsScriptClass(Type t)
 		{
-			return t.IsClass && !t.IsAbstract && t.IsSerializable && t.Assembly != typeof(Object).Assembly
-				&& t.Assembly != typeof(object).Assembly && !typeof(Object).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t)
+			return t.IsClass && !t.IsAbstract && t.IsSerializable && t.Assembly != typeof(object).Assembly && !typeof(Object).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t)
 				&& t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
 				&& !t.FullName.StartsWith("System.");
 		}
@@ -676,9 +676,10 @@ namespace UnityEngine
 			if (IsScriptClass(t))
 			{
 				object n = Activator.CreateInstance(t, true);
+				bool engine = t.Assembly == typeof(Object).Assembly;
 				for (Type b = t; b != null && b != typeof(object); b = b.BaseType)
-					foreach (FieldInfo f in b.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
-						if (Serialized(f)) f.SetValue(n, DeepCopy(f.GetValue(v), depth + 1));
+					foreach (FieldInfo f in b.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+						if (engine ? !f.IsStatic : Serialized(f)) f.SetValue(n, DeepCopy(f.GetValue(v), depth + 1));
 				return n;
 			}
 			return v;

@@ -162,6 +162,7 @@ namespace UnityEngine
 			AudioSource.StepAll(Time.deltaTime);
 			Camera.RenderAll();
 			GUIBehaviour.Pass();
+			Physics.SendMouseMessages();
 
 			List<KeyValuePair<Object, float>> due = s_PendingDestroy.FindAll(p => p.Value <= Time.time + 1e-6f);
 			s_PendingDestroy.RemoveAll(p => p.Value <= Time.time + 1e-6f);
@@ -461,6 +462,12 @@ namespace UnityEngine
 		}
 		public static void SetAxis(string axis, float value) { s_Axes[axis] = value; }
 		public static void SetMouse(Vector2 screenPosition) { s_Mouse = new Vector3(screenPosition.x, screenPosition.y, 0); }
+		/// A click: the button goes down and up in the next frame at this point.
+		public static void Click(Vector2 screenPosition)
+		{
+			SetMouse(screenPosition);
+			s_MouseDown[0] = s_MouseUp[0] = true;
+		}
 		public static void SetMouseButton(int button, bool down)
 		{
 			if (down && !s_MouseHeld[button]) s_MouseDown[button] = true;

@@ -117,6 +117,10 @@ namespace Dialogue {
         visited[card.name] = true;
       }
     }
+
+    public IEnumerator GetEnumerator() {
+      return Run();
+    }
     #endregion
 
 
