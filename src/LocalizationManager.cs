@@ -112,6 +112,7 @@ public class LocalizationManager : MonoBehaviour
         if(newHelpText){
             helpText = newHelpText;
         }else{
+            helpText = defaultHelpText;
             Debug.LogWarning("Couldn't find helpText ("+language+FindPath(defaultHelpText)+"), using default");
         }
 
@@ -119,6 +120,7 @@ public class LocalizationManager : MonoBehaviour
         if(newCredits){
             credits = newCredits;
         }else{
+            credits = defaultCredits;
             Debug.LogWarning("Couldn't find credits ("+language+FindPath(defaultCredits)+"), using default");
         }
 

@@ -42,9 +42,9 @@ public partial class MainMenu : GUIBehaviour{
 	
 	private static Vector2 s_ArticleScrollPos = Vector2.zero;
 	
-	private int selectedMission;
+	private int selectedMission = -1;
 	private string selectedSave;
-	private string[] validLicences;
+	private string[] validLicences = new string[0];
 	
 	///FLAGS
 	public Texture[] danishFlag;

@@ -365,11 +365,14 @@ namespace UnityEngine
 		static string Normalize(string s) { return s.Replace("\r\n", "\n").Replace('\n', ' ').Trim(); }
 		internal static bool SameText(string a, string b) { return a == b || Normalize(a) == Normalize(b); }
 
+		static string Name(Texture t) { return t == null ? "" : t.name; }
+		internal static Texture Background(GUIStyle style, bool on) { return style == null ? null : on ? style.onNormal.background : style.normal.background; }
+
 		internal static bool IsInteractive(string kind) { return kind == "button" || kind == "toggle" || kind == "slider" || kind == "scrollbar"; }
 
 		/// Records a control drawn at a local rect; for an interactive control on a mouse-down, tells whether
 		/// the click hits it (then the event is used, and a click aimed at its text moves the mouse to its centre).
-		internal static bool Control(string kind, GUIContent content, Rect local, bool on)
+		internal static bool Control(string kind, GUIContent content, Rect local, bool on, Texture image = null)
 		{
 			Event e = current;
 			if (e == null) return false;
@@ -377,7 +380,7 @@ namespace UnityEngine
 			string text = content == null ? "" : content.text;
 			if (content != null && content.tooltip.Length > 0 && sr.Contains(e.m_MousePosition)) tooltip = content.tooltip;
 			if (e.m_Type == EventType.Repaint && recording != null)
-				recording.Add(new GUIHost.Control { kind = kind, text = text, rect = sr, on = on });
+				recording.Add(new GUIHost.Control { kind = kind, text = text, rect = sr, on = on, image = Name(image ?? (content == null ? null : content.image)) });
 			if (!IsInteractive(kind) || e.m_Type != EventType.MouseDown) return false;
 			if (aimText != null ? !SameText(text, aimText) : !sr.Contains(e.m_MousePosition)) return false;
 			if (aimText != null)
@@ -445,7 +448,7 @@ namespace UnityEngine
 		/// A click flips the value and returns true.
 		public static bool ToggleButton(Rect position, ref bool value, GUIContent content, GUIStyle style)
 		{
-			if (!GUIState.Control("toggle", content, position, value)) return false;
+			if (!GUIState.Control("toggle", content, position, value, GUIState.Background(style, value))) return false;
 			value = !value;
 			return true;
 		}
@@ -466,15 +469,15 @@ namespace UnityEngine
 		public static void Box(Rect position, GUIContent content, GUIStyle style) { GUIState.Control("box", content, position, false); }
 		public static void Box(Rect position, string text, GUIStyle style) { GUIState.Control("box", C(text), position, false); }
 
-		public static void DrawTexture(Rect position, Texture image) { GUIState.Control("texture", null, position, false); }
+		public static void DrawTexture(Rect position, Texture image) { GUIState.Control("texture", null, position, false, image); }
 		/// The third argument is the part of the texture (uv rect) to draw.
-		public static void DrawTexture(Rect position, Texture image, Rect texCoords) { GUIState.Control("texture", null, position, false); }
+		public static void DrawTexture(Rect position, Texture image, Rect texCoords) { GUIState.Control("texture", null, position, false, image); }
 
 		/// Draws the texture at its own size with its bottom-left corner at the point.
 		public static void DrawIcon(Vector2 position, Texture image)
 		{
 			float w = image != null ? image.width : 0, h = image != null ? image.height : 0;
-			GUIState.Control("icon", null, new Rect(position.x, position.y, w, h), false);
+			GUIState.Control("icon", null, new Rect(position.x, position.y, w, h), false, image);
 		}
 
 		/// Draws the texture as large as the screen allows at the texture's own aspect, centred.
@@ -490,7 +493,7 @@ namespace UnityEngine
 			float sw = Screen.width, sh = Screen.height, w = sw, h = sh;
 			if (aspect > 0) { if (sw / sh > aspect) w = sh * aspect; else h = sw / aspect; }
 			Vector2 o = GUIState.Origin;
-			GUIState.Control("texture", null, new Rect((sw - w) * 0.5f - o.x, (sh - h) * 0.5f - o.y, w, h), false);
+			GUIState.Control("texture", null, new Rect((sw - w) * 0.5f - o.x, (sh - h) * 0.5f - o.y, w, h), false, image);
 		}
 
 		/// Draws the window box with its caption; its contents are relative to its bottom-left corner.
@@ -749,7 +752,7 @@ namespace UnityEngine
 		/// A click flips the value and returns true.
 		public static bool ToggleButton(ref bool value, GUIContent content, GUIStyle style, params GUILayoutOption[] options)
 		{
-			if (!GUIState.Control("toggle", content, Next(content, style, options, 0, 0), value)) return false;
+			if (!GUIState.Control("toggle", content, Next(content, style, options, 0, 0), value, GUIState.Background(style, value))) return false;
 			value = !value;
 			return true;
 		}
@@ -848,10 +851,10 @@ namespace UnityEngine
 		public static void DrawPoint(Vector3 position) { }
 
 		public static void DrawText(Rect position, string text, TextAnchor alignment) { GUIState.Control("text", new GUIContent(text ?? ""), position, false); }
-		public static void DrawGUITexture(Rect position, Texture texture, Material material) { GUIState.Control("texture", null, position, false); }
+		public static void DrawGUITexture(Rect position, Texture texture, Material material) { GUIState.Control("texture", null, position, false, texture); }
 		public static void DrawGUITexture(Rect position, Texture texture, int leftBorder, int rightBorder, int topBorder, int bottomBorder, Material material)
 		{
-			GUIState.Control("texture", null, position, false);
+			GUIState.Control("texture", null, position, false, texture);
 		}
 	}
 
@@ -865,7 +868,12 @@ namespace UnityEngine
 			public string kind, text;
 			public Rect rect;
 			public bool on;
-			public override string ToString() { return text.Length > 0 ? kind + ": " + text.Replace("\r\n", "\n").Replace('\n', ' ') : kind; }
+			/// The name of the texture drawn, or of the style's background for a toggle.
+			public string image = "";
+			public override string ToString()
+			{
+				return kind + (text.Length > 0 ? ": " + text.Replace("\r\n", "\n").Replace('\n', ' ') : image.Length > 0 ? ": [" + image + "]" : "") + (on ? " (on)" : "");
+			}
 		}
 
 		/// The controls of the last Repaint, in drawing order.

@@ -103,7 +103,7 @@ namespace UnityEngine
 		internal List<Component> m_Components = new List<Component>();
 		internal Transform m_Transform;
 		internal bool m_Active = true;
-		internal bool m_Kept;
+		internal bool m_Kept, m_Destroying;
 		internal bool m_Asset;
 		string m_Tag = "Untagged";
 		public int layer;
@@ -262,7 +262,8 @@ namespace UnityEngine
 
 		internal override void DestroyNow()
 		{
-			if (m_Destroyed) return;
+			if (m_Destroyed || m_Destroying) return;
+			m_Destroying = true;
 			foreach (Transform child in m_Transform.m_Children.ToArray()) child.gameObject.DestroyNow();
 			foreach (Component c in m_Components.ToArray()) c.DestroyNow();
 			if (m_Transform.m_Parent != null) m_Transform.m_Parent.m_Children.Remove(m_Transform);
@@ -313,7 +314,7 @@ namespace UnityEngine
 		internal override void DestroyNow()
 		{
 			if (m_Destroyed) return;
-			if (this is Transform && !m_GameObject.m_Destroyed) { m_GameObject.DestroyNow(); return; }
+			if (this is Transform && !m_GameObject.m_Destroying) { m_GameObject.DestroyNow(); return; }
 			if (this is MonoBehaviour)
 			{
 				MonoBehaviour mb = (MonoBehaviour)this;

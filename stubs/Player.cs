@@ -31,6 +31,11 @@ namespace UnityEngine
 		/// Forgets every object, level, asset, input and time: a fresh engine.
 		public static void Reset()
 		{
+			foreach (GameObject go in s_Objects)
+			{
+				go.m_Destroyed = true;
+				foreach (Component c in go.m_Components) c.m_Destroyed = true;
+			}
 			s_Objects.Clear(); s_Behaviours.Clear(); s_PendingDestroy.Clear(); s_Invokes.Clear(); s_Levels.Clear();
 			s_PendingLevel = null; s_FixedAccumulator = 0; quitRequested = false; loadedLevel = -1; loadedLevelName = "";
 			Time.Reset(); Input.Reset(); Resources.Reset(); Debug.Clear(); Random.InitState(0);
@@ -282,7 +287,11 @@ namespace UnityEngine
 	{
 		static Dictionary<string, Object> s_Assets = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
 
-		internal static void Reset() { s_Assets.Clear(); }
+		internal static void Reset()
+		{
+			foreach (Object o in s_Assets.Values) if (!(o is GameObject)) o.m_Destroyed = true;
+			s_Assets.Clear();
+		}
 
 		/// Registers an asset under its path. A GameObject becomes a prefab asset: out of the scene.
 		public static void Register(string path, Object asset)
