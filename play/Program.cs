@@ -38,7 +38,9 @@ public static class Program
 			case "quit":
 				return false;
 			case "screen":
-				foreach (string s in shown) output.WriteLine("  " + s);
+				foreach (GUIHost.Control c in GUIHost.controls)
+					if (c.ToString() != c.kind)
+						output.WriteLine(string.Format(CultureInfo.InvariantCulture, "  {0}  at {1:0},{2:0} size {3:0}x{4:0}", c, c.rect.x, c.rect.y, c.rect.width, c.rect.height));
 				return true;
 			case "click":
 				string[] xy = rest.Split(' ');

@@ -33,7 +33,7 @@ public partial class MainMenu : GUIBehaviour{
 
 	private string characterName;
 	private string unlockBonusMission;
-	private string licenceKey;
+	private string licenceKey = "";
 	private bool showWarning;
 	public Vector2 articlePos;
 	

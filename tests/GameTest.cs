@@ -29,6 +29,38 @@ public abstract class GameTest : IDisposable
 
 	protected static void Run(float seconds) { Player.Run(seconds); }
 
+	/// A new start of the program on the same PlayerPrefs: the menu after the intro is skipped.
+	protected static void StartAtMenu()
+	{
+		typeof(LocalizationManager).GetField("currentLanguage", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, "English");
+		Scenes.Start();
+		Key("escape");
+		Run(6);
+		Assert.Equal(" loader", Application.loadedLevelName);
+	}
+
+	/// Clicks the middle of the first control drawn with that image and runs a few frames.
+	protected static void ClickImage(string image)
+	{
+		GUIHost.Control control = GUIHost.controls.Find(c => c.image == image);
+		Assert.True(control != null, "nothing on screen shows " + image);
+		ClickAt(control.rect);
+	}
+
+	protected static void ClickAt(Rect r)
+	{
+		GUIHost.Click(new Vector2(r.x + r.width / 2, r.y + r.height / 2));
+		Player.Run(0.1f);
+	}
+
+	/// The first control drawn with that text.
+	protected static GUIHost.Control Control(string text)
+	{
+		GUIHost.Control control = GUIHost.controls.Find(c => c.text == text);
+		Assert.True(control != null, "nothing on screen is drawn with the text: " + text);
+		return control;
+	}
+
 	/// Clicks the control drawn with that text and runs a few frames.
 	protected static void Click(string text)
 	{
