@@ -24,6 +24,12 @@ public static class Placeholder
 		return new AudioClip(name, length);
 	}
 
+	/// An animation clip: a name and a length.
+	public static AnimationClip Animation(string name, float length)
+	{
+		return new AnimationClip(name, length);
+	}
+
 	public static GUISkin Skin(string name)
 	{
 		GUISkin skin = new GUISkin();

@@ -43,7 +43,7 @@ public static class Scenes
 		for (int i = 0; i < 8; i++) photoList.slideshow[i] = Placeholder.Texture("Slide " + (i + 1), 474, 239);
 		Placeholder.Prefab("Settings/PhotoList", photos);
 
-		foreach (string id in MissionIds) Placeholder.Prefab("Missions/" + id, Placeholder.Object(id));
+		MissionScene.Register();
 	}
 
 	static Texture[] Photos(int mission)

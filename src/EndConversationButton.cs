@@ -4,7 +4,8 @@ public class EndConversationButton : MonoBehaviour {
 
 	// Use this for initialization
 	void Start () {
-		// Hidden until a conversation starts. Any event other than talking hides it again.
+		// Hidden until a conversation starts. Any event other than talking, or advancing the talk,
+		// hides it again.
 		ConversationManager.get.ConversationEvent += HandleConversationEvent;
 		
 		enabled = false;
@@ -23,7 +24,7 @@ public class EndConversationButton : MonoBehaviour {
 		 	enabled = true;
 			guiText.enabled = true;
 		}
-		else
+		else if (e.type != ConversationEventArgs.Type.advanceTalk)
 		{
 			enabled = false;
 			guiText.enabled = false;

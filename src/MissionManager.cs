@@ -215,9 +215,9 @@ public class MissionManager : MonoBehaviour
 		if (cm == null) {
 			return;
 		}
-		// Any non-talking event counts as a conversation end, so queued events drain on playing,
-		// cutscene and similar notifications.
-		if (arg.type != ConversationEventArgs.Type.talking) { //we ended a conversation
+		// Any event but talking or advancing the talk counts as a conversation end, so queued
+		// events drain on playing, cutscene and similar notifications.
+		if (arg.type != ConversationEventArgs.Type.talking && arg.type != ConversationEventArgs.Type.advanceTalk) { //we ended a conversation
 			while (delayedEvents.Count > 0)
 				FireMissionEvent (delayedEvents.Dequeue () as string);
 		}

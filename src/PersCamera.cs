@@ -724,7 +724,8 @@ public class PersCamera : MonoBehaviour
 	public static PersCamera get;
 	private float fadeTime = 2f;
 	private Color fadeColor = new Color(0f, 0f, 0f, 0f);
-	private Material sidebar;
+	// Draws the fade quad in its vertex colour, alpha blended over everything.
+	private Material sidebar = new Material("Shader \"\" { SubShader { Pass { ZWrite Off ZTest Always Cull Off Fog { Mode Off } Blend SrcAlpha OneMinusSrcAlpha BindChannels { Bind \"vertex\", vertex Bind \"color\", color } } } }");
 	private float alpha;
 	private bool drawFade;
 }

@@ -660,7 +660,15 @@ namespace UnityEngine
 		{
 			for (Type t = from.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
-					if (Serialized(f)) f.SetValue(to, DeepCopy(f.GetValue(from), 0));
+					if (Serialized(f) && Copied(f.FieldType)) f.SetValue(to, DeepCopy(f.GetValue(from), 0));
+		}
+
+		/// The serializer keeps values, objects, arrays and serializable classes; not framework
+		/// collections (ArrayList, Hashtable) or delegates, which a clone has as its constructor left them.
+		static bool Copied(Type t)
+		{
+			if (t.IsArray) return Copied(t.GetElementType());
+			return t.IsValueType || t == typeof(string) || typeof(Object).IsAssignableFrom(t) || IsScriptClass(t);
 		}
 
 		static object DeepCopy(object v, int depth)

@@ -277,10 +277,11 @@ namespace UnityEngine
 		public static void CaptureScreenshot(string filename) { File.WriteAllBytes(filename, new byte[0]); }
 	}
 
-	/// A text asset.
+	/// A text asset; as a string it is its text.
 	public class Script : Object
 	{
 		public string text = "";
+		public override string ToString() { return text; }
 	}
 
 	public static class Resources

@@ -159,6 +159,7 @@ namespace Dialogue {
             if (replyStatement != "") {
               replies.Add(new Reply(replyStatement, action));
               replyStatement = "";
+              action = null;
             }
             if (cardName != "") {
               // A repeated card name replaces the earlier card with the same name.

@@ -63,7 +63,8 @@ namespace Dialogue {
 		private string varName;
 		public P_SEEN_var(string c)
 		{
-			varName = Utilities.FormatVarName(c);
+			// The conversation keeps the current card under CURRENT itself, not as a script variable.
+			varName = c == "CURRENT" ? c : Utilities.FormatVarName(c);
 		}
 		
 		public bool Run(Conversation state)
