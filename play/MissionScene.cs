@@ -303,6 +303,11 @@ public static class MissionScene
 		GameObject player = Placeholder.Object("Player", typeof(PersPlayer));
 		player.transform.position = new Vector3(0, 0, -4);
 
-		Placeholder.Activate(walk, sprites, sounds, camera, managers, gui, quotes, map, player);
+		// A text in the corner of the screen that ends a talk when clicked.
+		GameObject endTalk = Placeholder.Object("End conversation", typeof(GUIText), typeof(EndConversationButton));
+		Placeholder.Get<GUIText>(endTalk).text = "End conversation";
+		endTalk.transform.position = new Vector3(0.8f, 0.06f, 0);
+
+		Placeholder.Activate(walk, sprites, sounds, camera, managers, gui, quotes, map, player, endTalk);
 	}
 }

@@ -39,6 +39,30 @@ public abstract class GameTest : IDisposable
 		Assert.Equal(" loader", Application.loadedLevelName);
 	}
 
+	/// A single mission started from the menu, as a player starts one.
+	protected static void StartMission(string title)
+	{
+		StartAtMenu();
+		Click("Play a mission");
+		Click("Create game");
+		Click(title);
+		Click("Start mission");
+		Run(0.5f);
+		Assert.Equal(2, Application.loadedLevel);
+	}
+
+	/// Clicks a contact's nametag, as a player starts a talk, and runs until the talk is on screen.
+	protected static void ClickNametag(string npcName)
+	{
+		GUIHost.Control tag = Control(npcName);
+		GUIHost.Click(new Vector2(tag.rect.x + tag.rect.width / 2, tag.rect.y - 5));
+		for (int i = 0; i < 100 && MissionManager.gameMode != GameMode.TALKING; i++) Run(0.1f);
+		Run(0.2f);
+		Assert.Equal(GameMode.TALKING, MissionManager.gameMode);
+	}
+
+	protected static object Global(string name) { return ConversationManager.get.globalVariables[name]; }
+
 	/// Clicks the middle of the first control drawn with that image and runs a few frames.
 	protected static void ClickImage(string image)
 	{
