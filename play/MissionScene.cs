@@ -308,6 +308,9 @@ public static class MissionScene
 		Placeholder.Get<GUIText>(endTalk).text = "End conversation";
 		endTalk.transform.position = new Vector3(0.8f, 0.06f, 0);
 
-		Placeholder.Activate(walk, sprites, sounds, camera, managers, gui, quotes, map, player, endTalk);
+		GameObject failed = Placeholder.Object("FailedScreen", typeof(FailedScreen));
+		Placeholder.Get<FailedScreen>(failed).background = Placeholder.Texture("Failed background", 1024, 768);
+
+		Placeholder.Activate(walk, sprites, sounds, camera, managers, gui, quotes, map, player, endTalk, failed);
 	}
 }

@@ -121,7 +121,7 @@ public class TextBox : GUIBehaviour
     GUILayout.FlexiSpace();
     
 
-    if (GUILayout.ActionButton(Local.GUI["CLOSE"]))
+    if (GUILayout.ActionButton(new GUI.Content(buttonText)))
     {
       // The box is removed before the callback runs; callBack must be set, or the call throws.
       Close();
