@@ -14,7 +14,12 @@ namespace UnityEngine
 		internal bool m_Destroyed;
 		string m_Name = "";
 
-		public string name { get { return m_Name; } set { m_Name = value ?? ""; } }
+		/// A component's name is its game object's name.
+		public string name
+		{
+			get { Component c = this as Component; return c != null && c.m_GameObject != null ? c.m_GameObject.name : m_Name; }
+			set { Component c = this as Component; if (c != null && c.m_GameObject != null) c.m_GameObject.name = value; else m_Name = value ?? ""; }
+		}
 		public int GetInstanceID() { return m_Id; }
 		public override string ToString() { return m_Name + " (" + GetType().FullName + ")"; }
 		public override int GetHashCode() { return m_Id; }
@@ -161,7 +166,6 @@ namespace UnityEngine
 				if (rc.m_Type0 != null && GetComponent(rc.m_Type0) == null) AddComponent(rc.m_Type0);
 			Component c = (Component)Activator.CreateInstance(type, true);
 			c.m_GameObject = this;
-			c.name = name;
 			if (c is Transform) m_Transform = (Transform)c;
 			m_Components.Add(c);
 			Serializer.ApplyDefaults(c);
@@ -503,7 +507,6 @@ namespace UnityEngine
 		{
 			MonoBehaviour c = (MonoBehaviour)Activator.CreateInstance(GetType(), true);
 			c.m_Enabled = m_Enabled;
-			c.name = name;
 			Serializer.CopyFields(this, c);
 			return c;
 		}
