@@ -25,8 +25,9 @@ public static class MissionScene
 		new Contact { mission = "EndGame", objectName = "Miriam", npcName = "Miriam", sprite = SpriteName.israeliWoman2, position = new Vector3(2, 0, 1), scoredEvents = new string[] { "e_endgame_room" } },
 	};
 
-	/// The random walkers of the city.
+	/// The random walkers of the city and who they are.
 	static readonly SpriteName[] Walkers = { SpriteName.averageMan, SpriteName.womanBlue, SpriteName.oldMan };
+	static readonly PersonAttributes[] WalkerAttributes = { PersonAttributes.MALE | PersonAttributes.ADULT, PersonAttributes.FEMALE | PersonAttributes.ADULT, PersonAttributes.MALE | PersonAttributes.ADULT };
 
 	/// Half the width of the walkable square around the origin.
 	public const float Extent = 20;
@@ -43,6 +44,10 @@ public static class MissionScene
 
 		foreach (Contact c in Contacts) Placeholder.Prefab("Missions/" + c.mission, MissionPrefab(c));
 		Placeholder.Prefab("Characters/Mesh", CharacterMesh());
+		GameObject cigarette = Placeholder.Object("Cigarette", typeof(CharacterProp));
+		Box(cigarette, Vector3.zero, new Vector3(0.01f, 0.01f, 0.08f));
+		Placeholder.Get<CharacterProp>(cigarette).startActive = false;
+		Placeholder.Prefab("Characters/Cigarette", cigarette);
 
 		GameObject serious = Placeholder.Object("SeriousGUI", typeof(SeriousGUI));
 		Placeholder.Get<SeriousGUI>(serious).alignment1Icon = Placeholder.Texture("Israeli alignment", 16, 16);
@@ -89,8 +94,9 @@ public static class MissionScene
 		score.score = 1;
 	}
 
-	/// A character's placeholder mesh: the master mover with its Animation and AnimationController,
-	/// the bones the scripts look up, the hand locator, a body and the notebook and pen.
+	/// A character's placeholder mesh: the master mover with its Animation, AnimationController and
+	/// HeadToBody, the body's and the face's bones the scripts look up, the hand locators, a body and
+	/// the notebook and pen.
 	static GameObject CharacterMesh()
 	{
 		GameObject root = Placeholder.Object("CharacterMesh");
@@ -98,6 +104,10 @@ public static class MissionScene
 		GameObject mover = Child(root, "MasterMover");
 		mover.AddComponent(typeof(Animation));
 		mover.AddComponent(typeof(AnimationController));
+		mover.AddComponent(typeof(HeadToBody));
+		GameObject face = Child(Child(mover, "Face_Neck"), "Face_Head");
+		foreach (string name in new string[] { "Face_MouthGroup", "Face_FaceGroup", "Face_L_EyeGroup", "Face_R_EyeGroup" })
+			Child(face, name).transform.localPosition = new Vector3(0, 0.1f, 0.1f);
 		GameObject bone = mover;
 		foreach (string name in new string[] { "Root", "Root_ncl1_1", "Spine_1", "Spine_2", "Spine_3", "Neck", "Head" })
 		{
@@ -106,6 +116,7 @@ public static class MissionScene
 		}
 		GameObject hand = Child(mover.transform.Find("Root/Root_ncl1_1/Spine_1/Spine_2/Spine_3").gameObject, "R_Hand_Loc");
 		hand.transform.localPosition = new Vector3(0.3f, -0.3f, 0.2f);
+		Child(hand.transform.parent.gameObject, "L_Hand_Loc").transform.localPosition = new Vector3(-0.3f, -0.3f, 0.2f);
 		Box(Child(mover, "Body"), new Vector3(0, 0.9f, 0), new Vector3(0.5f, 1.8f, 0.3f));
 		Box(Child(mover, "NoteBlock"), new Vector3(0.2f, 1.1f, 0.2f), new Vector3(0.1f, 0.15f, 0.02f));
 		Box(Child(mover, "Pen"), new Vector3(0.25f, 1.1f, 0.2f), new Vector3(0.01f, 0.12f, 0.01f));
@@ -209,11 +220,17 @@ public static class MissionScene
 		AddSprite(go, SpriteName.malePlayer, mesh, true);
 		AddSprite(go, SpriteName.femalePlayer, mesh, true);
 		foreach (Contact c in Contacts) AddSprite(go, c.sprite, mesh, true);
-		foreach (SpriteName walker in Walkers) AddSprite(go, walker, mesh, false);
+		CharacterProp cigarette = Placeholder.Get<CharacterProp>((GameObject)Resources.Load("Characters/Cigarette", typeof(GameObject)));
+		for (int i = 0; i < Walkers.Length; i++)
+		{
+			SpriteManagerMesh walker = AddSprite(go, Walkers[i], mesh, false);
+			walker.attributes.attribute1 = WalkerAttributes[i];
+			walker.CharacterProps = new CharacterProp[] { cigarette };
+		}
 		return go;
 	}
 
-	static void AddSprite(GameObject go, SpriteName name, Transform mesh, bool special)
+	static SpriteManagerMesh AddSprite(GameObject go, SpriteName name, Transform mesh, bool special)
 	{
 		SpriteManagerMesh smm = (SpriteManagerMesh)go.AddComponent(typeof(SpriteManagerMesh));
 		smm.spriteName = name;
@@ -221,6 +238,7 @@ public static class MissionScene
 		smm.includeAdultAnimations = true;
 		smm.includeFacialAnimations = true;
 		smm.isSpecial = special;
+		return smm;
 	}
 
 	static GameObject Sounds()

@@ -108,9 +108,7 @@ public class SpriteManagerMesh : MonoBehaviour {
 			InsertAnimations(ac, spriteManager.childAnimations);
 
 		if(includeFacialAnimations){
-			// The head root is looked up under this component's own transform, not under the
-			// spawned mesh.
-			Transform headRoot = transform.Find("Face_Neck");
+			Transform headRoot = ac.transform.Find("Face_Neck");
 			InsertAnimations(ac, spriteManager.headAnimations, headRoot);
 			InsertAnimations(ac, spriteManager.mouthAnimations, headRoot);
 			InsertAnimations(ac, spriteManager.emotionAnimations, headRoot);
