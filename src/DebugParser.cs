@@ -14,6 +14,7 @@ public class DebugParser : MonoBehaviourExt {
 	}
 
 	IEnumerator RunConversation(string theDialogue) { 
+		parser = new Dialogue.Conversation(theDialogue, null);
 		// Each step of the conversation waits for a clicked reply before advancing.
 		for (IEnumerator ienum=parser.Run(); ienum.MoveNext(); ) {
 			var g = ienum.Current as Dialogue.Card;

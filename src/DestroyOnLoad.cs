@@ -4,7 +4,7 @@ public class DestroyOnLoad : MonoBehaviour{
 	/// <summary>
 	/// Level 0 survives this call. Any later level index destroys the object.
 	/// </summary>
-	void LevelWasLoaded(int level){
+	void OnLevelWasLoaded(int level){
 		if (level > 0)
 			Destroy(gameObject);
 	}	
