@@ -54,9 +54,9 @@ public class SoundManager : MonoBehaviour
 		{
 			aas = aasInEditor;
 			
-			// Sounds are keyed by soundName, but this test reads the GameObject name, so an entry
-			// with an empty soundName is still stored. Duplicate names keep the last component.
-			if(aas.name != "")
+			// A sound without a soundName is found only by its animation. Duplicate names keep the
+			// last component.
+			if(aas.soundName != "")
 			{
 				sounds[aas.soundName] = aas;
 			}
@@ -232,7 +232,7 @@ public class SoundManager : MonoBehaviour
 	AudioSource SetupSound(AUXAudioSource aas, GameObject caller)
 	{
 		GameObject soundGO = new GameObject();
-		soundGO.name = aas.clip != null ? aas.clip.name : "Default sound";
+		soundGO.name = aas.soundName;
 		soundGO.tag = "Sound";
 		
 		soundGO.transform.parent = caller.transform;
