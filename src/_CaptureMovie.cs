@@ -30,6 +30,7 @@ public class _CaptureMovie : MonoBehaviour
 	
 	// Update is called once per frame
 	void Update () {
+		if (capturing) DoCapture();
 	}
 
   void StartCapture()
@@ -49,11 +50,13 @@ public class _CaptureMovie : MonoBehaviour
     Directory.CreateDirectory(realFolder);
     Debug.Log(("Created "+realFolder));
     frameNo = 0;
+    capturing = true;
   }
   
   void StopCapture()
   {
     Time.captureFramerate = 0;
+    capturing = false;
   }
   
   void DoCapture()
