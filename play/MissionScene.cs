@@ -223,25 +223,36 @@ public static class MissionScene
 		smm.isSpecial = special;
 	}
 
-	static GameObject Sounds()
+	static GameObject Sounds(SpriteManager sprites)
 	{
 		GameObject go = Placeholder.Object("SoundManager", typeof(SoundManager));
 		SoundManager sm = Placeholder.Get<SoundManager>(go);
 		sm.defaultClip = Placeholder.Clip("Default sound", 1);
+		// The city's quarters: Palestinian west of x -5, Israeli east of x 5, the desert between.
+		sm.palestinianDesertLine = -5;
+		sm.israeliDesertLine = 5;
+		sm.mixingZone = 2;
 		AddSound(go, "PalestinianCityAmbience", 30, 0.8f);
 		AddSound(go, "DesertAmbience", 30, 0.6f);
 		AddSound(go, "IsraeliCityAmbience", 30, 0.8f);
 		AddSound(go, "PlayerWalk", 0.6f, 0.5f);
 		AddSound(go, "PlayerRun", 0.4f, 0.6f);
+		// The horns of a blocked car (PlayerBlocksCar with carName "Car").
+		AddSound(go, "Carannoyed", 0.5f, 0.7f, "Horn short");
+		AddSound(go, "Carangry", 1, 0.8f, "Horn long");
+		AddSound(go, "Carrage", 2, 1, "Horn rage");
+		// The walkers' footsteps, found by their walk animation, not by a name.
+		AddSound(go, "", 0.6f, 0.4f, "Footsteps").correspondingAnimation = Array.Find(sprites.adultAnimations.animations, c => c.name == "Walk");
 		return go;
 	}
 
-	static void AddSound(GameObject go, string soundName, float length, float volume)
+	static AUXAudioSource AddSound(GameObject go, string soundName, float length, float volume, string clipName = null)
 	{
 		AUXAudioSource s = (AUXAudioSource)go.AddComponent(typeof(AUXAudioSource));
 		s.soundName = soundName;
-		s.clip = Placeholder.Clip(soundName, length);
+		s.clip = Placeholder.Clip(clipName ?? soundName, length);
 		s.volume = volume;
+		return s;
 	}
 
 	static GameObject MainCamera()
@@ -281,7 +292,7 @@ public static class MissionScene
 	{
 		GameObject walk = WalkMesh();
 		GameObject sprites = Sprites();
-		GameObject sounds = Sounds();
+		GameObject sounds = Sounds(Placeholder.Get<SpriteManager>(sprites));
 		GameObject camera = MainCamera();
 
 		GameObject managers = Placeholder.Object("Managers", typeof(ConversationManager), typeof(MissionManager), typeof(NPCManager), typeof(MissionScoreKeeper));
