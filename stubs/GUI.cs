@@ -538,6 +538,8 @@ namespace UnityEngine
 			public float outerX, outerTop, outerW;
 			public float? fixedW, fixedH;
 			public RectOffset pad;
+			/// The recorded window of a window sized to its contents.
+			public GUIHost.Control fitted;
 			public int frameDepth;
 
 			/// The local rect of the next element of the given size; the cursor moves past it.
@@ -625,17 +627,21 @@ namespace UnityEngine
 			Groups.Add(g);
 		}
 
-		static Rect Centred(Vector2 size)
+		/// A window whose top-left corner is at the point, sized to its contents (fitted when it ends).
+		static void OpenFitted(Vector2 position, GUIContent caption, GUIStyle style, GUILayoutOption[] options)
 		{
-			Vector2 o = GUIState.Origin;
-			return new Rect((Screen.width - size.x) * 0.5f - o.x, (Screen.height - size.y) * 0.5f - o.y, size.x, size.y);
+			List<GUIHost.Control> recorded = GUIState.recording;
+			int count = recorded == null ? 0 : recorded.Count;
+			OpenWindow(new Rect(position.x, position.y, 0, 0), caption, style, options);
+			Group g = Current;
+			g.width = Screen.width - position.x - g.pad.horizontal;
+			if (recorded != null && recorded.Count > count) g.fitted = recorded[count];
 		}
 
 		public static bool BeginFixedWindow(Rect position, GUIContent content, GUIStyle style, params GUILayoutOption[] options) { OpenWindow(position, content, style, options); return true; }
 		public static bool BeginFixedWindow(Rect position, string text, GUIStyle style, params GUILayoutOption[] options) { OpenWindow(position, new GUIContent(text ?? ""), style, options); return true; }
-		/// A window of that size centred on the screen.
-		public static bool BeginFixedWindow(Vector2 size, GUIContent content, GUIStyle style, params GUILayoutOption[] options) { OpenWindow(Centred(size), content, style, options); return true; }
-		public static bool BeginFixedWindow(Vector2 size, string text, params GUILayoutOption[] options) { OpenWindow(Centred(size), new GUIContent(text ?? ""), GUI.skin.window, options); return true; }
+		public static bool BeginFixedWindow(Vector2 position, GUIContent content, GUIStyle style, params GUILayoutOption[] options) { OpenFitted(position, content, style, options); return true; }
+		public static bool BeginFixedWindow(Vector2 position, string text, params GUILayoutOption[] options) { OpenFitted(position, new GUIContent(text ?? ""), GUI.skin.window, options); return true; }
 
 		/// Closes the innermost window with the groups still open in it.
 		public static void EndWindow()
@@ -643,7 +649,13 @@ namespace UnityEngine
 			for (int i = Groups.Count - 1; i >= 0; i--)
 			{
 				if (!Groups[i].window) continue;
-				int depth = Groups[i].frameDepth;
+				Group g = Groups[i];
+				if (g.fitted != null)
+				{
+					float h = g.top - g.cursorY + g.pad.vertical;
+					g.fitted.rect = new Rect(g.fitted.rect.x, g.fitted.rect.y - h, g.extentW + g.pad.horizontal, h);
+				}
+				int depth = g.frameDepth;
 				Groups.RemoveRange(i, Groups.Count - i);
 				if (GUIState.frames.Count > depth) GUIState.frames.RemoveRange(depth, GUIState.frames.Count - depth);
 				return;
