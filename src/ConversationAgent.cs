@@ -146,7 +146,7 @@ public class ConversationAgent : NPC {
   #region Conversation parts
 
   /// Collects the assigned conversation parts and prefixes their activation variables with "g_".
-  private void BuildConversationArray() {
+  public void BuildConversationArray() {
     conversations.Clear();
     // Each slot is dereferenced, so all ten fields must be assigned or this throws.
     if (conversationPartI.conversationScript != null) {

@@ -84,9 +84,10 @@ public class GrindingManager : MonoBehaviour {
             GameObject dealer = GameObject.Find("PalestinianDealer");
             if(dealer != null){
                 ConversationAgent dealerConv = dealer.GetComponent(typeof(ConversationAgent)) as ConversationAgent;
-                if(dealerConv != null)
+                if(dealerConv != null){
                     dealerConv.conversationPartI.conversationScript = currentMissions.palestinianScript;
-                else
+                    dealerConv.BuildConversationArray();
+                }else
                     Debug.LogError("Palestinian dealer isn't have a conversation agent");
             }else{
                 Debug.LogWarning("Could not find Palestinian dealer in mission: " + MissionManager.missionId);
@@ -95,9 +96,10 @@ public class GrindingManager : MonoBehaviour {
             dealer = GameObject.Find("IsraeliDealer");
             if(dealer != null){
                 ConversationAgent dealerConv = dealer.GetComponent(typeof(ConversationAgent)) as ConversationAgent;
-                if(dealerConv != null)
+                if(dealerConv != null){
                     dealerConv.conversationPartI.conversationScript = currentMissions.israeliScript;
-                else
+                    dealerConv.BuildConversationArray();
+                }else
                     Debug.LogError("Israeli dealer isn't have a conversation agent");
             }else{
                 Debug.LogWarning("Could not find Israeli dealer in mission: " + MissionManager.missionId);
@@ -140,7 +142,7 @@ public class GrindingManager : MonoBehaviour {
                 if(nr1 <= 6 && nr1 > 0 && nr2 <= 10 && nr2 > 0){
                     if(serials[nr1-1, nr2-1] != null){
                         Instantiate(serials[nr1-1, nr2-1]);
-                        StartCoroutine("SendSignalDelayed", "s_" + serials[nr1-1, nr2-1].name + "Start");
+                        StartCoroutine("SendSignalDelayed", serials[nr1-1, nr2-1].name);
                     }else{
                         Debug.LogWarning("No grinding serial found in Serial"+nr1+" slot "+nr2);
                     }
