@@ -303,6 +303,68 @@ public static class MissionScene
 		GameObject player = Placeholder.Object("Player", typeof(PersPlayer));
 		player.transform.position = new Vector3(0, 0, -4);
 
-		Placeholder.Activate(walk, sprites, sounds, camera, managers, gui, quotes, map, player);
+		// The HUD's skin, a prop the journalist can click, the map's own places and the repeated missions' dealers.
+		Placeholder.Get<IngameGUI>(gui).skin = Placeholder.Skin("Ingame skin");
+		GameObject prop = Placeholder.Object("Notice board", typeof(InteractiveProp), typeof(BoxCollider));
+		prop.layer = 9;
+		prop.transform.position = new Vector3(-2, 0, 0);
+		Box(prop, new Vector3(0, 1, 0), new Vector3(1, 2, 0.2f));
+		((BoxCollider)prop.GetComponent(typeof(BoxCollider))).center = new Vector3(0, 1, 0);
+		((BoxCollider)prop.GetComponent(typeof(BoxCollider))).size = new Vector3(1, 2, 0.2f);
+		InteractiveProp notices = Placeholder.Get<InteractiveProp>(prop);
+		notices.helpText = "PropNoticeBoard";
+		notices.setVariable = "read_notices";
+		notices.signal = "e_read_notices";
+		miniMap.customMapEntries = new MiniMap.CustomMapEntry[] { MapEntry("MAPHotel", new Vector3(-15, 0, -15)), MapEntry("MAPCheckpoint", new Vector3(15, 0, 15), "Checkpoint") };
+
+		GameObject grinding = Placeholder.Object("GrindingManager", typeof(GrindingManager));
+		GrindingManager repeated = Placeholder.Get<GrindingManager>(grinding);
+		repeated.mission1 = Grinding("Embedded", "Martyr", "EndGame");
+		repeated.mission2 = Grinding("Checkpoint", "Muhammed", "Embedded");
+		repeated.serial1 = new GameObject[] { GrindingObject("Serial1a"), GrindingObject("Serial1b") };
+		GameObject palestinianDealer = Dealer("PalestinianDealer", "Karim", SpriteName.averageMan, new Vector3(-5, 0, 2));
+		GameObject israeliDealer = Dealer("IsraeliDealer", "Avi", SpriteName.oldMan, new Vector3(5, 0, 3));
+
+		Placeholder.Activate(walk, sprites, sounds, camera, managers, gui, quotes, map, player, prop, grinding, palestinianDealer, israeliDealer);
+	}
+
+	static MiniMap.CustomMapEntry MapEntry(string textID, Vector3 position, params string[] hideIn)
+	{
+		MiniMap.CustomMapEntry entry = new MiniMap.CustomMapEntry();
+		entry.textID = textID;
+		entry.worldPosition = position;
+		entry.hideIn = hideIn;
+		return entry;
+	}
+
+	/// A repeated mission: the objects its events place and the dealers' conversations (stand-ins: other contacts' ones).
+	static GrindingManager.GrindingMissions Grinding(string mission, string palestinianScript, string israeliScript)
+	{
+		GrindingManager.GrindingMissions g = new GrindingManager.GrindingMissions();
+		g.missionName = mission;
+		g.palestine1 = GrindingObject(mission + "Palestine1");
+		g.palestine2 = GrindingObject(mission + "Palestine2");
+		g.israeli1 = GrindingObject(mission + "Israeli1");
+		g.israeli2 = GrindingObject(mission + "Israeli2");
+		g.palestinianScript = (Script)Resources.Load("English/Conversations/" + palestinianScript, typeof(Script));
+		g.israeliScript = (Script)Resources.Load("English/Conversations/" + israeliScript, typeof(Script));
+		return g;
+	}
+
+	static GameObject GrindingObject(string name)
+	{
+		return Placeholder.Prefab("Grinding/" + name, Placeholder.Object(name));
+	}
+
+	/// A dealer: a contact with nothing to say until a repeated mission gives them a conversation.
+	static GameObject Dealer(string name, string npcName, SpriteName sprite, Vector3 position)
+	{
+		GameObject go = Placeholder.Object(name, typeof(ConversationAgent));
+		go.transform.position = position;
+		ConversationAgent agent = Placeholder.Get<ConversationAgent>(go);
+		agent.spriteName = sprite;
+		agent.npcName = npcName;
+		agent.isAvailableForConversation = true;
+		return go;
 	}
 }
