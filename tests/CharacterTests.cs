@@ -139,6 +139,7 @@ public class CharacterTests : GameTest
 		Assert.True(blinks.Count >= 3);
 		for (int i = 1; i < blinks.Count; i++)
 			Assert.True(blinks[i] - blinks[i - 1] < 0.25f || blinks[i] - blinks[i - 1] >= 3 && blinks[i] - blinks[i - 1] <= 5.05f, "blinks at " + string.Join(", ", blinks));
+		for (int i = 0; i < 10 && ac.IsPlaying("Blink"); i++) Player.Step();
 		Assert.True(ac.IsPlaying("BlankEyes"));
 
 		ac.PlayEmotion("angry");

@@ -16,8 +16,10 @@ public abstract class GameTest : IDisposable
 	protected GameTest()
 	{
 		PlayerPrefs.path = prefsFile;
-		// The one static of the scripts that outlives a level load and is not read back from the prefs.
+		// Statics of the scripts that a new start of the program would not have: the language not read
+		// back from the prefs, and text boxes left open by an earlier test.
 		typeof(LocalizationManager).GetField("currentLanguage", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, "English");
+		((System.Collections.ArrayList)typeof(TextBox).GetField("boxes", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
 		Player.Reset();
 		Scenes.Register();
 	}

@@ -117,7 +117,7 @@ public class SoundTests : GameTest
 	public void ATimelinePlaysOnceLoopsAndStopsSoundsOnItsCharacter()
 	{
 		StartMission();
-		ConversationAgent npc = Find<ConversationAgent>();
+		ConversationAgent npc = (ConversationAgent)GameObject.Find("Samira").GetComponent(typeof(ConversationAgent));
 		Queue(npc, SoundMode.PLAY, "Carannoyed");
 		Run(0.2f);
 		AudioSource once = Sound(npc, "Carannoyed");
@@ -177,7 +177,7 @@ public class SoundTests : GameTest
 	public void AWalkingCharactersFootstepsAreHeardOnlyInCutscenesAndEndWithTheWalk()
 	{
 		StartMission();
-		ConversationAgent npc = Find<ConversationAgent>();
+		ConversationAgent npc = (ConversationAgent)GameObject.Find("Samira").GetComponent(typeof(ConversationAgent));
 		npc.AddToQueue(new WalkAction(new Vector3(0, 0, -8)));
 		Run(0.5f);
 		AudioSource steps = Sound(npc, "");
