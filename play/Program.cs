@@ -64,8 +64,9 @@ public static class Program
 				output.WriteLine("commands: click <text> | click <x> <y> | key <name> | type <text> | wait <seconds> | screen | quit");
 				return true;
 		}
+		bool drawn = GUIHost.controls.Exists(c => c.text == rest);
 		Player.Run(seconds);
-		if (words[0] == "click" && IsText(rest) && !GUIHost.lastClickHit)
+		if (words[0] == "click" && IsText(rest) && !GUIHost.lastClickHit && !drawn)
 			output.WriteLine("nothing on screen is drawn with the text: " + rest);
 		Report(output, shown);
 		return !Player.quitRequested;

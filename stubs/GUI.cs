@@ -266,6 +266,7 @@ namespace UnityEngine
 				Event repaint = NewEvent(EventType.Repaint);
 				GUIState.recording = new List<GUIHost.Control>();
 				Dispatch(repaint, receivers);
+				RecordElements();
 				GUIState.controls = GUIState.recording;
 			}
 			finally
@@ -275,6 +276,20 @@ namespace UnityEngine
 				GUIState.current = null;
 				GUIState.ResetStacks();
 				Camera.s_Current = previous;
+			}
+		}
+
+		/// The legacy GUI elements (GUIText, GUITexture) drawn over the main camera's view are on screen too.
+		static void RecordElements()
+		{
+			Camera cam = Camera.main;
+			if (cam == null || cam.GetComponent(typeof(GUILayer)) == null) return;
+			foreach (GUIElement g in Player.Live<GUIElement>())
+			{
+				GUIText t = g as GUIText;
+				GUITexture tex = g as GUITexture;
+				GUIState.recording.Add(new GUIHost.Control { kind = t != null ? "guitext" : "guitexture", text = t != null ? t.text : "",
+					image = tex != null && tex.texture != null ? tex.texture.name : "", rect = g.ScreenRect(cam.pixelRect) });
 			}
 		}
 
@@ -908,8 +923,14 @@ namespace UnityEngine
 			text = text ?? "";
 			Vector3 m = Input.mousePosition;
 			Vector2 at = new Vector2(m.x, m.y);
-			foreach (Control c in GUIState.controls)
-				if (GUIState.IsInteractive(c.kind) && GUIState.SameText(c.text, text)) { at = new Vector2(c.rect.x + c.rect.width * 0.5f, c.rect.y + c.rect.height * 0.5f); break; }
+			Control aim = GUIState.controls.Find(c => GUIState.IsInteractive(c.kind) && GUIState.SameText(c.text, text));
+			if (aim == null)
+			{
+				// A GUI element with that text is clicked where it is drawn: the world's mouse picking takes it.
+				aim = GUIState.controls.Find(c => c.kind == "guitext" && GUIState.SameText(c.text, text));
+				if (aim != null) { Click(new Vector2(aim.rect.x + aim.rect.width * 0.5f, aim.rect.y + aim.rect.height * 0.5f)); return; }
+			}
+			if (aim != null) at = new Vector2(aim.rect.x + aim.rect.width * 0.5f, aim.rect.y + aim.rect.height * 0.5f);
 			Input.Click(at);
 			GUIState.queue.Add(new GUIState.Pending { type = EventType.MouseDown, hasPosition = true, position = at, aimText = text, fromClick = true });
 			GUIState.queue.Add(new GUIState.Pending { type = EventType.MouseUp, hasPosition = true, position = at, aimText = text });
