@@ -7,21 +7,16 @@ namespace UnityEngine
 	public class FractalNoise
 	{
 		readonly int[] m_Perm = new int[512];
-		readonly float[] m_Exponent;
-		readonly float m_Lacunarity, m_Octaves;
+		readonly float m_Lacunarity, m_Octaves, m_Weight;
 
-		/// h: how fast the octaves fade; lacunarity: the step in frequency; octaves: how many (may be fractional).
+		/// h and lacunarity give each octave's weight, lacunarity^-h (the library's own weighting, which
+		/// centres the values near 0.35 for an offset of 0.65); lacunarity is the step in frequency;
+		/// octaves: how many (may be fractional).
 		public FractalNoise(float h, float lacunarity, float octaves)
 		{
 			m_Lacunarity = lacunarity;
 			m_Octaves = octaves;
-			m_Exponent = new float[(int)octaves + 1];
-			float frequency = 1;
-			for (int i = 0; i < m_Exponent.Length; i++)
-			{
-				m_Exponent[i] = Mathf.Pow(frequency, -h);
-				frequency *= lacunarity;
-			}
+			m_Weight = Mathf.Pow(lacunarity, -h);
 			int[] p = new int[256];
 			for (int i = 0; i < 256; i++) p[i] = i;
 			System.Random r = new System.Random(1);
@@ -59,23 +54,24 @@ namespace UnityEngine
 			return Mathf.Lerp(x1, x2, v);
 		}
 
-		/// Octaves weighted by the signal so far: smooth where low, rough where high.
+		/// Octaves weighted by the signal so far: smooth where low, rough where high; the higher octaves fade
+		/// as the running weight shrinks.
 		public float HybridMultifractal(float x, float y, float offset)
 		{
-			float result = (Noise(x, y) + offset) * m_Exponent[0];
+			float result = (Noise(x, y) + offset) * m_Weight;
 			float weight = result;
 			x *= m_Lacunarity; y *= m_Lacunarity;
 			int i = 1;
 			for (; i < (int)m_Octaves; i++)
 			{
 				if (weight > 1) weight = 1;
-				float signal = (Noise(x, y) + offset) * m_Exponent[i];
+				float signal = (Noise(x, y) + offset) * m_Weight;
 				result += weight * signal;
 				weight *= signal;
 				x *= m_Lacunarity; y *= m_Lacunarity;
 			}
 			float remainder = m_Octaves - (int)m_Octaves;
-			if (remainder > 0) result += remainder * Noise(x, y) * m_Exponent[i];
+			if (remainder > 0) result += remainder * Noise(x, y) * m_Weight;
 			return result;
 		}
 	}

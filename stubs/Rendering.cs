@@ -173,7 +173,8 @@ namespace UnityEngine
 
 	public class Cubemap : Texture
 	{
-		internal Cubemap(int size) { m_Width = m_Height = size; }
+		/// A blank placeholder cubemap with faces of that size.
+		public Cubemap(int size) { m_Width = m_Height = size; }
 		public void Apply() { }
 		public void ReadPixels(CubemapFace face, int x, int y, int width, int height, int destX, int destY, bool recalculateMipMaps) { }
 	}
@@ -316,6 +317,7 @@ namespace UnityEngine
 	public static class QualitySettings
 	{
 		static QualityLevel s_Level = QualityLevel.Good;
+		static QualitySettings() { Player.resetHooks.Add(() => s_Level = QualityLevel.Good); }
 		public static QualityLevel currentLevel { get { return s_Level; } set { s_Level = value; } }
 	}
 
