@@ -23,6 +23,10 @@ public class BlobShadows : MonoBehaviour {
     
     void Start() {
         mesh = new Mesh();
+        uv0 = new Vector2(0, 0);
+        uv1 = new Vector2(0, 1);
+        uv2 = new Vector2(1, 1);
+        uv3 = new Vector2(1, 0);
     }
     
     public void LateUpdate() {
