@@ -98,7 +98,7 @@ public class NPC : Timeline
 	private Renderer largestRenderer;
 
 	// Used for stopping animations that change the renderer visibility
-	public ArrayList deactivatedRenderes;
+	public ArrayList deactivatedRenderes = new ArrayList();
 
 	public NavigationNode currentNode = null;
     
@@ -331,7 +331,7 @@ public class NPC : Timeline
 			// started. A StartTime of -1 marks an action that has not started and is never popped.
 			if (Time.time - action.StartTime >= action.MinActionTime)
 			{
-				((Action)actionQueue[0]).Done(this);
+				action.Done(this);
 				actionQueue.Remove(action);
 				return true;
 			}
@@ -490,7 +490,7 @@ public class NPC : Timeline
     }
     internal void Turn(float degrees)
     {
-
+        cachedTransform.Rotate(0, degrees, 0);
     }
 	
 	public IEnumerator StartZoneSmoke(ActionZone az)
