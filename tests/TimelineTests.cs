@@ -127,4 +127,185 @@ public class TimelineTests : GameTest
 		Assert.True(Fired("e_gone"));
 		NoErrors();
 	}
+
+	static GameObject Thing(string name, Vector3 at)
+	{
+		GameObject go = new GameObject(name);
+		go.AddComponent(typeof(MeshRenderer));
+		go.transform.position = at;
+		return go;
+	}
+
+	static void Manipulate(NPC npc, ObjectActionType type, GameObject go, Vector3 at, CoordinateSystem system)
+	{
+		ObjectAction step = Add<ObjectAction>(npc);
+		step.actionType = type;
+		step.objectInQuestion = go;
+		step.newPosition = at;
+		step.coordinateSystem = system;
+	}
+
+	static void Manipulate(NPC npc, ObjectActionType type, GameObject go) { Manipulate(npc, type, go, Vector3.zero, CoordinateSystem.GLOBAL); }
+
+	[Fact]
+	public void ObjectStepsCreateMoveDestroyActivateAndHideObjects()
+	{
+		EnterMission();
+		GameObject crate = Thing("Crate", new Vector3(0, 0, 10));
+		GameObject barrel = Thing("Barrel", new Vector3(0, 0, 12));
+		GameObject sign = Thing("Sign", new Vector3(0, 0, 14));
+		MonoBehaviour signScript = (MonoBehaviour)sign.AddComponent(typeof(ExplosionObject));
+		GameObject statue = new GameObject("Statue");
+		GameObject body = Thing("Statue body", Vector3.zero);
+		body.transform.parent = statue.transform;
+		GameObject lamp = Thing("Lamp", new Vector3(0, 0, 16));
+
+		// Placed facing +x: its local points turn with it.
+		NPC stagehand = Actor("Stagehand", new Vector3(4, 0, 4));
+		stagehand.transform.rotation = Quaternion.LookRotation(Vector3.right);
+		Placeholder.Get<TimelineSetup>(stagehand.gameObject).startDirection = Vector3.right;
+		Manipulate(stagehand, ObjectActionType.CREATE, crate, new Vector3(0, 0, 2), CoordinateSystem.LOCAL);
+		Manipulate(stagehand, ObjectActionType.MOVE, crate, new Vector3(1, 0, 1), CoordinateSystem.GLOBAL);
+		Manipulate(stagehand, ObjectActionType.DESTROY, barrel);
+		Manipulate(stagehand, ObjectActionType.DEACTIVATE, sign);
+		Manipulate(stagehand, ObjectActionType.HIDE, statue);
+		InstantiatePrefabAction put = Add<InstantiatePrefabAction>(stagehand);
+		put.prefab = lamp;
+		put.position = new Vector3(-2, 0, 6);
+		Add<WaitAction>(stagehand).time = 1;
+		Manipulate(stagehand, ObjectActionType.ACTIVATE, sign);
+		Manipulate(stagehand, ObjectActionType.SHOW, statue);
+		Placeholder.Activate(stagehand.gameObject);
+
+		Player.Step();
+		// Lifted by half the height of the unit-box renderer, to stand on the point.
+		Near(new Vector3(6, 0.5f, 4), GameObject.Find("Crate(Clone)").transform.position);
+		Near(new Vector3(1, 0.5f, 1), crate.transform.position);
+		Assert.True(barrel == null);
+		Assert.False(sign.active);
+		Assert.False(signScript.enabled);
+		Assert.False(body.active);
+		Near(new Vector3(-2, 0, 6), GameObject.Find("Lamp(Clone)").transform.position);
+		Run(1.1f);
+		Assert.True(sign.active);
+		Assert.True(signScript.enabled);
+		Assert.True(body.active);
+		NoErrors();
+	}
+
+	static void Visibility(NPC npc, VisibilityActionType type, string objectName = "", string locator = "")
+	{
+		VisibilityAction step = Add<VisibilityAction>(npc);
+		step.actionType = type;
+		step.objectName = objectName;
+		step.newLocator = locator;
+	}
+
+	[Fact]
+	public void VisibilityStepsFadeTheActorSwitchItsPropsAndItsTalkAndChangeATexture()
+	{
+		EnterMission();
+		NPC vendor = Actor("Vendor", new Vector3(2, 0, 4));
+		GameObject hat = Thing("Hat", Vector3.zero);
+		hat.tag = "MeshOne";
+		hat.transform.parent = vendor.transform;
+		GameObject notebook = Thing("Notebook", Vector3.zero);
+		notebook.AddComponent(typeof(CharacterProp));
+		notebook.transform.parent = vendor.transform;
+		Texture2D striped = Placeholder.Texture("Striped hat");
+
+		Visibility(vendor, VisibilityActionType.HIDE_PROP, "Hat");
+		Visibility(vendor, VisibilityActionType.DISABLE_TALK);
+		Visibility(vendor, VisibilityActionType.CHANGE_LOCATOR, "Notebook", "Head");
+		ChangeTextureAction paint = Add<ChangeTextureAction>(vendor);
+		paint.objectTag = ChangeTextureAction.TextureTag.MeshOne;
+		paint.newTexture = striped;
+		Visibility(vendor, VisibilityActionType.FADE_OUT);
+		Add<WaitAction>(vendor).time = 1;
+		Visibility(vendor, VisibilityActionType.FADE_IN);
+		Visibility(vendor, VisibilityActionType.SHOW_PROP, "Hat");
+		Visibility(vendor, VisibilityActionType.ENABLE_TALK);
+		Placeholder.Activate(vendor.gameObject);
+		vendor.isAvailableForConversation = true;
+
+		Player.Step();
+		Assert.False(vendor.IsVisible());
+		Assert.False(notebook.renderer.enabled);
+		Assert.False(vendor.isAvailableForConversation);
+		Assert.Same(striped, hat.renderer.material.mainTexture);
+		Near(Utilities.FindTransformByName(vendor.transform, "Head").position, notebook.transform.position, 0.001f);
+		Run(0.5f);
+		Assert.False(hat.renderer.enabled);
+		Run(0.6f);
+		Assert.True(vendor.IsVisible());
+		Assert.True(notebook.renderer.enabled);
+		Assert.True(hat.renderer.enabled);
+		Assert.True(vendor.isAvailableForConversation);
+		NoErrors();
+	}
+
+	/// Three resting body parts under the actor, as a rigged character has.
+	static Rigidbody[] BodyParts(NPC npc)
+	{
+		Rigidbody[] parts = new Rigidbody[3];
+		for (int i = 0; i < 3; i++)
+		{
+			GameObject part = new GameObject("Part " + i);
+			part.transform.parent = npc.transform;
+			part.transform.localPosition = new Vector3(0, 0.5f * i, 0);
+			parts[i] = (Rigidbody)part.AddComponent(typeof(Rigidbody));
+			parts[i].isKinematic = true;
+			parts[i].useGravity = false;
+		}
+		return parts;
+	}
+
+	[Fact]
+	public void PhysicsStepsThrowAnObjectAndAnExplosionThrowsTheNPCsAndObjectsInItsRadius()
+	{
+		EnterMission();
+		GameObject stone = new GameObject("Stone");
+		stone.AddComponent(typeof(Rigidbody));
+		Placeholder.Prefab("Props/Stone", stone);
+		GameObject cart = Placeholder.Object("Cart", typeof(ExplosionObject), typeof(Rigidbody));
+		cart.transform.position = new Vector3(2, 0, 10);
+		Rigidbody cartBody = Placeholder.Get<Rigidbody>(cart);
+		cartBody.isKinematic = true;
+		cartBody.useGravity = false;
+
+		NPC sapper = Actor("Sapper", new Vector3(0, 0, 6));
+		CreatePhysicsObjectAction toss = Add<CreatePhysicsObjectAction>(sapper);
+		toss.objectPrefab = (Rigidbody)stone.GetComponent(typeof(Rigidbody));
+		toss.locator = "R_Hand_Loc";
+		toss.direction = Vector3.up;
+		toss.force = 500;
+		toss.lifetime = 1;
+		Add<WaitAction>(sapper).time = 2.5f;
+		ExplosionAction blast = Add<ExplosionAction>(sapper);
+		blast.position = new Vector3(0, 0, 10);
+		blast.radius = 5;
+		blast.wakeLatentRigidBodies = true;
+		NPC victim = Actor("Victim", new Vector3(-2, 0, 10));
+		Rigidbody[] parts = BodyParts(victim);
+		NPC farAway = Actor("Far away", new Vector3(0, 0, 18));
+		BodyParts(farAway);
+		Placeholder.Activate(cart, sapper.gameObject, victim.gameObject, farAway.gameObject);
+
+		Player.Step();
+		Transform thrown = GameObject.Find("Stone(Clone)").transform;
+		Near(Utilities.FindTransformByName(sapper.transform, "R_Hand_Loc").position, thrown.position, 0.25f);
+		float height = thrown.position.y;
+		Run(0.2f);
+		Assert.True(thrown.position.y > height + 1);
+		Run(1);
+		Assert.True(thrown == null);
+
+		Run(1.4f);
+		Assert.False(victim.enabled);
+		Assert.DoesNotContain(victim, NPCManager.get.GetNPCs().ToArray());
+		Assert.True(farAway.enabled);
+		Assert.Contains(parts, p => !p.isKinematic && p.velocity.x < 0);
+		Assert.True(cartBody.velocity.x > 0);
+		NoErrors();
+	}
 }
