@@ -308,4 +308,116 @@ public class TimelineTests : GameTest
 		Assert.True(cartBody.velocity.x > 0);
 		NoErrors();
 	}
+
+	[Fact]
+	public void AnActorHumsWhileItWalksItsLegsThenFacesAPointPlaysAClipToItsEndAndTurns()
+	{
+		EnterMission();
+		NPC walker = Actor("Walker", new Vector3(0, 0, 4));
+		PlaySoundAction hum = Add<PlaySoundAction>(walker);
+		hum.soundMode = SoundMode.LOOP;
+		hum.soundName = "PlayerRun";
+		Add<WalkAction>(walker).points = new Vector3[] { new Vector3(0, 0, 2), new Vector3(2, 0, 2) };
+		PlaySoundAction hush = Add<PlaySoundAction>(walker);
+		hush.soundMode = SoundMode.STOP;
+		hush.soundName = "PlayerRun";
+		FacePointAction face = Add<FacePointAction>(walker);
+		face.LookAtPlayer = false;
+		face.point = Vector3.right;
+		Add<AnimationAction>(walker).animationName = "Talk";
+		Add<TurnAction>(walker).degrees = 90;
+		Add<SendSignalAction>(walker).signal = "e_done";
+		Placeholder.Activate(walker.gameObject);
+
+		// 1.5 units a second, from the start pose along the first leg, then the second.
+		Run(1);
+		Near(new Vector3(0, 0, 5.5f), walker.transform.position, 0.1f);
+		Near(Vector3.forward, walker.transform.forward);
+		Assert.True(((AudioSource)walker.transform.Find("PlayerRun").GetComponent(typeof(AudioSource))).isPlaying);
+		Run(1);
+		Near(new Vector3(1.2f, 0, 6), walker.transform.position, 0.1f);
+		Run(1);
+		Near(new Vector3(2, 0, 6), walker.transform.position, 0.2f);
+		Near(Vector3.right, walker.transform.forward);
+		Assert.Null(walker.transform.Find("PlayerRun"));
+		Assert.True(walker.AnimationController.IsPlaying("Talk"));
+		Run(1.5f);
+		Assert.False(Fired("e_done"));
+		Run(1.7f);
+		Near(-Vector3.forward, walker.transform.forward);
+		Assert.True(Fired("e_done"));
+		NoErrors();
+	}
+
+	static ManipulatePlayerAction PlayerStep(NPC npc, PlayerManipulationType type)
+	{
+		ManipulatePlayerAction step = Add<ManipulatePlayerAction>(npc);
+		step.actionType = type;
+		return step;
+	}
+
+	[Fact]
+	public void PlayerStepsMoveHideStillDressAndWalkThePlayer()
+	{
+		EnterMission();
+		Texture2D male = Placeholder.Texture("Male coat"), female = Placeholder.Texture("Female coat");
+		NPC director = Actor("Director", new Vector3(-4, 0, 0));
+		ManipulatePlayerAction teleport = PlayerStep(director, PlayerManipulationType.TELEPORT);
+		teleport.point = new Vector3(5, 0, 0);
+		teleport.applyRotation = true;
+		teleport.facePoint = new Vector3(5, 0, 5);
+		PlayerStep(director, PlayerManipulationType.DEACTIVATE);
+		PlayerStep(director, PlayerManipulationType.HIDE);
+		Add<PlayerAnimationAction>(director).animationName = "TakeNotes";
+		PlayerStep(director, PlayerManipulationType.SHOW);
+		PlayerStep(director, PlayerManipulationType.ACTIVATE);
+		ManipulatePlayerAction dress = PlayerStep(director, PlayerManipulationType.CHANGE_TEXTURE);
+		dress.objectTag = TextureTag.BODY;
+		dress.newTextureMale = male;
+		dress.newTextureFemale = female;
+		PlayerStep(director, PlayerManipulationType.WALK_TO).point = new Vector3(5, 0, 3);
+		Placeholder.Activate(director.gameObject);
+		PersPlayer player = PersPlayer.get;
+
+		Player.Step();
+		GameObject body = Utilities.FindTransformByName(player.transform, "Body").gameObject;
+		body.tag = "BODY";
+		Near(new Vector3(5, 0, 0), player.transform.position);
+		Near(Vector3.forward, player.transform.forward);
+		Assert.True(player.Disabled);
+		Assert.False(player.IsVisible());
+		Assert.False(body.active);
+		Assert.True(player.AnimationController.IsPlaying("TakeNotes"));
+		Run(2.5f);
+		Assert.True(body.active);
+		Assert.True(player.IsVisible());
+		Assert.False(player.Disabled);
+		Assert.Same(female, body.renderer.material.mainTexture);
+		Run(0.5f);
+		Assert.True(player.AnimationController.IsPlaying("Walk"));
+		Run(4);
+		Near(new Vector3(5, 0, 3), player.transform.position, 0.2f);
+		NoErrors();
+	}
+
+	[Fact]
+	public void AContactsTalkStepDrawsThePlayerIntoItsConversation()
+	{
+		EnterMission();
+		ConversationAgent rami = Actor<ConversationAgent>("Rami", new Vector3(-3, 0, 2), "e_call");
+		rami.npcName = "Rami";
+		rami.conversationPartI.conversationScript = (Script)Resources.Load("English/Conversations/Checkpoint", typeof(Script));
+		Add<TalkToPlayerAction>(rami);
+		Placeholder.Activate(rami.gameObject);
+		Run(1);
+		Assert.Equal(GameMode.PLAYING, MissionManager.gameMode);
+
+		MissionManager.get.FireMissionEvent("e_call");
+		Run(0.5f);
+		Assert.Equal(GameMode.TALKING, MissionManager.gameMode);
+		Assert.True(PersPlayer.get.IsTalking());
+		Assert.True(OnScreen("Rami"));
+		Assert.True(OnScreen("Goodbye. I will come back when the line has moved."));
+		NoErrors();
+	}
 }
