@@ -420,4 +420,72 @@ public class TimelineTests : GameTest
 		Assert.True(OnScreen("Goodbye. I will come back when the line has moved."));
 		NoErrors();
 	}
+
+	[Fact]
+	public void TimeStepsSlowAndFadeTheTimeAndCarStepsHideAndShowTheCars()
+	{
+		EnterMission();
+		GameObject car = Placeholder.Object("Car", typeof(CarDriving));
+		car.transform.position = new Vector3(-15, 0, -10);
+		foreach (string name in new string[] { "CarCollisionSensor", "CarBackSensor" })
+			new GameObject(name).AddComponent(typeof(CollisionSensor)).transform.parent = car.transform;
+		GameObject carBody = Thing("Car body", car.transform.position);
+		carBody.transform.parent = car.transform;
+		RoadNode roadEnd = (RoadNode)new GameObject("Road end").AddComponent(typeof(RoadNode));
+		roadEnd.transform.position = new Vector3(30, 0, -10);
+		Placeholder.Get<CarDriving>(car).SetTargetNode(roadEnd);
+
+		NPC keeper = Actor("Timekeeper", new Vector3(-4, 0, 0));
+		Add<ManipulateCarsAction>(keeper).actionType = ManipulateCarsActionType.HIDE;
+		Add<ManipulateTimeAction>(keeper).timeScale = 0.5f;
+		Add<WaitAction>(keeper).time = 1;
+		ManipulateTimeAction fade = Add<ManipulateTimeAction>(keeper);
+		fade.timeScale = 1;
+		fade.timeFrame = 1;
+		fade.waitForAction = true;
+		Add<ManipulateCarsAction>(keeper).actionType = ManipulateCarsActionType.SHOW;
+		Placeholder.Activate(car, keeper.gameObject);
+
+		Player.Step();
+		Assert.Equal(0.5f, Time.timeScale);
+		Assert.False(carBody.renderer.enabled);
+		Vector3 parked = car.transform.position;
+		Run(1.9f);
+		Assert.Equal(parked, car.transform.position);
+		Assert.Equal(0.5f, Time.timeScale);
+		Run(0.6f);
+		Assert.InRange(Time.timeScale, 0.55f, 0.95f);
+		Assert.False(carBody.renderer.enabled);
+		Run(1.5f);
+		Assert.Equal(1, Time.timeScale);
+		Assert.True(carBody.renderer.enabled);
+		Run(0.5f);
+		Assert.True(car.transform.position.x > parked.x + 0.1f);
+		NoErrors();
+	}
+
+	[Fact]
+	public void CarStepsRampTheActorsSpeedUpAlongItsLineAndDownToAStop()
+	{
+		EnterMission();
+		NPC truck = Actor("Truck", new Vector3(-6, 0, 0));
+		CarAccelerationAction speedUp = Add<CarAccelerationAction>(truck);
+		speedUp.destination = new Vector3(-6, 0, 20);
+		speedUp.speed = 10;
+		CarBrakeAction brake = Add<CarBrakeAction>(truck);
+		brake.destination = new Vector3(-6, 0, 40);
+		brake.speed = 10;
+		Placeholder.Activate(truck.gameObject);
+
+		// 2.5 units/s² for 4 s: 5 units after 2 s, 20 after 4; then 10 units/s down to 0 in 4 s more.
+		Run(2);
+		Near(new Vector3(-6, 0, 5), truck.transform.position, 0.15f);
+		Run(2);
+		Near(new Vector3(-6, 0, 20), truck.transform.position, 0.4f);
+		Run(2);
+		Near(new Vector3(-6, 0, 35), truck.transform.position, 0.3f);
+		Run(2.5f);
+		Near(new Vector3(-6, 0, 40), truck.transform.position, 0.3f);
+		NoErrors();
+	}
 }
