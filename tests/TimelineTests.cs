@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -486,6 +487,108 @@ public class TimelineTests : GameTest
 		Near(new Vector3(-6, 0, 35), truck.transform.position, 0.3f);
 		Run(2.5f);
 		Near(new Vector3(-6, 0, 40), truck.transform.position, 0.3f);
+		NoErrors();
+	}
+
+	static float FadeAlpha()
+	{
+		return (float)typeof(PersCamera).GetField("alpha", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(PersCamera.get);
+	}
+
+	static void Shot(CameraController director, Vector3 at, float fieldOfView)
+	{
+		GameObject shot = new GameObject("Shot " + director.cameras.Length);
+		shot.AddComponent(typeof(CameraPosition));
+		shot.transform.position = at;
+		shot.camera.fieldOfView = fieldOfView;
+		Transform[] cameras = director.cameras;
+		Array.Resize(ref cameras, cameras.Length + 1);
+		cameras[cameras.Length - 1] = shot.transform;
+		director.cameras = cameras;
+	}
+
+	[Fact]
+	public void ACutSceneFadesOutAndInAtNightThenHoldsTheCameraOnItsShotsUntilTheLastIsDone()
+	{
+		EnterMission();
+		CubeLightManager lights = (CubeLightManager)Placeholder.Object("Lights", typeof(CubeLightManager)).GetComponent(typeof(CubeLightManager));
+		lights.night.lightMap0 = Placeholder.Texture("Night lightmap");
+		CameraController director = Actor<CameraController>("Cut-scene", Vector3.zero, "e_cut");
+		director.cameras = new Transform[0];
+		Shot(director, new Vector3(0, 5, -10), 30);
+		Shot(director, new Vector3(10, 5, -10), 30);
+		Shot(director, new Vector3(0, 10, 0), 50);
+		CameraFadeAction fadeOut = Add<CameraFadeAction>(director);
+		fadeOut.fadeTime = 0.5f;
+		fadeOut.waitForFade = true;
+		fadeOut.changeLight = true;
+		fadeOut.lightSetting = CubeLightManager.Lighting.NIGHT;
+		CameraFadeAction fadeIn = Add<CameraFadeAction>(director);
+		fadeIn.fadeType = FadeType.FADE_IN;
+		fadeIn.fadeTime = 0.5f;
+		CameraAction pan = Add<CameraAction>(director);
+		pan.camera2 = 1;
+		pan.time = 2;
+		CameraAction top = Add<CameraAction>(director);
+		top.cameraNo = 2;
+		top.time = 1;
+		Add<SendSignalAction>(director).signal = "e_cut_done";
+		Placeholder.Activate(lights.gameObject, director.gameObject);
+		Run(0.5f);
+		Camera main = Camera.main;
+
+		MissionManager.get.FireMissionEvent("e_cut");
+		Run(0.25f);
+		Assert.InRange(FadeAlpha(), 0.3f, 0.7f);
+		Assert.Equal(CubeLightManager.Lighting.NIGHT, lights.lighting);
+		Assert.Same(lights.night.lightMap0, lights.lightMaps[0]);
+		Assert.Equal(GameMode.PLAYING, MissionManager.gameMode);
+		Run(1.25f);
+		Assert.Equal(0, FadeAlpha());
+		Assert.Equal(GameMode.CUTSCENE, MissionManager.gameMode);
+		Near(new Vector3(5, 5, -10), main.transform.position, 0.3f);
+		Assert.Equal(30, main.fieldOfView);
+		Run(1.1f);
+		Assert.Equal(GameMode.CUTSCENE, MissionManager.gameMode);
+		Near(new Vector3(0, 10, 0), main.transform.position, 0.3f);
+		Assert.Equal(50, main.fieldOfView);
+		Assert.False(Fired("e_cut_done"));
+		Run(1);
+		Assert.Equal(GameMode.PLAYING, MissionManager.gameMode);
+		Assert.True(Fired("e_cut_done"));
+		Assert.True((main.transform.position - new Vector3(0, 10, 0)).magnitude > 1);
+		NoErrors();
+	}
+
+	[Fact]
+	public void AZoneSendsAWalkerToItsPointStartsItsIdleAndStopsTheWholeGroupAfterItsTime()
+	{
+		EnterMission();
+		GameObject corner = Placeholder.Object("Corner", typeof(ActionZone), typeof(AUXActionPoint));
+		corner.transform.position = new Vector3(3, 0, 0);
+		BoxCollider box = Placeholder.Get<BoxCollider>(corner);
+		box.center = new Vector3(0, 1, 0);
+		box.size = new Vector3(4, 2, 4);
+		AUXActionPoint point = Placeholder.Get<AUXActionPoint>(corner);
+		point.position = new Vector3(1, 0, 0);
+		point.action = ActionSequence.IDLE;
+		point.probability = 1;
+		point.averageTime = 1;
+		ActionZone zone = Placeholder.Get<ActionZone>(corner);
+		NPC smoker = Actor("Smoker", new Vector3(2.5f, 0, 0), "e_never");
+		smoker.randomWalker = true;
+		smoker.transform.rotation = Quaternion.LookRotation(-Vector3.forward);
+		Placeholder.Activate(corner, smoker.gameObject);
+
+		Run(1.5f);
+		Near(new Vector3(4, 0, 0), smoker.transform.position, 0.2f);
+		Near(Vector3.forward, smoker.transform.forward);
+		Assert.Same(zone, smoker.currentZone);
+		Assert.True(smoker.isCutsceneCritical);
+		Assert.True(smoker.AnimationController.IsPlaying("Idle2"));
+		Run(1.5f);
+		Assert.Null(smoker.currentZone);
+		Assert.False(smoker.isCutsceneCritical);
 		NoErrors();
 	}
 }
