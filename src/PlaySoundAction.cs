@@ -45,6 +45,9 @@ public class PlaySoundAction : Action
         		Debug.LogWarning("Unknown SoundMode: " + soundMode);
         	   break;
         }
+
+        if (waitForSound && soundMode != SoundMode.STOP)
+            minActionTime = SoundManager.get.GetSoundLength(soundName);
     }
     
     public override bool Execute(NPC npc)

@@ -105,12 +105,13 @@ public class SoundTests : GameTest
 		Assert.Equal(new float[] { 0, 0, 0.8f }, new float[] { pal.volume, desert.volume, isr.volume });
 	}
 
-	static void Queue(NPC npc, SoundMode mode, string soundName)
+	static PlaySoundAction Queue(NPC npc, SoundMode mode, string soundName)
 	{
 		PlaySoundAction action = (PlaySoundAction)npc.gameObject.AddComponent(typeof(PlaySoundAction));
 		action.soundMode = mode;
 		action.soundName = soundName;
 		npc.AddToQueue(action);
+		return action;
 	}
 
 	[Fact]
@@ -128,7 +129,11 @@ public class SoundTests : GameTest
 		Run(0.5f);
 		Assert.Null(Sound(npc, "Carannoyed"));
 
+		// A step that waits for its sound holds the next step until the clip's length has passed.
+		Queue(npc, SoundMode.PLAY, "Carannoyed").waitForSound = true;
 		Queue(npc, SoundMode.LOOP, "Carrage");
+		Run(0.3f);
+		Assert.Null(Sound(npc, "Carrage"));
 		Run(3);
 		AudioSource loop = Sound(npc, "Carrage");
 		Assert.True(loop.isPlaying && loop.loop);
