@@ -125,6 +125,12 @@ public partial class NavigationPath
 			// the funnel narrows while new edges fall between them.
 			float leftSmallest = Math.Min(angle1, angle2);
 			float rightSmallest = Math.Max(angle1, angle2);
+			// An edge through the apex bounds nothing: the funnel stays open until the next one.
+			if (edge.p1 == start || edge.p2 == start)
+			{
+				leftSmallest = -180;
+				rightSmallest = 180;
+			}
 
 			ArrayList left = new ArrayList();
 			ArrayList right = new ArrayList();
@@ -135,6 +141,8 @@ public partial class NavigationPath
 			for (int i = 1; i < edgesInPath.Count; i++)
 			{
 				edge = (AUXEdge)edgesInPath[i];
+				if (edge.p1 == start || edge.p2 == start)
+					continue;
 				float newAngle = AngleBetween(firsDir, edge.center - start);
 
 				if (newAngle > leftSmallest && newAngle < rightSmallest)
@@ -146,16 +154,12 @@ public partial class NavigationPath
 						leftSmallest = Math.Min(angle1, angle2);
 						left[left.Count - 1] = angle1 < angle2 ? edge.p1 : edge.p2;
 					}
-					else
-						left.Add(angle1 < angle2 ? edge.p1 : edge.p2);
 
 					if (Math.Max(angle1, angle2) <= rightSmallest)
 					{
 						rightSmallest = Math.Max(angle1, angle2);
 						right[right.Count - 1] = angle1 > angle2 ? edge.p1 : edge.p2;
 					}
-					else
-						right.Add(angle1 > angle2 ? edge.p1 : edge.p2);
 				}
 				else
 				{
@@ -183,6 +187,11 @@ public partial class NavigationPath
 					angle2 = AngleBetween(firsDir, edge.p2 - start);
 					leftSmallest = Math.Min(angle1, angle2);
 					rightSmallest = Math.Max(angle1, angle2);
+					if (edge.p1 == start || edge.p2 == start)
+					{
+						leftSmallest = -180;
+						rightSmallest = 180;
+					}
 
 					left.Clear();
 					right.Clear();
