@@ -31,13 +31,14 @@ public class AreaTrigger : MonoBehaviour {
     
     private void OnTriggerEnter(Collider other) {
         if(triggerType == AREA_TRIGGER_TYPE.ENTER && other.GetComponent(typeof(PersPlayer)) != null) {
-            // Both the NPC and the signal may fire on the same event. Setting fired after the NPC
-            // check does not block the signal check that follows.
+            // Both the NPC and the signal may fire on the same event, so both are checked before
+            // fired is set.
+            bool fireSignal = FireSignal();
             if(FireNPC()) {
                 fired = true;
                 npc.InitiateConversation(); // Or whatever is needed to start the conversation
             }
-            if(FireSignal()) {
+            if(fireSignal) {
                 fired = true;
                 MissionManager.get.FireMissionEvent(signal);
             }
@@ -46,11 +47,12 @@ public class AreaTrigger : MonoBehaviour {
     
     private void OnTriggerExit(Collider other) {
         if(triggerType == AREA_TRIGGER_TYPE.EXIT && other.GetComponent(typeof(PersPlayer)) != null) {
+            bool fireSignal = FireSignal();
             if(FireNPC()) {
                 fired = true;
                 npc.InitiateConversation(); // Or whatever is needed to start the conversation
             }
-            if(FireSignal()) {
+            if(fireSignal) {
                 fired = true;
                 MissionManager.get.FireMissionEvent(signal);
             }
