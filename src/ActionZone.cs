@@ -94,19 +94,18 @@ public class ActionZone : MonoBehaviour {
 		int found = 1000000;
 		foreach( ActionPoint point in actionPoints )
 		{
-			if( !point.occupied ) // Jump over them
+			// Jump over the occupied points and those the npc does not fit
+			if( !point.occupied && npc.HasAll( point.requirements ) && !npc.HasAny( point.restrictions ) )
 			{
-				// Lower numbers win; a new minimum resets the list even when that point's own
-				// requirements fail, leaving it empty though points of a higher number might fit.
+				// Lower numbers win
 				if( point.priority < found )
 				{
 					// Clear any points found so far
 					possiblePoints.Clear();
 					found = point.priority;
-					if( npc.HasAll( point.requirements ) && !npc.HasAny( point.restrictions ) )
-						possiblePoints.Add( point );
+					possiblePoints.Add( point );
 				}
-				else if( point.priority == found && npc.HasAll( point.requirements ) && !npc.HasAny( point.restrictions ) )
+				else if( point.priority == found )
 					possiblePoints.Add( point );
 			}
 		}
