@@ -472,8 +472,7 @@ public class PathFinder : MonoBehaviour
         if (startNode == null || endNode == null)
         {
             handler(null);
-            // The flag is never set back here, so searching stays true and the queue stops after
-            // this exit.
+            searching = false;
             yield break;
         }
         NavigationNode.ClearLists();
