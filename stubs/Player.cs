@@ -143,12 +143,18 @@ namespace UnityEngine
 		{
 			Time.BeginFrame();
 
-			foreach (MonoBehaviour mb in Live<MonoBehaviour>())
+			// Behaviours created by a Start also start before this frame's updates.
+			bool started;
+			do
 			{
-				if (mb.m_Started || !Active(mb)) continue;
-				mb.m_Started = true;
-				Messages.Send(mb, "Start", null);
-			}
+				started = false;
+				foreach (MonoBehaviour mb in Live<MonoBehaviour>())
+				{
+					if (mb.m_Started || !Active(mb)) continue;
+					mb.m_Started = started = true;
+					Messages.Send(mb, "Start", null);
+				}
+			} while (started);
 
 			s_FixedAccumulator += Time.deltaTime;
 			int steps = 0;

@@ -197,10 +197,11 @@ public class HudTests : GameTest
 		Assert.True(OnScreen("Karim"), "a dealer with a conversation is on the map");
 		Assert.True(OnScreen(Local.STR["MAPHotel"]));
 		Assert.False(OnScreen(Local.STR["MAPCheckpoint"]), "an entry hidden in this mission");
-		// The player's label sits where the player stands on the map: the middle of 1024 pixels, 4 units below it.
+		// The player's label sits where the player stands on the map: the middle of the screen, 4 units
+		// (of the map's 40 across 768 pixels) below it.
 		Rect you = Control("You").rect;
 		Assert.Equal(512, you.x, 1);
-		Assert.Equal(384 - 4 * 1024 / 40f, you.y, 1);
+		Assert.Equal(384 - 4 * 768 / 40f, you.y, 1);
 		Click("Close");
 		Assert.Equal(GameMode.PLAYING, MissionManager.gameMode);
 		Assert.False(OnScreen("You"));

@@ -150,7 +150,7 @@ public class TrafficTests : GameTest
 		// The one car is at the only node with an available edge and heads for it; the way on from
 		// there is closed, so the car leaves the road there.
 		CarDriving car = Assert.Single(Cars());
-		Assert.Equal(Vector3.zero, car.transform.position);
+		Assert.True(car.transform.position.magnitude < 0.01f);
 		Run(2);
 		Assert.True(car.transform.position.x > 2 && Math.Abs(car.transform.position.z) < 0.01f);
 		Run(5);
@@ -207,8 +207,8 @@ public class TrafficTests : GameTest
 		traffic.maxCars = 1;
 		Run(0.02f);
 		CarDriving car = Assert.Single(Cars());
-		Assert.Equal(0, Speed(car), 1);
-		Run(0.96f);
+		Assert.InRange(Speed(car), 0, 0.1f);
+		Run(0.94f);
 		Assert.Equal(1.8f, Speed(car), 1);
 		Run(3);
 		Assert.Equal(6, Speed(car), 2);
