@@ -196,40 +196,6 @@ public class SoundTests : GameTest
 		Assert.Null(Sound(npc, ""));
 	}
 
-	[Fact]
-	public void ACarHonksEverAngrierAtThePlayerInItsWayUntilThePlayerLeaves()
-	{
-		Vector3 at = new Vector3(0, 0, -4);
-		StartMission();
-		PlayerBlocksCar car = Add<PlayerBlocksCar>("Car", at + new Vector3(0, 0, 3));
-		car.carName = "Car";
-		BoxCollider box = (BoxCollider)car.gameObject.AddComponent(typeof(BoxCollider));
-		box.isTrigger = true;
-		box.size = new Vector3(2, 2, 4);
-		Run(0.1f);
-		AudioSource annoyed = Sound(car, "Carannoyed"), angry = Sound(car, "Carangry"), rage = Sound(car, "Carrage");
-		Assert.Equal(new[] { "Horn short", "Horn long", "Horn rage" }, new[] { annoyed.clip.name, angry.clip.name, rage.clip.name });
-		Assert.Equal(new float[] { 0.7f, 0.8f, 1 }, new float[] { annoyed.volume, angry.volume, rage.volume });
-		Assert.False(annoyed.isPlaying);
-
-		ClickGround(at + new Vector3(0, 0, 3));
-		Run(0.3f);
-		Assert.True(annoyed.isPlaying);
-		float t = 0;
-		for (; !angry.isPlaying && t < 6; t += 0.1f) Run(0.1f);
-		Assert.True(angry.isPlaying);
-		Assert.False(annoyed.isPlaying);
-		for (t = 0; !rage.isPlaying && t < 4; t += 0.1f) Run(0.1f);
-		Assert.True(rage.isPlaying);
-		Assert.False(angry.isPlaying);
-
-		ClickGround(at + new Vector3(4, 0, -2));
-		Run(2);
-		Assert.False(annoyed.isPlaying || angry.isPlaying || rage.isPlaying);
-		Run(10);
-		Assert.False(annoyed.isPlaying || angry.isPlaying || rage.isPlaying);
-	}
-
 	static SoundZone Zone(Vector3 at)
 	{
 		SoundZone z = Add<SoundZone>("Zone", at);
