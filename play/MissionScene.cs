@@ -325,10 +325,11 @@ public static class MissionScene
 		MiniMap miniMap = Placeholder.Get<MiniMap>(map);
 		miniMap.map = Placeholder.Texture("City map", 512, 512);
 		miniMap.bottomLeft = new GameObject("Map bottom left").transform;
-		// The map shows the square and the streets beside it, at the screen's 4:3.
-		miniMap.bottomLeft.position = new Vector3(-Extent * 4 / 3, 0, -Extent);
+		// The map shows the square and the streets beside it, twice as wide as deep, so that it
+		// leaves room on screen for its Close button.
+		miniMap.bottomLeft.position = new Vector3(-Extent * 2, 0, -Extent);
 		miniMap.topRight = new GameObject("Map top right").transform;
-		miniMap.topRight.position = new Vector3(Extent * 4 / 3, 0, Extent);
+		miniMap.topRight.position = new Vector3(Extent * 2, 0, Extent);
 
 		GameObject player = Placeholder.Object("Player", typeof(PersPlayer));
 		player.transform.position = new Vector3(0, 0, -4);

@@ -198,10 +198,10 @@ public class HudTests : GameTest
 		Assert.True(OnScreen(Local.STR["MAPHotel"]));
 		Assert.False(OnScreen(Local.STR["MAPCheckpoint"]), "an entry hidden in this mission");
 		// The player's label sits where the player stands on the map: the middle of the screen, 4 units
-		// (of the map's 40 across 768 pixels) below it.
+		// (of the map's 80 across 1024 pixels) below it.
 		Rect you = Control("You").rect;
 		Assert.Equal(512, you.x, 1);
-		Assert.Equal(384 - 4 * 768 / 40f, you.y, 1);
+		Assert.Equal(384 - 4 * 1024 / 80f, you.y, 1);
 		Click("Close");
 		Assert.Equal(GameMode.PLAYING, MissionManager.gameMode);
 		Assert.False(OnScreen("You"));
