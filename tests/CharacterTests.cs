@@ -6,16 +6,6 @@ using Xunit;
 public class CharacterTests : GameTest
 {
 	/// A single mission started through the menu with the default (female) profile.
-	static void StartMission()
-	{
-		StartAtMenu();
-		Click("Play a mission");
-		Click("Create game");
-		Click("The Checkpoint");
-		Click("Start mission");
-		Run(0.5f);
-	}
-
 	/// A walker of that sprite spawned by the NPC manager, as a spawn area spawns it.
 	static NPC Spawn(SpriteName sprite)
 	{

@@ -42,15 +42,16 @@ public abstract class GameTest : IDisposable
 	}
 
 	/// A single mission started from the menu, as a player starts one.
-	protected static void StartMission(string title)
+	protected static void StartMission(string title = "The Checkpoint")
 	{
 		StartAtMenu();
 		Click("Play a mission");
 		Click("Create game");
 		Click(title);
 		Click("Start mission");
-		Run(0.5f);
+		Run(1);
 		Assert.Equal(2, Application.loadedLevel);
+		Assert.Equal(GameMode.PLAYING, MissionManager.gameMode);
 	}
 
 	/// Clicks a contact's nametag, as a player starts a talk, and runs until the talk is on screen.

@@ -6,17 +6,6 @@ using Xunit;
 /// the repeated missions and the radar and trust meter, in The Checkpoint started from the menu.
 public class HudTests : GameTest
 {
-	static void StartMission()
-	{
-		StartAtMenu();
-		Click("Play a mission");
-		Click("Create game");
-		Click("The Checkpoint");
-		Click("Start mission");
-		Run(1);
-		Assert.Equal(GameMode.PLAYING, MissionManager.gameMode);
-	}
-
 	/// A click on Samira: the journalist walks up to her and they talk.
 	static void TalkToSamira()
 	{

@@ -7,16 +7,6 @@ using Xunit;
 public class SoundTests : GameTest
 {
 	/// The menu's path into the Checkpoint mission (level 2).
-	static void StartMission()
-	{
-		StartAtMenu();
-		Click("Play a mission");
-		Click("Create game");
-		Click("The Checkpoint");
-		Click("Start mission");
-		Run(1);
-	}
-
 	/// The sound object of that name under the caller, or null.
 	static AudioSource Sound(Component caller, string name)
 	{
