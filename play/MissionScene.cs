@@ -33,6 +33,7 @@ public static class MissionScene
 	public const float Extent = 20;
 
 	static readonly string[] BodyClips = { "Idle1", "Idle2", "Walk", "Run_Fast", "TakeNotesIdle", "TakeNotes", "Talk", "Talk1", "Talk2", "Talk3", "Talk4", "Talk5", "Talk6", "SmokeStart", "Smoke", "SmokeStop", "lookingAtWatch", "GivePlayer" };
+	static readonly string[] LongClips = { "TakeNotes", "Talk", "Talk1", "Talk2", "Talk3", "Talk4", "Talk5", "Talk6", "GivePlayer" };
 	static readonly string[] HeadClips = { "BlankFace" };
 	static readonly string[] MouthClips = { "BlankMouth", "A", "E_I", "O", "F", "M_P" };
 	static readonly string[] EyeClips = { "Blink", "BlankEyes" };
@@ -42,8 +43,8 @@ public static class MissionScene
 	{
 		Player.RegisterLevel(2, "mission", Build);
 
-		foreach (Contact c in Contacts) Placeholder.Prefab("Missions/" + c.mission, MissionPrefab(c));
-		Placeholder.Prefab("Characters/Mesh", CharacterMesh());
+		foreach (Contact c in Contacts) MissionPrefab(c);
+		CharacterMesh();
 		GameObject cigarette = Placeholder.Object("Cigarette", typeof(CharacterProp));
 		Box(cigarette, Vector3.zero, new Vector3(0.01f, 0.01f, 0.08f));
 		Placeholder.Get<CharacterProp>(cigarette).startActive = false;
@@ -65,11 +66,11 @@ public static class MissionScene
 	}
 
 	/// A mission: its root tagged MissionPrefab, its contact, and the events its score counts.
-	static GameObject MissionPrefab(Contact c)
+	static void MissionPrefab(Contact c)
 	{
 		GameObject root = Placeholder.Object(c.mission);
 		root.tag = "MissionPrefab";
-		Resources.Register("Missions/" + c.mission, root);
+		Placeholder.Prefab("Missions/" + c.mission, root);
 		AddScore(root, "_MissionStart");
 		AddScore(root, "e_article");
 		foreach (string e in c.scoredEvents) AddScore(root, e);
@@ -84,7 +85,6 @@ public static class MissionScene
 		agent.isAvailableForConversation = true;
 		agent.conversationPartI.conversationScript = (Script)Resources.Load("English/Conversations/" + c.mission, typeof(Script));
 		contact.active = true;
-		return root;
 	}
 
 	static void AddScore(GameObject root, string eventName)
@@ -97,10 +97,10 @@ public static class MissionScene
 	/// A character's placeholder mesh: the master mover with its Animation, AnimationController and
 	/// HeadToBody, the body's and the face's bones the scripts look up, the hand locators, a body and
 	/// the notebook and pen.
-	static GameObject CharacterMesh()
+	static void CharacterMesh()
 	{
 		GameObject root = Placeholder.Object("CharacterMesh");
-		Resources.Register("Characters/Mesh", root);
+		Placeholder.Prefab("Characters/Mesh", root);
 		GameObject mover = Child(root, "MasterMover");
 		mover.AddComponent(typeof(Animation));
 		mover.AddComponent(typeof(AnimationController));
@@ -121,7 +121,6 @@ public static class MissionScene
 		Box(Child(mover, "NoteBlock"), new Vector3(0.2f, 1.1f, 0.2f), new Vector3(0.1f, 0.15f, 0.02f));
 		Box(Child(mover, "Pen"), new Vector3(0.25f, 1.1f, 0.2f), new Vector3(0.01f, 0.12f, 0.01f));
 		ActivateAll(mover.transform);
-		return root;
 	}
 
 	static void ActivateAll(Transform t)
@@ -152,21 +151,14 @@ public static class MissionScene
 		go.AddComponent(typeof(MeshRenderer));
 	}
 
-	static AnimationCollection Clips(string[] names, LAYER layer, WrapMode wrapMode, float length)
+	/// Clips of a layer, each with the given length; the talking and giving clips last longer.
+	static AnimationCollection Clips(string[] names, LAYER layer, float length)
 	{
 		AnimationCollection c = new AnimationCollection();
 		c.animations = new AnimationClip[names.Length];
-		for (int i = 0; i < names.Length; i++) c.animations[i] = Placeholder.Animation(names[i], length);
+		for (int i = 0; i < names.Length; i++)
+			c.animations[i] = Placeholder.Animation(names[i], Array.IndexOf(LongClips, names[i]) >= 0 ? 2.5f : length);
 		c.layer = layer;
-		c.wrapMode = wrapMode;
-		return c;
-	}
-
-	static AnimationCollection Clips(string[] names, LAYER layer, WrapMode wrapMode)
-	{
-		AnimationCollection c = Clips(names, layer, wrapMode, 1);
-		foreach (AnimationClip clip in c.animations)
-			if (clip.name.StartsWith("Talk") || clip.name == "TakeNotes" || clip.name == "GivePlayer") c.animations[Array.IndexOf(c.animations, clip)] = Placeholder.Animation(clip.name, 2.5f);
 		return c;
 	}
 
@@ -212,11 +204,11 @@ public static class MissionScene
 		SpriteManager sm = Placeholder.Get<SpriteManager>(go);
 		Transform mesh = ((GameObject)Resources.Load("Characters/Mesh", typeof(GameObject))).transform;
 		sm.defaultMesh = mesh;
-		sm.adultAnimations = Clips(BodyClips, LAYER.BODY, WrapMode.ClampForever);
-		sm.headAnimations = Clips(HeadClips, LAYER.HEAD, WrapMode.ClampForever, 1);
-		sm.mouthAnimations = Clips(MouthClips, LAYER.MOUTH, WrapMode.ClampForever, 0.2f);
-		sm.eyeAnimations = Clips(EyeClips, LAYER.EYES, WrapMode.ClampForever, 0.1f);
-		sm.emotionAnimations = Clips(EmotionClips, LAYER.EYE_REGION, WrapMode.ClampForever, 0.5f);
+		sm.adultAnimations = Clips(BodyClips, LAYER.BODY, 1);
+		sm.headAnimations = Clips(HeadClips, LAYER.HEAD, 1);
+		sm.mouthAnimations = Clips(MouthClips, LAYER.MOUTH, 0.2f);
+		sm.eyeAnimations = Clips(EyeClips, LAYER.EYES, 0.1f);
+		sm.emotionAnimations = Clips(EmotionClips, LAYER.EYE_REGION, 0.5f);
 		AddSprite(go, SpriteName.malePlayer, mesh, true);
 		AddSprite(go, SpriteName.femalePlayer, mesh, true);
 		foreach (Contact c in Contacts) AddSprite(go, c.sprite, mesh, true);

@@ -70,8 +70,7 @@ public class Timeline : MonoBehaviourExt
     {
         TakePlacement();
         currentState = state;
-        MonoBehaviourExt[] actions = GetActions(state);
-        TimelineSetup setup = actions.Length > 0 ? actions[0] as TimelineSetup : null;
+        TimelineSetup setup = GetSetup(state);
         if (setup != null)
         {
             transform.position = setup.startPosition;
@@ -105,13 +104,13 @@ public class Timeline : MonoBehaviourExt
 
     public Vector3 GetStartPosition()
     {
-        TimelineSetup setup = GetSetup();
+        TimelineSetup setup = GetSetup(currentState);
         return setup != null ? setup.startPosition : transform.position;
     }
 
     public Vector3 GetStartDirection()
     {
-        TimelineSetup setup = GetSetup();
+        TimelineSetup setup = GetSetup(currentState);
         return setup != null ? setup.startDirection : transform.forward;
     }
 
@@ -149,9 +148,9 @@ public class Timeline : MonoBehaviourExt
         placement = transform.localToWorldMatrix;
     }
 
-    private TimelineSetup GetSetup()
+    private TimelineSetup GetSetup(string state)
     {
-        MonoBehaviourExt[] actions = GetActions(currentState);
+        MonoBehaviourExt[] actions = GetActions(state);
         return actions.Length > 0 ? actions[0] as TimelineSetup : null;
     }
 

@@ -9,9 +9,4 @@ public class TimelineSetup : MonoBehaviourExt
 {
     public Vector3 startPosition;
     public Vector3 startDirection = Vector3.forward;
-
-    public override string GetLabel(bool adv)
-    {
-        return "Setup";
-    }
 }

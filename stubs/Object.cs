@@ -10,7 +10,7 @@ namespace UnityEngine
 	public class Object
 	{
 		static int s_NextId = 1;
-		internal int m_Id = s_NextId++;
+		internal int m_Id = NextId();
 		internal bool m_Destroyed;
 		string m_Name = "";
 
@@ -36,7 +36,10 @@ namespace UnityEngine
 		}
 		public static bool operator !=(Object a, Object b) { return !(a == b); }
 
-		internal virtual Object CloneAsset() { return (Object)MemberwiseClone(); }
+		internal static int NextId() { return s_NextId++; }
+
+		/// A copy of this object with its own id.
+		internal virtual Object CloneAsset() { Object o = (Object)MemberwiseClone(); o.m_Id = NextId(); return o; }
 
 		public static Object Instantiate(Object original)
 		{
@@ -47,7 +50,6 @@ namespace UnityEngine
 			if (go == null)
 			{
 				Object copy = original.CloneAsset();
-				copy.m_Id = s_NextId++;
 				copy.name = original.name + "(Clone)";
 				return copy;
 			}
@@ -234,7 +236,6 @@ namespace UnityEngine
 				if (!Alive(c)) continue;
 				Component cc = c.CloneComponent();
 				cc.m_GameObject = clone;
-				if (cc.m_Id == 0 || cc.m_Id == c.m_Id) cc.m_Id = NewId();
 				clone.m_Components.Add(cc);
 				if (cc is Transform) clone.m_Transform = (Transform)cc;
 				map[c] = cc;
@@ -245,8 +246,6 @@ namespace UnityEngine
 			foreach (Transform child in m_Transform.m_Children) child.gameObject.CloneHierarchy(map, clone.m_Transform);
 			return clone;
 		}
-
-		static int NewId() { return new Object().m_Id; }
 
 		internal void FinishClone(Dictionary<Object, Object> map)
 		{
@@ -312,7 +311,7 @@ namespace UnityEngine
 		public void SendMessage(string methodName, object value, SendMessageOptions options) { m_GameObject.SendMessage(methodName, value, options); }
 		public void BroadcastMessage(string methodName, object value, SendMessageOptions options) { m_GameObject.BroadcastMessage(methodName, value, options); }
 
-		internal virtual Component CloneComponent() { Component c = (Component)MemberwiseClone(); c.m_Id = 0; return c; }
+		internal virtual Component CloneComponent() { return (Component)CloneAsset(); }
 		internal virtual void RemapEngineReferences(Dictionary<Object, Object> map) { }
 
 		internal override void DestroyNow()
