@@ -22,16 +22,6 @@ public class ArticleTests : GameTest
 		Assert.Equal(GameMode.ARTICLE, MissionManager.gameMode);
 	}
 
-	/// A campaign profile saved as the menu's new game saves one, and opened on the load page.
-	static void LoadCampaign(string name, string save)
-	{
-		MissionLoader.get.LoadMenu(MenuPlace.loadProfile);
-		Run(0.1f);
-		Click(name);
-		Click(save);
-		Click("Load game");
-	}
-
 	[Fact]
 	public void TheArticleIsWrittenFromTheMissionsHeadlinesPhotosAndTheTakenQuotes()
 	{
@@ -115,7 +105,7 @@ public class ArticleTests : GameTest
 		lea.SetMissionAvailability("EndGame", true);
 		GameProfile.AddProfile("Lea");
 		lea.SaveProfile("New game");
-		LoadCampaign("Lea", "New game");
+		LoadProfile("Lea", "New game");
 
 		Click("Embedded");
 		Click("Start mission");
@@ -138,7 +128,7 @@ public class ArticleTests : GameTest
 
 		// The next start of the program: the saved profile brings back its missions, article and globals.
 		StartAtMenu();
-		LoadCampaign("Lea", "Embedded completed");
+		LoadProfile("Lea", "Embedded completed");
 		GameProfile loaded = MissionLoader.get.currentProfile;
 		Assert.True(loaded.IsAvailable("Checkpoint"));
 		Assert.NotNull(loaded.GetMissionArticle("Embedded"));
@@ -154,7 +144,7 @@ public class ArticleTests : GameTest
 
 		// The last mission: after its extro come the credits, then the mission choice.
 		StartAtMenu();
-		LoadCampaign("Lea", "Embedded completed");
+		LoadProfile("Lea", "Embedded completed");
 		Click("The Last Edition");
 		Click("Start mission");
 		Run(0.5f);

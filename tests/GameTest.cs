@@ -54,6 +54,16 @@ public abstract class GameTest : IDisposable
 		Assert.Equal(GameMode.PLAYING, MissionManager.gameMode);
 	}
 
+	/// A saved profile opened on the menu's load page: the profile, then its save, then Load game.
+	protected static void LoadProfile(string name, string save)
+	{
+		MissionLoader.get.LoadMenu(MenuPlace.loadProfile);
+		Run(0.1f);
+		Click(name);
+		Click(save);
+		Click("Load game");
+	}
+
 	/// Clicks a contact's nametag, as a player starts a talk, and runs until the talk is on screen.
 	protected static void ClickNametag(string npcName)
 	{

@@ -90,12 +90,7 @@ public class MenuTests : GameTest
 		saved.SetMissionAvailability("Muhammed", true);
 		GameProfile.AddProfile("Omar");
 		saved.SaveProfile("Second day");
-		MissionLoader.get.LoadMenu(MenuPlace.loadProfile);
-		Run(0.1f);
-
-		Click("Omar");
-		Click("Second day");
-		Click("Load game");
+		LoadProfile("Omar", "Second day");
 		Assert.True(OnScreen("Choose a mission"));
 		GameProfile profile = MissionLoader.get.currentProfile;
 		Assert.Equal("Omar", profile.profileName);
