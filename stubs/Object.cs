@@ -327,6 +327,7 @@ namespace UnityEngine
 			}
 			m_Destroyed = true;
 			m_GameObject.m_Components.Remove(this);
+			if (this is Behaviour) Player.Unregister((Behaviour)this);
 			OnDestroyed();
 		}
 		internal virtual void OnDestroyed() { }
@@ -583,8 +584,6 @@ namespace UnityEngine
 			d[name] = m;
 			return m;
 		}
-
-		internal static bool Has(MonoBehaviour mb, string name) { return Find(mb.GetType(), name) != null; }
 
 		internal static bool Send(MonoBehaviour mb, string name, object arg)
 		{

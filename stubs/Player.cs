@@ -80,6 +80,7 @@ namespace UnityEngine
 		internal static void Register(GameObject go) { s_Objects.Add(go); }
 		internal static void Unregister(GameObject go) { s_Objects.Remove(go); }
 		internal static void Register(Behaviour b) { s_Behaviours.Add(b); }
+		internal static void Unregister(Behaviour b) { s_Behaviours.Remove(b); }
 
 		/// Every object of the scene (prefab assets left out), in creation order.
 		internal static IEnumerable<GameObject> SceneObjects()
@@ -175,8 +176,9 @@ namespace UnityEngine
 			GUIBehaviour.Pass();
 			Physics.SendMouseMessages();
 
-			List<KeyValuePair<Object, float>> due = s_PendingDestroy.FindAll(p => p.Value <= Time.time + 1e-6f);
-			s_PendingDestroy.RemoveAll(p => p.Value <= Time.time + 1e-6f);
+			Predicate<KeyValuePair<Object, float>> isDue = p => p.Value <= Time.time + 1e-6f;
+			List<KeyValuePair<Object, float>> due = s_PendingDestroy.FindAll(isDue);
+			s_PendingDestroy.RemoveAll(isDue);
 			foreach (KeyValuePair<Object, float> p in due) if (Object.Alive(p.Key)) p.Key.DestroyNow();
 			if (s_PendingLevel != null) DoLoadLevel();
 			Input.EndFrame();
