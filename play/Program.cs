@@ -33,6 +33,7 @@ public static class Program
 		string[] words = line.Split(new char[] { ' ' }, 2);
 		string rest = words.Length > 1 ? words[1] : "";
 		float x, y, seconds = SettleTime;
+		bool clickAtText = false;
 		switch (words[0])
 		{
 			case "quit":
@@ -48,7 +49,10 @@ public static class Program
 					&& float.TryParse(xy[1], NumberStyles.Float, CultureInfo.InvariantCulture, out y))
 					GUIHost.Click(new Vector2(x, y));
 				else
+				{
+					clickAtText = true;
 					GUIHost.ClickText(rest);
+				}
 				break;
 			case "key":
 				if (Input.KeyFromName(rest) == KeyCode.None) { output.WriteLine("unknown key: " + rest); return true; }
@@ -66,17 +70,10 @@ public static class Program
 		}
 		bool drawn = GUIHost.controls.Exists(c => c.text == rest);
 		Player.Run(seconds);
-		if (words[0] == "click" && IsText(rest) && !GUIHost.lastClickHit && !drawn)
+		if (clickAtText && !GUIHost.lastClickHit && !drawn)
 			output.WriteLine("nothing on screen is drawn with the text: " + rest);
 		Report(output, shown);
 		return !Player.quitRequested;
-	}
-
-	static bool IsText(string rest)
-	{
-		string[] xy = rest.Split(' ');
-		float f;
-		return !(xy.Length == 2 && float.TryParse(xy[0], NumberStyles.Float, CultureInfo.InvariantCulture, out f) && float.TryParse(xy[1], NumberStyles.Float, CultureInfo.InvariantCulture, out f));
 	}
 
 	/// Prints the controls that came on screen (+) or went (-), and what the scripts logged.
