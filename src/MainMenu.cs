@@ -37,7 +37,8 @@ public partial class MainMenu : GUIBehaviour{
 	private bool showWarning;
 	public Vector2 articlePos;
 	
-	private Rect continueRect;
+	// The Create game, Start mission and Load game button, in the window's lower right.
+	private Rect continueRect = new Rect(600, 50, 190, 36);
 	private static bool selected=false;
 	
 	private static Vector2 s_ArticleScrollPos = Vector2.zero;

@@ -38,7 +38,7 @@ public class OverlayGUI : GUIBehaviour
 	protected static Material s_Colorize = new Material("Shader \"\" { Properties { _Color (\"\", COLOR) = (1,1,1,1)  _MainTex (\"Texture\", ANY) = \"\" {} }SubShader { Pass { ZWrite Off ZTest Always Fog { Mode Off } Blend SrcAlpha OneMinusSrcAlpha SetTexture [_MainTex] {constantColor [_Color] combine constant * texture} } } }");
 
 	// Offsets from the left/bottom edge of the screen (in pixels)
-	private Rect quoteR, alignmentR, scoreR, zoomR, trustR, menuR;
+	private Rect quoteR, alignmentR = new Rect(10, 10, 160, 100), scoreR = new Rect(-175, -50, 160, 30), zoomR = new Rect(190, 10, 200, 55), trustR = new Rect(-250, -120, 240, 55), menuR;
 
 	public GUIStyle menuCaption;
 	public GUIStyle flashMenu;

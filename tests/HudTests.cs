@@ -54,8 +54,8 @@ public class HudTests : GameTest
 		Assert.True(OnScreen("Level: Reporter"));
 		Assert.True(OnScreen("SCORE 02/03"));
 		// Each bar is a box with its thumb starting at the share of ten.
-		Assert.Contains(GUIHost.controls, c => c.kind == "box" && c.rect.y == 31 && c.rect.x == Mathf.Lerp(15, 128, 0.5f));
-		Assert.Contains(GUIHost.controls, c => c.kind == "box" && c.rect.y == 9 && c.rect.x == Mathf.Lerp(15, 128, 0.25f));
+		Assert.Contains(GUIHost.controls, c => c.kind == "box" && c.rect.y == 10 + 31 && c.rect.x == 10 + Mathf.Lerp(15, 128, 0.5f));
+		Assert.Contains(GUIHost.controls, c => c.kind == "box" && c.rect.y == 10 + 9 && c.rect.x == 10 + Mathf.Lerp(15, 128, 0.25f));
 	}
 
 	[Fact]
@@ -84,6 +84,39 @@ public class HudTests : GameTest
 		GUIHost.Click(new Vector2(512, 200));
 		Run(1);
 		Assert.NotEqual(player, PersPlayer.get.transform.position);
+	}
+
+	/// The HUD's panels: their windows, drawn without a caption.
+	static Rect[] Panels() { return GUIHost.controls.FindAll(c => c.kind == "window" && c.text == "").ConvertAll(c => c.rect).ToArray(); }
+
+	static bool Overlap(Rect a, Rect b) { return a.xMin < b.xMax && b.xMin < a.xMax && a.yMin < b.yMax && b.yMin < a.yMax; }
+
+	static void AssertOnScreenApart(Rect[] panels, int count)
+	{
+		Assert.Equal(count, panels.Length);
+		foreach (Rect r in panels)
+		{
+			Assert.True(r.width > 0 && r.height > 0 && r.x >= 0 && r.y >= 0 && r.xMax <= 1024 && r.yMax <= 768, "off screen: " + r);
+			foreach (Rect other in panels)
+				Assert.True(r.Equals(other) || !Overlap(r, other), r + " overlaps " + other);
+		}
+	}
+
+	[Fact]
+	public void TheHudPanelsLieOnScreenApartAndAClickOnThemDoesNotWalk()
+	{
+		StartMission();
+		AssertOnScreenApart(Panels(), 4);
+		Vector3 player = PersPlayer.get.transform.position;
+		ClickAt(Control("SCORE 01/03").rect);
+		Run(1);
+		Assert.Equal(player, PersPlayer.get.transform.position);
+
+		TalkToSamira();
+		AssertOnScreenApart(Panels(), 3);
+		Rect trust = Control("Samira").rect, question = GUIHost.controls.Find(c => c.text.StartsWith("You are the reporter?")).rect;
+		Assert.False(Overlap(trust, question) || Overlap(trust, Control("End conversation").rect));
+		Assert.Contains(Panels(), r => r.Contains(new Vector2(trust.x, trust.y)));
 	}
 
 	[Fact]

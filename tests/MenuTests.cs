@@ -83,6 +83,19 @@ public class MenuTests : GameTest
 	}
 
 	[Fact]
+	public void AMissionIsCreatedChosenAndStartedWithTheMouse()
+	{
+		StartAtMenu();
+		Click("Play a mission");
+		ClickAt(Control("Create game").rect);
+		ClickAt(Control("The Checkpoint").rect);
+		ClickAt(Control("Start mission").rect);
+		Run(1);
+		Assert.Equal(2, Application.loadedLevel);
+		Assert.Equal(GameMode.PLAYING, MissionManager.gameMode);
+	}
+
+	[Fact]
 	public void ASavedProfileIsLoadedWithItsMissions()
 	{
 		StartAtMenu();
