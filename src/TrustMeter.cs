@@ -8,7 +8,23 @@ public class TrustMeter : MonoBehaviour {
 	
 	// Use this for initialization
 	void Start () {
-	
+		ConversationManager.get.ConversationEvent += new ConversationEventHandler( OnConversationEvent );
+	}
+
+	void OnConversationEvent( object sender, ConversationEventArgs arg )
+	{
+		switch( arg.type )
+		{
+		case ConversationEventArgs.Type.talking:
+		case ConversationEventArgs.Type.advanceTalk:
+			isInConversation = true;
+			break;
+		case ConversationEventArgs.Type.playing:
+		case ConversationEventArgs.Type.cutscene:
+		case ConversationEventArgs.Type.cancelled:
+			isInConversation = false;
+			break;
+		}
 	}
 	/// <summary>
 	/// Shows the global temperature and, during a conversation, the trust value; a missing variable

@@ -324,6 +324,15 @@ public class HudTests : GameTest
 		Globals["g_temp"] = 3f;
 		Run(0.1f);
 		Assert.Equal("Temp: 3", meter.guiText.text);
+
+		TalkToSamira();
+		Assert.Equal("Temp: 3\nTillid: 0", meter.guiText.text);
+		Click("What does a morning at the checkpoint look like for you?");
+		Assert.Equal("Temp: 3\nTillid: 1", meter.guiText.text);
+		Click("Let me ask something else.");
+		Click("Goodbye. I will come back when the line has moved.");
+		Run(3);
+		Assert.Equal("Temp: 3", meter.guiText.text);
 		NoErrors();
 	}
 }

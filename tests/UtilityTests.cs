@@ -119,16 +119,18 @@ public class UtilityTests : GameTest
 		DebugParser parser = Get<DebugParser>(go);
 		parser.dialogue = Text("Dialogue", "<html><body>\n<h1>start</h1>\n<p>Hello.</p>\n<h2>Wrong</h2>\n<pre>GOTO #missing</pre>\n<h2>Right</h2>\n<pre>GOTO #second</pre>\n"
 			+ "<h1>second</h1>\n<p>Bye.</p>\n<h2>End</h2>\n<pre>END</pre>\n</body></html>\n");
-		parser.template = Text("Template", "{{text}}");
+		parser.template = Text("Template", "<body>{{question}}{{replies}}</body>");
 		parser.gt = new HTMLTexture(256, 256);
-		parser.gt.html = "running";
 		Placeholder.Activate(go);
 		Run(0.1f);
 
-		parser.gt.FollowLink(parser.URLForMessage("ReplyClicked", "1"));
+		Assert.StartsWith("<body><p>Hello.</p>", parser.gt.html);
+		MatchCollection links = Regex.Matches(parser.gt.html, "<a href='([^']*)'>([^<]*)</a>");
+		Assert.Equal("Wrong Right", links[0].Groups[2].Value + " " + links[1].Groups[2].Value);
+		parser.gt.FollowLink(links[1].Groups[1].Value);
 		Run(0.1f);
-		Assert.Equal("running", parser.gt.html);
-		parser.gt.FollowLink(parser.URLForMessage("ReplyClicked", "0"));
+		Assert.Contains("<p>Bye.</p>", parser.gt.html);
+		parser.gt.FollowLink(Regex.Match(parser.gt.html, "href='([^']*)'").Groups[1].Value);
 		Run(0.1f);
 		Assert.Equal("", parser.gt.html);
 		Assert.Contains("Wait: Got reply #1", Debug.messages);
