@@ -21,7 +21,7 @@ namespace UnityEngine
 			set { Component c = this as Component; if (c != null && c.m_GameObject != null) c.m_GameObject.name = value; else m_Name = value ?? ""; }
 		}
 		public int GetInstanceID() { return m_Id; }
-		public override string ToString() { return m_Name + " (" + GetType().FullName + ")"; }
+		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 		public override int GetHashCode() { return m_Id; }
 		public override bool Equals(object o) { return ReferenceEquals(this, o) || (o == null && m_Destroyed); }
 

@@ -217,7 +217,7 @@ namespace UnityEngine
 				IEnumerator e = co.m_Stack.Peek();
 				bool more;
 				try { more = e.MoveNext(); }
-				catch (Exception ex) { Debug.LogException(ex); more = false; co.m_Stack.Clear(); }
+				catch (Exception ex) { Debug.LogException(ex); co.m_Stack.Clear(); break; }
 				if (co.m_Done) return;
 				if (!more) { co.m_Stack.Pop(); continue; }
 				object y = e.Current;
@@ -469,8 +469,9 @@ namespace UnityEngine
 			return KeyCode.None;
 		}
 
-		/// The key goes down for the next frame (and the GUI gets its key event).
-		public static void PressKey(KeyCode key) { s_Down.Add(key); GUIBehaviour.QueueKey(key); }
+		/// The key goes down for the next frame (and the GUI gets its key event); backspace also types
+		/// a '\b' into inputString, as the engine does.
+		public static void PressKey(KeyCode key) { s_Down.Add(key); GUIBehaviour.QueueKey(key); if (key == KeyCode.Backspace) s_Typed += "\b"; }
 		public static void PressKey(string name) { PressKey(KeyFromName(name)); }
 		public static void HoldKey(KeyCode key, bool held) { if (held) s_Held.Add(key); else s_Held.Remove(key); }
 		public static void TypeText(string text)

@@ -52,6 +52,8 @@ public class MenuTests : GameTest
 		Assert.True(OnScreen("Type a name"));
 
 		Type("\b\b\bLea");
+		Type("h");
+		Key("backspace");
 		Key("return");
 		Assert.True(OnScreen("Choose a mission"));
 		GameProfile profile = MissionLoader.get.currentProfile;

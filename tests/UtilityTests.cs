@@ -139,6 +139,24 @@ public class UtilityTests : GameTest
 	}
 
 	[Fact]
+	public void AReplyThatThrowsIsLoggedAndTheGameGoesOn()
+	{
+		GameObject go = Placeholder.Object("Debug", typeof(DebugParser));
+		DebugParser parser = Get<DebugParser>(go);
+		parser.dialogue = Text("Dialogue", "<html><body>\n<h1>start</h1>\n<p>Hello.</p>\n<h2>Go</h2>\n<pre>ANIMATE #Talk</pre>\n</body></html>\n");
+		parser.template = Text("Template", "{{replies}}");
+		parser.gt = new HTMLTexture(256, 256);
+		Placeholder.Activate(go);
+		Run(0.1f);
+		parser.gt.FollowLink(parser.URLForMessage("ReplyClicked", "0"));
+		Run(0.1f);
+		Assert.Equal(1, Debug.errorCount);
+		float time = Time.time;
+		Run(0.1f);
+		Assert.True(Time.time > time);
+	}
+
+	[Fact]
 	public void TextWidgetsButtonTextInputScreenWidthAndFont()
 	{
 		GameObject cam = Placeholder.MainCamera();
@@ -189,7 +207,7 @@ public class UtilityTests : GameTest
 	[Fact]
 	public void KeptObjectsOnePerPathDestroyOnLoadSingletonAndStartDeactivated()
 	{
-		Player.RegisterLevel(0, "zero", () => new GameObject("Keeper").AddComponent(typeof(DontDestroyOnLoad)));
+		Player.RegisterLevel(0, "zero", () => { new GameObject("Keeper").AddComponent(typeof(DontDestroyOnLoad)); new GameObject("Other keeper").AddComponent(typeof(DontDestroyOnLoad)); });
 		Player.RegisterLevel(1, "one", () => { });
 		Player.LoadLevelNow(0);
 		GameObject keeper = GameObject.Find("Keeper");
@@ -207,7 +225,7 @@ public class UtilityTests : GameTest
 
 		Application.LoadLevel(0);
 		Run(0.1f);
-		Assert.Single(UnityEngine.Object.FindObjectsOfType(typeof(DontDestroyOnLoad)));
+		Assert.Equal(2, UnityEngine.Object.FindObjectsOfType(typeof(DontDestroyOnLoad)).Length);
 		Assert.Same(keeper, GameObject.Find("Keeper"));
 		Assert.True(doomed);
 		Application.LoadLevel(1);
