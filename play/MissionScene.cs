@@ -53,6 +53,8 @@ public static class MissionScene
 		GameObject serious = Placeholder.Object("SeriousGUI", typeof(SeriousGUI));
 		Placeholder.Get<SeriousGUI>(serious).alignment1Icon = Placeholder.Texture("Israeli alignment", 16, 16);
 		Placeholder.Get<SeriousGUI>(serious).alignment2Icon = Placeholder.Texture("Palestinian alignment", 16, 16);
+		Placeholder.Get<SeriousGUI>(serious).alignmentThumb.normal.background = Placeholder.Texture("Alignment mark", 8, 16);
+		Placeholder.Get<SeriousGUI>(serious).levelThumb.normal.background = Placeholder.Texture("Level mark", 8, 16);
 		Placeholder.Prefab("Settings/SeriousGUI", serious);
 
 		GameObject paper = Placeholder.Object("Writearticle", typeof(WriteArticle));
@@ -337,6 +339,8 @@ public static class MissionScene
 
 		// The HUD's skin, a prop the journalist can click, the map's own places and the repeated missions' dealers.
 		Placeholder.Get<IngameGUI>(gui).skin = Placeholder.Skin("Ingame skin");
+		Placeholder.Get<OverlayGUI>(gui).rotateLeft = Placeholder.Texture("Rotate left", 32, 16);
+		Placeholder.Get<OverlayGUI>(gui).rotateRight = Placeholder.Texture("Rotate right", 32, 16);
 		GameObject prop = Placeholder.Object("Notice board", typeof(InteractiveProp), typeof(BoxCollider));
 		prop.layer = 9;
 		prop.transform.position = new Vector3(-2, 0, 0);

@@ -40,7 +40,7 @@ public static class Program
 				return false;
 			case "screen":
 				foreach (GUIHost.Control c in GUIHost.controls)
-					if (c.ToString() != c.kind)
+					if (Shown(c))
 						output.WriteLine(string.Format(CultureInfo.InvariantCulture, "  {0}  at {1:0},{2:0} size {3:0}x{4:0}", c, c.rect.x, c.rect.y, c.rect.width, c.rect.height));
 				return true;
 			case "click":
@@ -76,11 +76,14 @@ public static class Program
 		return !Player.quitRequested;
 	}
 
+	/// A control is listed when it shows a text or an image, or is a slider or scrollbar a player can drag.
+	static bool Shown(GUIHost.Control c) { return c.ToString() != c.kind || c.kind == "slider" || c.kind == "scrollbar"; }
+
 	/// Prints the controls that came on screen (+) or went (-), and what the scripts logged.
 	static void Report(System.IO.TextWriter output, List<string> shown)
 	{
 		List<string> now = new List<string>();
-		foreach (GUIHost.Control c in GUIHost.controls) if (c.ToString() != c.kind) now.Add(c.ToString());
+		foreach (GUIHost.Control c in GUIHost.controls) if (Shown(c)) now.Add(c.ToString());
 		foreach (string s in shown) if (!now.Contains(s)) output.WriteLine("- " + s);
 		foreach (string s in now) if (!shown.Contains(s)) output.WriteLine("+ " + s);
 		shown.Clear();

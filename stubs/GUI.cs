@@ -481,8 +481,9 @@ namespace UnityEngine
 		public static void Label(Rect position, string text) { GUIState.Control("label", C(text), position, false); }
 		public static void Label(Rect position, string text, GUIStyle style) { GUIState.Control("label", C(text), position, false); }
 
-		public static void Box(Rect position, GUIContent content, GUIStyle style) { GUIState.Control("box", content, position, false); }
-		public static void Box(Rect position, string text, GUIStyle style) { GUIState.Control("box", C(text), position, false); }
+		/// A box shows its content's image, else its style's background.
+		public static void Box(Rect position, GUIContent content, GUIStyle style) { GUIState.Control("box", content, position, false, (content == null ? null : content.image) ?? GUIState.Background(style, false)); }
+		public static void Box(Rect position, string text, GUIStyle style) { GUIState.Control("box", C(text), position, false, GUIState.Background(style, false)); }
 
 		public static void DrawTexture(Rect position, Texture image) { GUIState.Control("texture", null, position, false, image); }
 		/// The third argument is the part of the texture (uv rect) to draw.
