@@ -37,15 +37,15 @@ public class MenuTests : GameTest
 	{
 		StartAtMenu();
 		Click("Play a mission");
-		Assert.Contains(GUIHost.controls, c => c.text.StartsWith("Anna Lind"));
+		Assert.Contains(GUIHost.controls, c => c.text.StartsWith("Hannah Weissman"));
 		Type("\b\b\b\bx*:?y");
-		Assert.Contains(GUIHost.controls, c => c.text.StartsWith("Anna xy"));
+		Assert.Contains(GUIHost.controls, c => c.text.StartsWith("Hannah Weisxy"));
 		Type(new string('a', 40));
-		Assert.Contains(GUIHost.controls, c => c.text.StartsWith("Anna xy" + new string('a', 29)) && !c.text.Contains(new string('a', 30)));
+		Assert.Contains(GUIHost.controls, c => c.text.StartsWith("Hannah Weisxy" + new string('a', 23)) && !c.text.Contains(new string('a', 24)));
 
 		// The male box: its button has no text, so it is clicked where its text is drawn.
 		ClickAt(Control("Male journalist").rect);
-		Assert.Contains(GUIHost.controls, c => c.text.StartsWith("Daniel Lind"));
+		Assert.Contains(GUIHost.controls, c => c.text.StartsWith("Diwan Massoud"));
 
 		Type(new string('\b', 20) + "   ");
 		Click("Type a name");
