@@ -353,7 +353,7 @@ public static class MissionScene
 		GrindingManager repeated = Placeholder.Get<GrindingManager>(grinding);
 		repeated.mission1 = Grinding("Embedded");
 		repeated.mission2 = Grinding("Checkpoint");
-		repeated.serial1 = new GameObject[] { GrindingObject("Serial1a"), GrindingObject("Serial1b") };
+		repeated.serial1 = new GameObject[] { GrindingObject("Serial1a", "Salim", SpriteName.khaled, new Vector3(-1, 0, 2)), GrindingObject("Serial1b", "Noa", SpriteName.womanBlue, new Vector3(1, 0, -2)) };
 		GameObject palestinianDealer = Dealer("PalestinianDealer", "Karim", SpriteName.averageMan, new Vector3(-5, 0, 2));
 		GameObject israeliDealer = Dealer("IsraeliDealer", "Avi", SpriteName.oldMan, new Vector3(5, 0, 3));
 
@@ -369,23 +369,29 @@ public static class MissionScene
 		return entry;
 	}
 
-	/// A repeated mission: the objects its events place and the dealers' conversations (stand-ins: other contacts' ones).
+	/// A repeated mission: the objects its events place and the dealers' conversations.
 	static GrindingManager.GrindingMissions Grinding(string mission)
 	{
 		GrindingManager.GrindingMissions g = new GrindingManager.GrindingMissions();
 		g.missionName = mission;
-		g.palestine1 = GrindingObject(mission + "Palestine1");
-		g.palestine2 = GrindingObject(mission + "Palestine2");
-		g.israeli1 = GrindingObject(mission + "Israeli1");
-		g.israeli2 = GrindingObject(mission + "Israeli2");
+		g.palestine1 = GrindingObject(mission + "Palestine1", "Nabil", SpriteName.averageMan, new Vector3(-3, 0, -1));
+		g.palestine2 = GrindingObject(mission + "Palestine2", "Leila", SpriteName.womanBlue, new Vector3(-4, 0, 1));
+		g.israeli1 = GrindingObject(mission + "Israeli1", "Yael", SpriteName.israeliWoman2, new Vector3(3, 0, -1));
+		g.israeli2 = GrindingObject(mission + "Israeli2", "Moshe", SpriteName.oldMan, new Vector3(4, 0, -3));
 		g.palestinianScript = (Script)Resources.Load("English/Conversations/PalestinianDealer", typeof(Script));
 		g.israeliScript = (Script)Resources.Load("English/Conversations/IsraeliDealer", typeof(Script));
 		return g;
 	}
 
-	static GameObject GrindingObject(string name)
+	/// A repeated mission's object: a contact who talks from the repeated missions' own conversation.
+	static GameObject GrindingObject(string name, string npcName, SpriteName sprite, Vector3 position)
 	{
-		return Placeholder.Prefab("Grinding/" + name, Placeholder.Object(name));
+		GameObject root = Placeholder.Prefab("Grinding/" + name, Placeholder.Object(name));
+		GameObject contact = Dealer(npcName, npcName, sprite, position);
+		contact.transform.parent = root.transform;
+		Placeholder.Get<ConversationAgent>(contact).conversationPartI.conversationScript = (Script)Resources.Load("English/Conversations/Grinding", typeof(Script));
+		contact.active = true;
+		return root;
 	}
 
 	/// A dealer: a contact with nothing to say until a repeated mission gives them a conversation.

@@ -87,6 +87,36 @@ public class ConversationTests : GameTest
 	}
 
 	[Fact]
+	public void KarimPlacesARepeatedMissionAndARudeReplyToSamiraFailsTheMission()
+	{
+		StartMission("The Checkpoint");
+		ClickNametag("Karim");
+		Click("Do you know anyone else I should talk to?");
+		Click("I will go and talk to Nabil.");
+		Run(0.5f);
+		Assert.NotNull(GameObject.Find("CheckpointPalestine1(Clone)"));
+		ClickNametag("Nabil");
+		Click("What is life like on this street?");
+		Assert.True(OnScreen("Take quote (0/5)"));
+		Click("Thank you for your time.");
+		Run(0.2f);
+		Assert.Equal(GameMode.PLAYING, MissionManager.gameMode);
+
+		ClickNametag("Samira");
+		Click("Everyone in this queue has a sad story. What makes yours special?");
+		Click("Then there is no story here. I will find someone who has one.");
+		Run(0.5f);
+		Assert.Equal(GameMode.GAMEOVER, MissionManager.gameMode);
+		Assert.True(OnScreen("Mission failed"));
+		Click("Try again");
+		Run(1);
+		Assert.Equal(GameMode.PLAYING, MissionManager.gameMode);
+		Assert.True(OnScreen("Samira"));
+		Assert.False(OnScreen("Nabil"));
+		NoErrors();
+	}
+
+	[Fact]
 	public void TheScriptCommandsAndConditionsHoldInATalk()
 	{
 		StartMission("The Checkpoint");
