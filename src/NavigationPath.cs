@@ -119,6 +119,9 @@ public partial class NavigationPath
 			Vector3 start = Utilities.GetZeroPosition(startPosition);
 			AUXEdge edge = (AUXEdge)edgesInPath[0];
 			Vector3 firsDir = edge.center - start;
+			// From a start inside the first edge its ends lie straight ahead and behind; the next edge gives the way.
+			if (Vector3.Dot(edge.p1 - start, edge.p2 - start) < 0 && Vector3.Cross(edge.p1 - start, edge.p2 - start) == Vector3.zero)
+				firsDir = ((AUXEdge)edgesInPath[1]).center - start;
 			float angle1 = AngleBetween(firsDir, edge.p1 - start);
 			float angle2 = AngleBetween(firsDir, edge.p2 - start);
 			// Left and right are the signed angles of the edge ends seen from the current apex;

@@ -136,6 +136,16 @@ public class WalkingTests : GameTest
 	}
 
 	[Fact]
+	public void AWalkFromAPointOnAnEdgeBetweenTwoTrianglesRunsStraight()
+	{
+		Mission(null);
+		// (1, 0, 7) lies on the diagonal two triangles of the start's walkmesh share.
+		Vector3 start = new Vector3(1, 0, 7), target = new Vector3(2, 0, 8), far = new Vector3(3, 0, 14);
+		Assert.Equal(new List<Vector3> { target }, Gates(start, target, Vector4.zero));
+		Assert.Equal(new List<Vector3> { far }, Gates(start, far, Vector4.zero));
+	}
+
+	[Fact]
 	public void AWalkerKeepsOffARoadWhenTheDetourIsCheaperForItsCostFactors()
 	{
 		WalkMesh(Vector3.zero, ".....", ".....", "xxxx.", "xxxx.", "xxxx.", ".....", ".....");
