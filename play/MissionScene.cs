@@ -398,7 +398,7 @@ public static class MissionScene
 		return root;
 	}
 
-	/// A dealer: a contact with nothing to say until a repeated mission gives them a conversation.
+	/// A contact at a place: a dealer has nothing to say until a repeated mission gives them a conversation.
 	static GameObject Dealer(string name, string npcName, SpriteName sprite, Vector3 position)
 	{
 		GameObject go = Placeholder.Object(name, typeof(ConversationAgent));
