@@ -74,11 +74,11 @@ public class HeadToBody : MonoBehaviour {
 		// relative placement however the head moves later.
 		if (highpolyHead != null && highpolyHead != headI) {
 			highTransformOffset = headI.InverseTransformPoint(highpolyHead.transform.position);
-			highRotationOffset = highpolyHead.transform.rotation * Quaternion.Inverse(headI.transform.rotation);
+			highRotationOffset = Quaternion.Inverse(headI.transform.rotation) * highpolyHead.transform.rotation;
 		}
 		if (lowpolyHead != null && lowpolyHead != headI) {
 			lowTransformOffset = headI.InverseTransformPoint(lowpolyHead.transform.position);
-			lowRotationOffset = lowpolyHead.transform.rotation * Quaternion.Inverse(headI.transform.rotation);
+			lowRotationOffset = Quaternion.Inverse(headI.transform.rotation) * lowpolyHead.transform.rotation;
 		}
 	}
 

@@ -156,6 +156,14 @@ public class CharacterTests : GameTest
 	public void TheFaceFollowsTheBodysNeckAndHeadEachFrame()
 	{
 		StartMission();
+		// A high poly head beside a face head that is turned another way.
+		Transform prefab = ((GameObject)Resources.Load("Characters/Mesh", typeof(GameObject))).transform;
+		Quaternion face = Quaternion.Euler(0, 90, 0), high = Quaternion.Euler(30, 0, 0);
+		prefab.Find("MasterMover/Face_Neck/Face_Head").localRotation = face;
+		GameObject highHead = new GameObject("HighHead");
+		highHead.tag = "HIGH_HEAD";
+		highHead.transform.parent = prefab;
+		highHead.transform.localRotation = high;
 		NPC npc = Spawn(SpriteName.averageMan);
 		Transform neck = Bone(npc, "Root/Root_ncl1_1/Spine_1/Spine_2/Spine_3/Neck");
 		neck.localPosition = new Vector3(0.1f, 0.2f, 0);
@@ -167,5 +175,7 @@ public class CharacterTests : GameTest
 		Assert.True(neck.position == Bone(npc, "Face_Neck").position && Quaternion.Angle(neck.rotation, Bone(npc, "Face_Neck").rotation) < 0.01f);
 		Assert.True(neck.Find("Head").position == Bone(npc, "Face_Neck/Face_Head").position);
 		Assert.True(rest == mouth.localPosition);
+		Transform head = Bone(npc, "Face_Neck/Face_Head");
+		Assert.True(Quaternion.Angle(Quaternion.Inverse(face) * high, Quaternion.Inverse(head.rotation) * npc.AnimationController.transform.parent.Find("HighHead").rotation) < 0.01f);
 	}
 }
