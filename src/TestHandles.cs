@@ -36,8 +36,8 @@ public class TestHandles : MonoBehaviour
 	/// </summary>
 	private static System.Collections.Hashtable cache = new System.Collections.Hashtable();
 	/// <summary>
-	/// Only one handle state is hot at a time; drags are routed to whichever state last won a
-	/// mouse-down.
+	/// Only one handle state is hot at a time; drags are routed to the state that won the
+	/// mouse-down until its mouse-up.
 	/// </summary>
 	private static object hot = null;
 	
@@ -101,7 +101,10 @@ public class TestHandles : MonoBehaviour
 				pos += direction * offset;
 				return true;
 			}
-			case EventType.mouseUp:	return state.isActive;
+			case EventType.mouseUp:
+				if (hot == state)
+					hot = null;
+				return state.isActive;
 			case EventType.repaint:
 			{
 				Color original = Handles.color;
@@ -146,12 +149,15 @@ public class TestHandles : MonoBehaviour
 				// Moves the point by the mouse delta at its current screen depth, so it slides
 				// parallel to the view plane.
 				Camera current = Camera.current;
-				Vector3 cameraPoint = current.WorldToScreenPoint(pos);
+				Vector3 cameraPoint = current.WorldToScreenPoint(basePos);
 				Vector3 newPosition = current.ScreenToWorldPoint((Vector3)e.delta + cameraPoint);
-				pos = newPosition;
+				pos = worldTransform.inverse.MultiplyPoint(newPosition);
 				return true;
 			}
-			case EventType.mouseUp:	return state.isActive;
+			case EventType.mouseUp:
+				if (hot == state)
+					hot = null;
+				return state.isActive;
 			case EventType.repaint:
 			{
 				Color original = Handles.color;

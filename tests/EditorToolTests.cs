@@ -69,6 +69,19 @@ public class EditorToolTests : GameTest
 		Near(new Vector3(2 + 50 * pixel, 30 * pixel, 0), first.points[1]);
 		Near(new Vector3(50 * pixel, 2 + 30 * pixel, 0), second.points[0]);
 		Near(Vector3.zero, first.points[0]);
+
+		// Released, the handle lets go: a press away from every handle and a drag move nothing.
+		Call(editor, "CheckMonoHandle", Ev(EventType.mouseUp, centre + new Vector3(0, 30, 0)));
+		Call(editor, "CheckMonoHandle", Ev(EventType.mouseDown, cam.WorldToScreenPoint(new Vector3(-3, -3, 0))));
+		Call(editor, "CheckMonoHandle", Ev(EventType.mouseDrag, cam.WorldToScreenPoint(new Vector3(-3, -3, 0)) + new Vector3(0, 30, 0), new Vector2(0, 30)));
+		Near(new Vector3(2 + 50 * pixel, 30 * pixel, 0), first.points[1]);
+
+		// On an NPC turned a quarter round the view, the free handle still follows the mouse.
+		npc.transform.rotation = Quaternion.Euler(0, 0, 90);
+		centre = cam.WorldToScreenPoint(npc.transform.TransformPoint(new Vector3(1 + 50 * pixel, 1 + 30 * pixel, 0)));
+		Call(editor, "CheckMonoHandle", Ev(EventType.mouseDown, centre));
+		Call(editor, "CheckMonoHandle", Ev(EventType.mouseDrag, centre + new Vector3(0, 30, 0), new Vector2(0, 30)));
+		Near(new Vector3(2 + 80 * pixel, 30 * pixel, 0), first.points[1]);
 	}
 
 	[Fact]
