@@ -353,13 +353,14 @@ public class PathFinder : MonoBehaviour
     {
         // Casts from 100 units above the mesh origin on layer 11 only; this requires the collider
         // to be on that layer and nothing else on it above the mesh.
+        Vector3 point = position;
         position.y = transform.position.y + 100;
         RaycastHit hit;
         if (Physics.Raycast(position + Vector3.up, Vector3.down, out hit, Mathf.Infinity, 1 << 11) && hit.collider.gameObject == gameObject && hit.triangleIndex < nodes.Length)
         {
             return nodes[hit.triangleIndex];
         }
-        else return canReturnNull ? null : FindClosestEdge(position);
+        else return canReturnNull ? null : FindClosestEdge(point);
     }
 
     public NavigationPath FindPath(Vector3 startPoint, Vector3 targetPoint)
@@ -476,6 +477,7 @@ public class PathFinder : MonoBehaviour
             yield break;
         }
         NavigationNode.ClearLists();
+        ArrayList open = NavigationNode.open;
 
 
         startNode.parent = null;
@@ -506,9 +508,14 @@ public class PathFinder : MonoBehaviour
                 if (nodesProcessedThisFrame > maxNodesPerFrame)
                 {
                     nodesProcessedThisFrame = 0;
-                    // The search resumes next frame; a synchronous FindPath in the meantime would
-                    // clear the shared lists under it.
+                    // The search resumes next frame; a synchronous FindPath in the meantime clears
+                    // the shared lists under it, so the search then starts over.
                     yield return null;
+                    if (NavigationNode.open != open)
+                    {
+                        StartCoroutine("FindPathDistributed", parameters);
+                        yield break;
+                    }
                 }
             }
             current.AddToClosedList();

@@ -136,6 +136,22 @@ public class WalkingTests : GameTest
 	}
 
 	[Fact]
+	public void AQueuedSearchSpreadOverFramesFindsItsWayThoughAPathIsFoundMeanwhile()
+	{
+		WalkMesh(Vector3.zero, "......", "......", "..", "..", "..", "..");
+		PathFinder.get.maxNodesPerFrame = 4;
+		Vector3 start = new Vector3(3.5f, 0, 1.2f), target = new Vector3(0.3f, 0, 3.3f);
+		NavigationPath queued = null;
+		PathFinder.get.FindPathQueued(p => queued = p, start, target, Vector4.zero);
+		Player.Step();
+		Assert.Null(queued);
+		PathFinder.get.FindPath(new Vector3(0.5f, 0, 0.5f), new Vector3(1.5f, 0, 0.5f), Vector4.zero);
+		for (int i = 0; i < 100 && queued == null; i++) Player.Step();
+		queued.PostProcess(PathFinder.get, start);
+		Assert.Equal(new List<Vector3> { new Vector3(2, 0, 2), target }, new List<Vector3>((Vector3[])queued.gatePoints.ToArray(typeof(Vector3))));
+	}
+
+	[Fact]
 	public void AWalkFromAPointOnAnEdgeBetweenTwoTrianglesRunsStraight()
 	{
 		Mission(null);
