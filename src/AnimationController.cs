@@ -358,13 +358,13 @@ public class AnimationController : MonoBehaviour {
             if(sound == "&") {
                 // Sound is a danish special sound æ, ø or å
                 // Check next char and add the extra letters
-                if(dialog.Substring(1, 1) == "a") { // Double char letter
+                if(dialog.Substring(1, 1).ToLower() == "a") { // Double char letter
                     articulationLength = 7; // & + aelig; is 7 characters long
                     // With dialog "&aelig; " the first 7 characters, "&aelig;", are taken as one
                     // sound. "&aring;" is also 7 characters long but does not start with "a" or
                     // "o".
                     sound = dialog.Substring(0, articulationLength).ToString();
-                } else if(dialog.Substring(1, 1) == "o") { // Single char letter
+                } else if(dialog.Substring(1, 1).ToLower() == "o") { // Single char letter
                     articulationLength = 8; // & + oslash; is 8 characters long
                     sound = dialog.Substring(0, articulationLength).ToString();
                 }
@@ -432,7 +432,7 @@ public class AnimationController : MonoBehaviour {
                     if(currentEmotion.weight > 1) {
                         // Once the emotion has been fully brought back
                         currentEmotion.weight = 1;                    
-                        nextEmotionVariation = UnityEngine.Random.Range(1.0f,
+                        nextEmotionVariation = UnityEngine.Random.Range(minEmotionVariationInterval,
                                                                       maxEmotionVariationInterval);
                         // Return back to doing nothing
                         emotionState = EmotionState.NONE;

@@ -96,6 +96,8 @@ public class CharacterProp: MonoBehaviour
 		if(!attachmentPointCharacter){
 			Debug.LogError(masterMover.parent.gameObject.name + ": Unable to find locator" + npcLocName,this);	
 			enabled = false;
+		} else {
+			enabled = true;
 		}
 	}
 	

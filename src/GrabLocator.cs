@@ -50,7 +50,7 @@ internal class GrabLocator : MonoBehaviour {
         attachmentPointCharacter =  Find(masterMover,npcLocName);
         if(!attachmentPointCharacter)
         {
-            Debug.LogError(masterMover.parent.gameObject.name + ": Unable to find locator" + npcLocName,this);    
+            Debug.LogError((masterMover.parent ? masterMover.parent : masterMover).gameObject.name + ": Unable to find locator" + npcLocName,this);    
             enabled = false;
         }
     }

@@ -48,8 +48,8 @@ public partial class NavigationPath
 		for (int i = 0; i < path.Count; i++)
 		{
 			NavigationNode nav = (NavigationNode)path[i];
-			// Each path point is a random point in its node, picked once on first access and then
-			// reused.
+			// Each path point is a random point in its node, picked on the first access after the
+			// last AddNode and then reused.
 			m_PathPoints[i] = nav.RandomPoint();
 		}
 	}
@@ -81,6 +81,7 @@ public partial class NavigationPath
 	public NavigationPath AddNode(NavigationNode n)
 	{
 		path.Add(n);
+		m_PathPoints = null;
 		return this;
 	}
 

@@ -193,11 +193,11 @@ public class PersPlayer : MonoBehaviour {
     
     public Transform chest{
         get {
-            // Calling transform on a null component result throws before the null check below can
-            // log.
-            Transform masterMover = GetComponentInChildren(typeof(AnimationController)).transform;
+            Component controller = GetComponentInChildren(typeof(AnimationController));
+            Transform masterMover = controller ? controller.transform : null;
             if (masterMover==null){
                 Debug.LogError("Could not find a master mover in: "+(male?maleSpriteName:femaleSpriteName), this);
+                return null;
             }
             Transform chest = masterMover.Find("Root/Root_ncl1_1/Spine_1/Spine_2/Spine_3");
             if (chest==null){
