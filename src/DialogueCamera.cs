@@ -360,15 +360,15 @@ public class DialogueCamera : GUIBehaviour
 	private static int asdf = 0;
 	
 	/// <summary>
-	/// Walks validateSequence until an enabled angle is found. After a full cycle back to the start
-	/// it returns the start, even if that angle is disabled.
+	/// Walks validateSequence until an enabled angle is found. After a full cycle back to the start,
+	/// or as many steps as there are angles, it returns the start, even if that angle is disabled.
 	/// </summary>
 	CameraPositions FindValidShot(CameraPositions pos)
 	{
 		CameraPositions initialPos = pos;
 		
 		ConversationAgent npc = ConversationManager.get.npc;
-		while(true)
+		for (int i = 0; i < validateSequence.Length; i++)
 		{
 			if ((npc.cameraAngleFlags & (1<<(int)pos)) != 0)
 				return pos;
@@ -377,6 +377,7 @@ public class DialogueCamera : GUIBehaviour
 			if (initialPos == pos)
 				return pos;
 		}
+		return initialPos;
 	}
 	void SwitchSameNpc()
 	{
