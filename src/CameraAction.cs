@@ -38,8 +38,8 @@ public class CameraAction : WaitAction
         {
             enabled = true;
             source = cameras[cameraNo];
-            // camera2 is not range-checked here; -1 means there is no second camera.
-            source2 = camera2 != -1 ? cameras[camera2] : null;
+            // -1, or an index past the list, means there is no second camera, as in GetLabel.
+            source2 = camera2 > -1 && camera2 < cameras.Length ? cameras[camera2] : null;
 
             target = Camera.main.transform;
             // Snaps the main camera to the source at once so the first frame is not left on the

@@ -531,6 +531,7 @@ public class TimelineTests : GameTest
 		pan.time = 2;
 		CameraAction top = Add<CameraAction>(director);
 		top.cameraNo = 2;
+		top.camera2 = 3;
 		top.time = 1;
 		Add<SendSignalAction>(director).signal = "e_cut_done";
 		Placeholder.Activate(lights.gameObject, director.gameObject);
