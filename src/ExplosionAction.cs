@@ -50,8 +50,8 @@ public class ExplosionAction : Action
 	
 	private void Start()
 	{
-		// The ExplosionObject list is captured once, two seconds after Start; objects spawned
-		// later are never exploded, and an explosion before this runs finds explosionObjects null.
+		// The ExplosionObject list is captured once, two seconds after Start, or by an explosion
+		// that comes before; objects spawned later are never exploded.
 		Invoke("FindExplosionObjects", 2);
 	}
 
@@ -186,6 +186,8 @@ public class ExplosionAction : Action
 		// Delayed one frame so the NPC loop in StartAction finishes before props are pushed.
 		yield return 0;
 		objectToColliders = new Hashtable();
+		if (explosionObjects == null)
+			FindExplosionObjects();
 		// The foreach cast assumes every entry is an ExplosionObject, which holds because
 		// FindObjectsOfType was given that type.
 		foreach(ExplosionObject go in explosionObjects)

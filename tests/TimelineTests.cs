@@ -311,6 +311,24 @@ public class TimelineTests : GameTest
 	}
 
 	[Fact]
+	public void AnExplosionAtTheMissionStartThrowsTheObjectsInItsRadiusToo()
+	{
+		EnterMission();
+		GameObject cart = Placeholder.Object("Cart", typeof(ExplosionObject), typeof(Rigidbody));
+		cart.transform.position = new Vector3(2, 0, 10);
+		Rigidbody cartBody = Placeholder.Get<Rigidbody>(cart);
+		cartBody.useGravity = false;
+		NPC sapper = Actor("Sapper", new Vector3(0, 0, 6));
+		ExplosionAction blast = Add<ExplosionAction>(sapper);
+		blast.position = new Vector3(0, 0, 10);
+		blast.radius = 5;
+		Placeholder.Activate(cart, sapper.gameObject);
+		Run(0.5f);
+		Assert.True(cartBody.velocity.x > 0);
+		NoErrors();
+	}
+
+	[Fact]
 	public void AnActorHumsWhileItWalksItsLegsThenFacesAPointPlaysAClipToItsEndAndTurns()
 	{
 		EnterMission();
