@@ -178,6 +178,7 @@ public class PersCamera : MonoBehaviour
 	public void MoveTo(Vector3 position)
 	{
 		targetPosition = position;
+		targetObject = null;
 		trackingState = TrackingState.MovingTo;
 	}
 
@@ -317,9 +318,9 @@ public class PersCamera : MonoBehaviour
 		 // layer mask 3 is the SceneObjects layer
 		if (Physics.Raycast(origin, Vector3.down, out hit, 100, 1 << 3))
 		{
-			camPos = hit.point - Vector3.up;
+			camPos = hit.point + Vector3.up;
 			transform.position = camPos;
-			transform.rotation = Quaternion.LookRotation(camPos - m_CenterView, Vector3.up);
+			transform.rotation = Quaternion.LookRotation(m_CenterView - camPos, Vector3.up);
 		}
 		else
 		{
