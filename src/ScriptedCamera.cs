@@ -112,9 +112,9 @@ public class ScriptedCamera : MonoBehaviour {
 
 		hasSwitched = true;
 
-		// The game mode is saved only on the first scheduled switch. Stop restores it unless
-		// keepRunning is set.
-		if( cursor == 0) {
+		// The game mode is saved only on the first switch, scheduled or keyed. Stop restores it
+		// unless keepRunning is set.
+		if( current == -1 ) {
 			oldGameMode= MissionManager.gameMode;
 			MissionManager.gameMode = GameMode.CUTSCENE;
 		}
