@@ -300,15 +300,15 @@ public class DialogueCamera : GUIBehaviour
 		if (GUILayout.BeginFixedWindow(size, "Camera setups"))
 		{
 		
-			// Nine rows cover angles 1 to 9. Bit i toggles the flag, while the preview button
-			// selects enum value i+1.
+			// Nine rows cover angles 1 to 9. Row i toggles the flag bit of enum value i+1, and
+			// its preview button selects that value.
 			for (int i =0; i<9; i++)
 			{
 				GUILayout.Horizontal();
-				isAvailable = (npc.cameraAngleFlags & (1 << i)) != 0;
+				isAvailable = (npc.cameraAngleFlags & (1 << (i+1))) != 0;
 				if (GUILayout.ToggleButton(ref isAvailable))
 				{
-					npc.cameraAngleFlags = (npc.cameraAngleFlags & ~(1<<i)) | (isAvailable ? (1<<i) : 0);
+					npc.cameraAngleFlags = (npc.cameraAngleFlags & ~(1<<(i+1))) | (isAvailable ? (1<<(i+1)) : 0);
 					
 					changed = true;
 				}
@@ -323,8 +323,7 @@ public class DialogueCamera : GUIBehaviour
 			GUILayout.Horizontal();
 			// The mirror toggle is taken from the sign of xScale, and the slider range follows
 			// that sign, so the magnitude stays between 0.5 and 2.
-			if (npc.xScale <0 )
-				mirror  = true;
+			mirror = npc.xScale < 0;
 			if (GUILayout.ToggleButton(ref mirror, "mirror"))
 			{
 				npc.xScale *= -1;
@@ -411,7 +410,7 @@ public class DialogueCamera : GUIBehaviour
 	{
 		if (positions[(int)switchSequence[(int)currentAngle]].playerShot == false)
 		{
-			nextShot = advanceSequence[(int)currentAngle];
+			nextShot = FindValidShot(advanceSequence[(int)currentAngle]);
 			
 			CancelInvoke();
 			Invoke("DoSwitchPlayer", inHowLong);
