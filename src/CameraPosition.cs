@@ -19,7 +19,7 @@ public class CameraPosition : MonoBehaviour {
 			Update (width, height);
 		}
 		public void Clear () {
-			DestroyObject (texture);
+			DestroyImmediate (texture);
 		}
 		public void Update (int width, int height) {
 			// Re-render only when the camera has moved or turned, or a larger size is asked for. A
@@ -29,7 +29,7 @@ public class CameraPosition : MonoBehaviour {
 				// with a move therefore shrinks it.
 				if (this.width != width || this.height != height) {
 					if (texture)
-						Destroy (texture);
+						DestroyImmediate (texture);
 					texture = new RenderTexture (width, height, 16);
 					this.width = width;
 					this.height = height;

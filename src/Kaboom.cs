@@ -24,7 +24,7 @@ public class Kaboom : MonoBehaviour {
 			float angle = j / (float)e.minEmission * Mathf.PI * 2;
 			Vector3 emitDir = new Vector3(Mathf.Cos(angle), Random.Range(-0.3f,0.3f), Mathf.Sin(angle));
 			e.Emit(Random.onUnitSphere * 0.3f,
-				emitDir * Vector3.SqrMagnitude(e.localVelocity),
+				emitDir * e.localVelocity.magnitude,
 				Random.Range(e.minSize, e.maxSize),
 				Random.Range(e.minEnergy, e.maxEnergy),
 				Color.white

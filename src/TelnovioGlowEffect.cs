@@ -106,6 +106,9 @@ public class TelnovioGlowEffect : MonoBehaviour {
 
 	public void OnDisable()
 	{
+		// The downsample material is this instance's own; the getter makes it again when needed.
+		if (m_DownsampleMaterial)
+			DestroyImmediate(m_DownsampleMaterial);
 		if (hasStarted && CubeLightManager.get!=null)
 			CubeLightManager.get.hdr = false;
 	}

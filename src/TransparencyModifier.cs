@@ -136,5 +136,8 @@ done = true;
 
 			r.sharedMaterials = sharedMaterials;
 		}
+		// The alpha copies are this component's own and are no longer drawn.
+		foreach (Material material in materials)
+			Destroy(material);
 	}
 }
