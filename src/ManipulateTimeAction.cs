@@ -14,7 +14,7 @@ public class ManipulateTimeAction : Action
 	public float timeScale = 1f;
 	
 	/// <summary>
-	/// The time frame the timescale is changed in seconds.
+	/// The time frame the timescale is changed in, in real seconds.
 	/// </summary>
 	/// <remarks> 0 equals no change and will cause immediate change - not takking into account the action time.</remarks>
 	public float timeFrame;
@@ -26,6 +26,9 @@ public class ManipulateTimeAction : Action
 	
 	//timeScale before executing this action
 	private float timeScaleAtStart;
+
+	//real time when this action started; the scaled time slows with the scale, so the fade and the wait count real time
+	private float realTimeAtStart;
 	
 	/// <summary>
 	/// Remembers the last waitForAction so SetAllDirty is called only when the setting changes.
@@ -40,6 +43,7 @@ public class ManipulateTimeAction : Action
 	{
 		base.StartAction(npc);
 		timeScaleAtStart = Time.timeScale;
+		realTimeAtStart = Time.realtimeSinceStartup;
 		if (timeFrame > 0)
 		{
 			StartCoroutine("FadeTime");
@@ -60,8 +64,8 @@ public class ManipulateTimeAction : Action
 	public override bool Execute(NPC npc)
 	{
 		base.Execute(npc);
-		// With waitForAction the queue pops only once timeFrame seconds have passed since start.
-		return (!waitForAction || Time.time-StartTime > timeFrame) &&  npc.PopQueue(this);
+		// With waitForAction the queue pops only once timeFrame real seconds have passed since start.
+		return (!waitForAction || Time.realtimeSinceStartup-realTimeAtStart > timeFrame) &&  npc.PopQueue(this);
 	}
 
 	/// <summary>
@@ -97,12 +101,11 @@ public class ManipulateTimeAction : Action
 	private IEnumerator FadeTime()
 	{
 		// Lerp clamps its factor at 1, so timeScale reaches the target exactly after timeFrame
-		// seconds and the loop ends. Time.time is scaled, so the fade's real-world length differs
-		// from timeFrame.
+		// real seconds and the loop ends, also when the target is zero and the scaled time stops.
 		while(Time.timeScale != timeScale)
 		{
 			yield return 0;
-			Time.timeScale = Mathf.Lerp(timeScaleAtStart, timeScale, (Time.time-StartTime)/timeFrame);
+			Time.timeScale = Mathf.Lerp(timeScaleAtStart, timeScale, (Time.realtimeSinceStartup-realTimeAtStart)/timeFrame);
 			//correct time step
 			Time.fixedDeltaTime = 0.02f * Time.timeScale;
 		}

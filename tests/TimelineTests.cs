@@ -423,7 +423,7 @@ public class TimelineTests : GameTest
 	}
 
 	[Fact]
-	public void TimeStepsSlowAndFadeTheTimeAndCarStepsHideAndShowTheCars()
+	public void TimeStepsSlowFadeAndStopTheTimeAndCarStepsHideAndShowTheCars()
 	{
 		EnterMission();
 		GameObject car = Placeholder.Object("Car", typeof(CarDriving));
@@ -445,6 +445,12 @@ public class TimelineTests : GameTest
 		fade.timeFrame = 1;
 		fade.waitForAction = true;
 		Add<ManipulateCarsAction>(keeper).actionType = ManipulateCarsActionType.SHOW;
+		Add<WaitAction>(keeper).time = 2;
+		ManipulateTimeAction stop = Add<ManipulateTimeAction>(keeper);
+		stop.timeScale = 0;
+		stop.timeFrame = 1;
+		stop.waitForAction = true;
+		Add<SendSignalAction>(keeper).signal = "e_stopped";
 		Placeholder.Activate(car, keeper.gameObject);
 
 		Player.Step();
@@ -462,6 +468,10 @@ public class TimelineTests : GameTest
 		Assert.True(carBody.renderer.enabled);
 		Run(0.5f);
 		Assert.True(car.transform.position.x > parked.x + 0.1f);
+		// A fade to a stop ends after its time frame, though the scaled time slows with it.
+		Run(3);
+		Assert.Equal(0, Time.timeScale);
+		Assert.True(Fired("e_stopped"));
 		NoErrors();
 	}
 
