@@ -42,8 +42,8 @@ public class SoundZoneRune : MonoBehaviour {
 		}
 
 		// If there is atleast 1 sound defined start it
-		AudioElementRune sound = (AudioElementRune)sounds[0];
-		if( sound.soundName != "" ) {
+		AudioElementRune sound = sounds.Length > 0 ? (AudioElementRune)sounds[0] : null;
+		if( sound != null && sound.soundName != "" ) {
 			StartCoroutine("RunZone");
 		}
 	}

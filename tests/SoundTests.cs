@@ -241,9 +241,13 @@ public class SoundTests : GameTest
 		market.mainSoundMinPause = market.mainSoundMaxPause = 1;
 		market.masterVolume = 0.5f;
 		SoundZoneRune quiet = Rune(p + new Vector3(15, 0, 0), "", "Carrage");
+		// Only a main sound, no random ones.
+		SoundZoneRune hum = Rune(p + new Vector3(0, 0, 4), "Carangry", "");
+		hum.sounds = new AudioElementRune[0];
 		Run(0.3f);
 		AudioSource main = Sound(market, "Carannoyed");
 		Assert.True(main.isPlaying);
+		Assert.True(Sound(hum, "Carangry").isPlaying);
 		Assert.Equal(0.35f, main.volume, 3);
 		// No main sound: the nameless footsteps are not one.
 		Assert.Equal(0, quiet.transform.childCount);
@@ -254,6 +258,7 @@ public class SoundTests : GameTest
 		Assert.Equal(0.5f, Sound(quiet, "Carrage").volume, 3);
 		Run(0.4f);
 		Assert.True(main.isPlaying);
+		NoErrors();
 	}
 
 	[Fact]
