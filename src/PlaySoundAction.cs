@@ -26,8 +26,9 @@ public class PlaySoundAction : Action
         	   break;
         	case SoundMode.LOOP:
         		// In LOOP mode the AudioSource from GetSound is played directly and is not stopped
-        		// automatically.
-        		SoundManager.get.GetSound(soundName, npc).Play();
+        		// automatically. A sound the manager does not know gives no source and plays nothing.
+        		AudioSource loop = SoundManager.get.GetSound(soundName, npc);
+        		if(loop != null) loop.Play();
         	   break;        	   
         	case SoundMode.STOP:
         		foreach(AudioSource a in GetComponentsInChildren(typeof(AudioSource)))

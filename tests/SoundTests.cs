@@ -131,6 +131,11 @@ public class SoundTests : GameTest
 		Run(0.1f);
 		Assert.False(loop.isPlaying);
 		Assert.Null(Sound(npc, "Carrage"));
+
+		// A loop of a sound the library does not have plays nothing and the step ends.
+		Queue(npc, SoundMode.LOOP, "Bus horn");
+		Run(0.1f);
+		NoErrors();
 	}
 
 	[Fact]
