@@ -22,9 +22,14 @@ public class WaitForSignalAction : Action
     {
         base.StartAction(npc);
         this.npc = npc;
-        // Subscribes on every start; nothing shown here unsubscribes, so later runs add further
-        // handlers.
+        // Subscribes on every start; Done unsubscribes once the action leaves the queue.
         MissionManager.get.MissionEvent += new MissionEventHandler(Signal);
+    }
+
+    public override void Done(NPC npc)
+    {
+        MissionManager.get.MissionEvent -= new MissionEventHandler(Signal);
+        base.Done(npc);
     }
 
     public void Signal(object sender, string signalName)

@@ -129,6 +129,24 @@ public class TimelineTests : GameTest
 		NoErrors();
 	}
 
+	[Fact]
+	public void ASignalAnActorNoLongerWaitsForLeavesItsNextStepAlone()
+	{
+		EnterMission();
+		NPC runner = Actor("Runner", new Vector3(0, 0, 3));
+		Add<WaitForSignalAction>(runner).signal = "e_go";
+		Add<WalkAction>(runner).points = new Vector3[] { new Vector3(0, 0, 20) };
+		Placeholder.Activate(runner.gameObject);
+		Run(0.1f);
+		MissionManager.get.FireMissionEvent("e_go");
+		Run(1);
+		Vector3 at = runner.transform.position;
+		Assert.True(at.z > 4);
+		MissionManager.get.FireMissionEvent("e_go");
+		Assert.Equal(at, runner.transform.position);
+		NoErrors();
+	}
+
 	static GameObject Thing(string name, Vector3 at)
 	{
 		GameObject go = new GameObject(name);
