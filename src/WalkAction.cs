@@ -8,6 +8,7 @@ public class WalkAction : Action {
 	private Vector3[] lastPoints = new Vector3[1];
 	public Vector3[] points;
 	private Vector3 lastPosition = new Vector3( );
+	private Vector3 lastEndPosition;
 	private int index;
 
 	public string movementAnimation="";
@@ -154,8 +155,8 @@ public class WalkAction : Action {
 	public override float GetExecutionTime( ref Vector3 position ) {
 		NPC npc = base.gameObject.GetComponent( typeof(NPC) ) as NPC;
 
-		// The estimate is cached on the points, the start position and the local flag. Any change
-		// forces a recompute.
+		// The estimate and the walk's end position are cached on the points, the start position and
+		// the local flag. Any change forces a recompute.
 		if( lastPoints.Length != points.Length || lastPosition != position || lastLocal != local )
 			SetAllDirty( );
 		else
@@ -192,7 +193,9 @@ public class WalkAction : Action {
 					}
 				}
 			}
-		}
+			lastEndPosition = position;
+		} else
+			position = lastEndPosition;
 		// Time is distance over speed. For example, 12 units at 3 units per second gives 4 s. With
 		// no speed set, the sprite's run or walk speed is used.
 		return (travelDistance / ( movementSpeed > 0 ? movementSpeed : (run ? SpriteManager.auxGet.GetSprite( npc.spriteName ).speed.running : SpriteManager.auxGet.GetSprite( npc.spriteName ).speed.walking)));
