@@ -54,9 +54,10 @@ public class AUXActionPoint : MonoBehaviour {
 		point.averageTime = averageTime;
 		point.priority = priority;
 		point.probability = probability;
-		// The same Attributes instances are assigned, so both points share them and editing one
-		// changes the other.
-		point.requirements = requirements;
-		point.restrictions = restrictions;
+		// The new point's own Attributes get the values, so editing one point leaves the other as it is.
+		foreach( System.Reflection.FieldInfo f in typeof( Attributes ).GetFields() ) {
+			f.SetValue( point.requirements, f.GetValue( requirements ) );
+			f.SetValue( point.restrictions, f.GetValue( restrictions ) );
+		}
 	}
 }

@@ -67,7 +67,7 @@ public class CollisionSensor : MonoBehaviour {
 		}
 	}
 	
-	void OnDrawSelectedGizmos()
+	void OnDrawGizmosSelected()
 	{
 		Bounds b = collider.bounds;
 		Gizmos.DrawCube(b.center, collider.bounds.size);

@@ -46,9 +46,8 @@ public class PlayerAnimationAction : Action
         // the step ends immediately.
         if(PersPlayer.get.AnimationController.HasAnimation(animationName))
 		{
-			// Quote props are hidden whenever the animation exists; hideQuoteProps is not checked
-			// here.
-			PersPlayer.get.HideQuoteProps();
+			if(hideQuoteProps)
+				PersPlayer.get.HideQuoteProps();
 		
 			if(blendAnimation)
 			{

@@ -35,8 +35,8 @@ public class TeleportAction : Action
     
     public override float GetExecutionTime(ref Vector3 position)
 	{
-		// The preview position is set to the raw local newPosition, not to the transformed one.
-		position = newPosition;
+		// The preview position is the arrival point, transformed as StartAction and DrawGizmo do.
+		position = owner.TransformPoint(newPosition);
 		return 0;
     }
     
