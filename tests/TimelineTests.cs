@@ -129,6 +129,24 @@ public class TimelineTests : GameTest
 		NoErrors();
 	}
 
+	[Fact]
+	public void ASignalAnActorNoLongerWaitsForLeavesItsNextStepAlone()
+	{
+		EnterMission();
+		NPC runner = Actor("Runner", new Vector3(0, 0, 3));
+		Add<WaitForSignalAction>(runner).signal = "e_go";
+		Add<WalkAction>(runner).points = new Vector3[] { new Vector3(0, 0, 20) };
+		Placeholder.Activate(runner.gameObject);
+		Run(0.1f);
+		MissionManager.get.FireMissionEvent("e_go");
+		Run(1);
+		Vector3 at = runner.transform.position;
+		Assert.True(at.z > 4);
+		MissionManager.get.FireMissionEvent("e_go");
+		Assert.Equal(at, runner.transform.position);
+		NoErrors();
+	}
+
 	static GameObject Thing(string name, Vector3 at)
 	{
 		GameObject go = new GameObject(name);
@@ -441,7 +459,7 @@ public class TimelineTests : GameTest
 	}
 
 	[Fact]
-	public void TimeStepsSlowAndFadeTheTimeAndCarStepsHideAndShowTheCars()
+	public void TimeStepsSlowFadeAndStopTheTimeAndCarStepsHideAndShowTheCars()
 	{
 		EnterMission();
 		GameObject car = Placeholder.Object("Car", typeof(CarDriving));
@@ -463,6 +481,12 @@ public class TimelineTests : GameTest
 		fade.timeFrame = 1;
 		fade.waitForAction = true;
 		Add<ManipulateCarsAction>(keeper).actionType = ManipulateCarsActionType.SHOW;
+		Add<WaitAction>(keeper).time = 2;
+		ManipulateTimeAction stop = Add<ManipulateTimeAction>(keeper);
+		stop.timeScale = 0;
+		stop.timeFrame = 1;
+		stop.waitForAction = true;
+		Add<SendSignalAction>(keeper).signal = "e_stopped";
 		Placeholder.Activate(car, keeper.gameObject);
 
 		Player.Step();
@@ -480,6 +504,10 @@ public class TimelineTests : GameTest
 		Assert.True(carBody.renderer.enabled);
 		Run(0.5f);
 		Assert.True(car.transform.position.x > parked.x + 0.1f);
+		// A fade to a stop ends after its time frame, though the scaled time slows with it.
+		Run(3);
+		Assert.Equal(0, Time.timeScale);
+		Assert.True(Fired("e_stopped"));
 		NoErrors();
 	}
 
