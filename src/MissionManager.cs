@@ -166,12 +166,13 @@ public class MissionManager : MonoBehaviour
 		float next = 1e5f; //nothing more to schedule
 		
 		ArrayList newTimedEvents = new ArrayList ();
+		ArrayList dueEvents = new ArrayList ();
 		
-		// Due events fire in list order; a handler that calls FireTimedMissionEvent adds to the
-		// old list while it is being enumerated.
+		// Due events fire in list order once the list is replaced, so a handler that calls
+		// FireTimedMissionEvent adds to the new list.
 		foreach (TimedEvent e in timedEvents) {
 			if (e.time <= Time.time)
-				FireMissionEvent (e.name);
+				dueEvents.Add (e.name);
 			else {
 				next = Mathf.Min (next, e.time);
 				newTimedEvents.Add (e);
@@ -185,6 +186,9 @@ public class MissionManager : MonoBehaviour
 			// with Time.time 10 wait 2s, then 8s more.
 			Invoke ("DoFireTimedEvents", next - Time.time);
 		}
+		
+		foreach (string name in dueEvents)
+			FireMissionEvent (name);
 	}
 
 	public void FireMissionEvent (string name)

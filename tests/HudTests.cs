@@ -198,6 +198,17 @@ public class HudTests : GameTest
 		Run(1);
 		Assert.True(OverlayGUI.flashMap);
 
+		// A listener of a due timed event schedules the next one; the other due event still fires.
+		int firsts = 0;
+		MissionManager.get.MissionEvent += delegate (object sender, string name) { if (name == "e_first" && ++firsts == 1) MissionManager.get.FireTimedMissionEvent("e_second", 1); };
+		MissionManager.get.FireTimedMissionEvent("e_first", 1);
+		MissionManager.get.FireTimedMissionEvent("e_other", 1);
+		Run(1.5f);
+		Assert.Equal(1, firsts);
+		Assert.True(MissionManager.get.EventFired("e_other"));
+		Run(1);
+		Assert.True(MissionManager.get.EventFired("e_second"));
+
 		// A delayed event waits for the end of the conversation.
 		TalkToSamira();
 		MissionManager.get.FireMissionEventDelayed("e_later");
