@@ -205,6 +205,16 @@ GOTO #start</pre>"));
 	}
 
 	[Fact]
+	public void AScriptWithAnUnreadableArgumentOrConditionStillTalksAndRunsTheRest()
+	{
+		StartMission("The Checkpoint");
+		Talk(Agent("Samira"), Script("Typos", "<h1>start</h1>\n<p> Hello. $</p>\n<h2>On</h2>\n<pre>ANIMATE 3\nGOTO #next IF</pre>\n<h1>next</h1>\n<p> Next. $</p>\n<h2>Bye</h2>\n<pre>END</pre>"));
+		Assert.True(Shown("Hello."));
+		Click("On");
+		Assert.True(Shown("Next."));
+	}
+
+	[Fact]
 	public void QuotesAreTakenIntoTheNotebookAndDeletedThere()
 	{
 		StartMission("The Checkpoint");

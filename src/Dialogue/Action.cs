@@ -239,7 +239,7 @@ namespace Dialogue
 			StringBuilder builder = new StringBuilder();
 			foreach (IScriptCommand command in operands)
 			{
-				builder.Append(command.ToString());
+				builder.Append(command);
 			}
 		}
 		public bool Run(Conversation state) {	

@@ -72,8 +72,8 @@ namespace Dialogue {
 		
 		public override string ToString()
 		{
-			// Throws when predicate is null, as it is after the one-argument constructor.
-			return string.Format("{0}\t\tIF {1}", command.ToString(), predicate.ToString());
+			// A null predicate, as after the one-argument constructor, shows as nothing.
+			return string.Format("{0}\t\tIF {1}", command.ToString(), predicate);
 		}
 	}
 	#endregion
