@@ -114,10 +114,10 @@ public class ArticleHeadline
                     else
                     {
                         Debug.Log(string.Format("Unknown element: {0}:({1},{2})", reader.Name, reader.LineNumber, reader.LinePosition), headlinesSource);
+                        reader.Read();
                     }
-                    // The reader advances here and continue skips the Read at the end of the loop,
-                    // so no node is read twice.
-                    reader.Read();
+                    // Each branch has advanced the reader once (a headline through WriteNode) and
+                    // continue skips the Read at the end of the loop, so no node is read twice.
                     continue;
 
                 case XmlNodeType.Text:

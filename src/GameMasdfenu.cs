@@ -156,12 +156,11 @@ public class GameMasdfenu : MonoBehaviourExt {
 							Debug.LogError ( string.Format("Title is only allowed inside a <Mission> structure. {0}:({1},{2})", missionSource.name, reader.LineNumber, reader.LinePosition), missionSource);
 						else
 							curMission.title = title;
-						reader.Read();
 					}
 					else if(reader.Name == "playMissionButton")
 					{
 						// WriteNode inside XmlNodeToInnerHTML moves the reader past the whole
-						// element, so this branch makes no Read call of its own.
+						// element, so this branch, like title and p, makes no Read call of its own.
 						playMissionButtonText = XmlNodeToInnerHTML(reader);
 					}
 					else if(reader.Name == "p")
@@ -171,7 +170,6 @@ public class GameMasdfenu : MonoBehaviourExt {
 							Debug.LogError ( string.Format("Title is only allowed inside a <Mission> structure. {0}:({1},{2})", missionSource.name, reader.LineNumber, reader.LinePosition), missionSource);
 						else
 							curMission.description += "<p>" + text + "</p>";
-						reader.Read();
 					}
 					else if(reader.Name == "missionlist")
 					{

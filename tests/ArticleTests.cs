@@ -56,6 +56,18 @@ public class ArticleTests : GameTest
 	}
 
 	[Fact]
+	public void AHeadlineListWithoutSpacesBetweenItsElementsGivesEveryHeadline()
+	{
+		StartMission("The Checkpoint");
+		ArticleHeadline.SetSourceScript(UtilityTests.Text("HeadlineList", "<headlinelist><mission id=\"Embedded\"><headline>E1</headline><headline>E2</headline><headline>E3</headline></mission>"
+			+ "<mission id=\"Checkpoint\"><headline>C1</headline><headline>C2</headline><headline>C3</headline></mission></headlinelist>"));
+		MissionManager.get.FireMissionEvent("e_article");
+		Run(3.5f);
+		Click("HEADLINE");
+		Assert.True(OnScreen("C1") && OnScreen("C2") && OnScreen("C3"));
+	}
+
+	[Fact]
 	public void TheSubmittedArticleIsScoredDebriefedAndTheExtroLeadsBackToTheMainMenu()
 	{
 		StartMission("The Checkpoint");

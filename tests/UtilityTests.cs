@@ -44,7 +44,8 @@ public class UtilityTests : GameTest
 		Run(0.1f);
 	}
 
-	const string MissionSource = "<missionlist>\n<mission id=\"Checkpoint\">\n<title>The Checkpoint</title>\n<p>Every morning the queue.</p>\n</mission>\n"
+	// The first mission is written without spaces between its elements, the second with them.
+	const string MissionSource = "<missionlist>\n<mission id=\"Checkpoint\"><title>The Checkpoint</title><p>Every morning the queue.</p><p>Then the gate.</p></mission>\n"
 		+ "<mission id=\"Martyr\">\n<title>The <b>Martyr</b></title>\n<p>A funeral.</p>\n</mission>\n<playMissionButton>Begin</playMissionButton>\n</missionlist>\n";
 
 	[Fact]
@@ -86,7 +87,7 @@ public class UtilityTests : GameTest
 
 		Follow(Page("MissionList"), "The Checkpoint");
 		HTMLTexture info = Page("MissionInfo");
-		Assert.Contains("<p>Every morning the queue.</p>", info.html);
+		Assert.Contains("<p>Every morning the queue.</p><p>Then the gate.</p>", info.html);
 		Assert.Equal(Vector3.zero, GameObject.Find("MissionInfo").transform.position);
 
 		Follow(info, "Begin");
