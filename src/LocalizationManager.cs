@@ -104,6 +104,7 @@ public class LocalizationManager : MonoBehaviour
             stringTable = newStringTable;
             Local.LoadLanguage(newStringTable);
         }else{
+            stringTable = defaultStringTable;
             Local.LoadLanguage(defaultStringTable);
             Debug.LogWarning("Couldn't find stringTable ("+language+FindPath(defaultStringTable)+"), using default");
         }
@@ -192,6 +193,13 @@ public class LocalizationManager : MonoBehaviour
         for(int i = 0; i<scripts.Length; i++){
             if(scripts[i] == script)
                 return scriptPaths[i];
+        }
+        // A script already swapped for another language's is found by the path it was loaded from.
+        for(int i = 0; i<scripts.Length; i++){
+            foreach(string l in validLanguages){
+                if(Resources.Load(l+scriptPaths[i], typeof(Script)) == script)
+                    return scriptPaths[i];
+            }
         }
         Debug.LogWarning(script.name + " not found.");
         return "";

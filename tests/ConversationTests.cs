@@ -298,5 +298,13 @@ GOTO #start</pre>"));
 		Run(0.5f);
 		Assert.Equal("Checkpoint", Agent("Samira").dialogue.name);
 		Assert.Contains("I am Samira", Agent("Samira").dialogue.text);
+
+		// Switching the language twice with the agents in place: the talk follows each switch.
+		Script danishAgain = UtilityTests.Text("Checkpoint", danish.text);
+		Resources.Register("Danish/Conversations/Checkpoint", danishAgain);
+		LocalizationManager.language = "Danish";
+		Assert.Same(danishAgain, Agent("Samira").dialogue);
+		LocalizationManager.language = "English";
+		Assert.Contains("I am Samira", Agent("Samira").dialogue.text);
 	}
 }
