@@ -205,6 +205,43 @@ GOTO #start</pre>"));
 	}
 
 	[Fact]
+	public void TheVariableFormsOfEmotionTalkerAndPassUseTheNameTheVariableHolds()
+	{
+		StartMission("The Checkpoint");
+		ConversationAgent samira = Agent("Samira");
+		ConversationAgent rami = AddAgent("Rami", Script("Rami", @"
+<h1>start</h1>
+<p> I am Rami. $</p>
+<h2>Who is next?</h2>
+<pre>SET who, #samira
+CHANGE_TALKER who
+GOTO #next</pre>
+<h1>next</h1>
+<p> Talker changed. $</p>
+<h2>Bye</h2>
+<pre>END</pre>"), new Vector3(-2, 0, 1));
+		Talk(samira, Script("Vars", @"
+<h1>start</h1>
+<p> Hello. $</p>
+<h2>Sad</h2>
+<pre>SET mood, #sad
+EMOTION mood
+GOTO #start</pre>
+<h2>Pass</h2>
+<pre>SET partner, #rami
+PASS_CONVERSATION partner</pre>"));
+		Click("Sad");
+		Assert.True(samira.GetComponentInChildren(typeof(Animation)).animation["Sadness"].enabled);
+		Click("Pass");
+		for (int i = 0; i < 50 && ConversationManager.get.npc != rami; i++) Run(0.1f);
+		Run(0.2f);
+		Assert.True(Shown("I am Rami."));
+		Click("Who is next?");
+		Assert.Equal(samira, ConversationManager.get.npc);
+		Assert.True(Shown("Talker changed."));
+	}
+
+	[Fact]
 	public void AScriptWithAnUnreadableArgumentOrConditionStillTalksAndRunsTheRest()
 	{
 		StartMission("The Checkpoint");

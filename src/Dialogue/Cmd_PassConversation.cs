@@ -35,14 +35,16 @@ public class Cmd_CHANGE_TALKER_var : IScriptCommand
 	private string varName;
 	public Cmd_CHANGE_TALKER_var(string v)
 	{
-		// Stored raw and never resolved through state.variables.
-		varName = v;
+		varName = Utilities.FormatVarName(v);
 	}
 	
 	public bool Run(Conversation state)
 	{
-		// Uses the name given in the script directly, the same as Cmd_CHANGE_TALKER.
-		state.ChangeTalker(varName);
+		// Uses the talker name that the variable holds.
+		if (state.variables[varName] is string)
+			state.ChangeTalker(state.variables[varName] as string);
+		else
+			Debug.LogWarning(string.Format("No talker name stored in variable '{0}'. Did you mean CHANGE_TALKER #{0} instead?", varName));
 		
 		return true;
 		
@@ -87,14 +89,16 @@ public class Cmd_PASS_CONVERSATION_var : IScriptCommand
 	private string varName;
 	public Cmd_PASS_CONVERSATION_var(string v)
 	{
-		// Not formatted and not looked up; the text is handed on as it is.
-		varName = v;
+		varName = Utilities.FormatVarName(v);
 	}
 	
 	public bool Run(Conversation state)
 	{
-		// Passes the raw name, the same as the constant form.
-		state.PassConversation(varName);
+		// Passes the conversation to the talker name that the variable holds.
+		if (state.variables[varName] is string)
+			state.PassConversation(state.variables[varName] as string);
+		else
+			Debug.LogWarning(string.Format("No talker name stored in variable '{0}'. Did you mean PASS_CONVERSATION #{0} instead?", varName));
 		
 		return true;
 		

@@ -37,16 +37,16 @@ public class Cmd_EMOTION_var : IScriptCommand
 	private string varName;
 	public Cmd_EMOTION_var(string v)
 	{
-		// Unlike the other _var commands, this name is not run through FormatVarName and is not
-		// looked up as a variable.
-		varName = v;
+		varName = Utilities.FormatVarName(v);
 	}
 	
 	public bool Run(Conversation state)
 	{
-		// Passes the variable's name itself, not its stored value, so it behaves like the constant
-		// form.
-		state.PlayEmotion(varName);
+		// Plays the emotion whose name the variable holds.
+		if (state.variables[varName] is string)
+			state.PlayEmotion(state.variables[varName] as string);
+		else
+			Debug.LogWarning(string.Format("No emotion name stored in variable '{0}'. Did you mean EMOTION #{0} instead?", varName));
 		
 		return true;
 		

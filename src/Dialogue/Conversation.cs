@@ -70,7 +70,8 @@ namespace Dialogue {
 
       ConversationAgent relevantNPC = FindConversationAgent(npcName);
 
-      relevantNPC.InitiateConversation();
+      if (relevantNPC)
+        relevantNPC.InitiateConversation();
     }
 
     private ConversationAgent FindConversationAgent(string npcName) {
