@@ -278,8 +278,8 @@ public class OverlayGUI : GUIBehaviour
 				if(GUILayout.ActionButton(Local.GUI["HELP"], menuCaption))
 				{
 					PersPlayer.get.Disabled = true;
-					// The game is paused while help is open; CloseHelp switches back to PLAYING
-					// but does not reset timeScale.
+					// The game is paused while help is open; CloseHelp switches back to PLAYING,
+					// which sets timeScale back to 1.
 					Time.timeScale = 0.0f;
 					MissionManager.gameMode = GameMode.BACKGROUND;
 					

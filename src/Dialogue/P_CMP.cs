@@ -82,9 +82,9 @@ namespace Dialogue {
       }
     } catch(System.ArgumentException) { 
       UnityEngine.Debug.LogError("THREW!"); 
-      // On failure the result is the opposite of negate: EQ, LT and GT give true while NE, LE and
-      // GE give false.
-      return !negate;
+      // Values of different types fail the sign test: EQ, LT and GT give false while NE, LE and
+      // GE give true.
+      return negate;
     }
     // Only the sign of the result is used, so CompareTo returning 5 or 1 counts the same. Example:
     // GE with 3 vs 5 gives sign -1, which equals compareType -1, so the result is negate's value
