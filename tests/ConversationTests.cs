@@ -205,6 +205,53 @@ GOTO #start</pre>"));
 	}
 
 	[Fact]
+	public void TheVariableFormsOfEmotionTalkerAndPassUseTheNameTheVariableHolds()
+	{
+		StartMission("The Checkpoint");
+		ConversationAgent samira = Agent("Samira");
+		ConversationAgent rami = AddAgent("Rami", Script("Rami", @"
+<h1>start</h1>
+<p> I am Rami. $</p>
+<h2>Who is next?</h2>
+<pre>SET who, #samira
+CHANGE_TALKER who
+GOTO #next</pre>
+<h1>next</h1>
+<p> Talker changed. $</p>
+<h2>Bye</h2>
+<pre>END</pre>"), new Vector3(-2, 0, 1));
+		Talk(samira, Script("Vars", @"
+<h1>start</h1>
+<p> Hello. $</p>
+<h2>Sad</h2>
+<pre>SET mood, #sad
+EMOTION mood
+GOTO #start</pre>
+<h2>Pass</h2>
+<pre>SET partner, #rami
+PASS_CONVERSATION partner</pre>"));
+		Click("Sad");
+		Assert.True(samira.GetComponentInChildren(typeof(Animation)).animation["Sadness"].enabled);
+		Click("Pass");
+		for (int i = 0; i < 50 && ConversationManager.get.npc != rami; i++) Run(0.1f);
+		Run(0.2f);
+		Assert.True(Shown("I am Rami."));
+		Click("Who is next?");
+		Assert.Equal(samira, ConversationManager.get.npc);
+		Assert.True(Shown("Talker changed."));
+	}
+
+	[Fact]
+	public void AScriptWithAnUnreadableArgumentOrConditionStillTalksAndRunsTheRest()
+	{
+		StartMission("The Checkpoint");
+		Talk(Agent("Samira"), Script("Typos", "<h1>start</h1>\n<p> Hello. $</p>\n<h2>On</h2>\n<pre>ANIMATE 3\nGOTO #next IF</pre>\n<h1>next</h1>\n<p> Next. $</p>\n<h2>Bye</h2>\n<pre>END</pre>"));
+		Assert.True(Shown("Hello."));
+		Click("On");
+		Assert.True(Shown("Next."));
+	}
+
+	[Fact]
 	public void QuotesAreTakenIntoTheNotebookAndDeletedThere()
 	{
 		StartMission("The Checkpoint");
@@ -287,6 +334,14 @@ GOTO #start</pre>"));
 		Click("Mission starten");
 		Run(0.5f);
 		Assert.Equal("Checkpoint", Agent("Samira").dialogue.name);
+		Assert.Contains("I am Samira", Agent("Samira").dialogue.text);
+
+		// Switching the language twice with the agents in place: the talk follows each switch.
+		Script danishAgain = UtilityTests.Text("Checkpoint", danish.text);
+		Resources.Register("Danish/Conversations/Checkpoint", danishAgain);
+		LocalizationManager.language = "Danish";
+		Assert.Same(danishAgain, Agent("Samira").dialogue);
+		LocalizationManager.language = "English";
 		Assert.Contains("I am Samira", Agent("Samira").dialogue.text);
 	}
 }
