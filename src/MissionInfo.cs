@@ -37,7 +37,8 @@ public class MissionInfo
 	}
 	
 	/// <summary>
-	/// Every branch must advance the reader, or the loop would never end on that node.
+	/// Every branch must advance the reader, or the loop would never end on that node; an element
+	/// read through XmlNodeToInnerHTML is already passed, with no Read of its own.
 	/// </summary>
 	static void ParseStream(System.IO.Stream s)
 	{
@@ -87,7 +88,6 @@ public class MissionInfo
 							Debug.LogError ( string.Format("Title is only allowed inside a <Mission> structure. {0}:({1},{2})", missionSource.name, reader.LineNumber, reader.LinePosition), missionSource);
 						else
 							curMission.title = title;
-						reader.Read();
 					}
 					else if(reader.Name == "p")
 					{
@@ -96,7 +96,6 @@ public class MissionInfo
 							Debug.LogError ( string.Format("Description is only allowed inside a <Mission> structure. {0}:({1},{2})", missionSource.name, reader.LineNumber, reader.LinePosition), missionSource);
 						else
 							curMission.description += text;
-						reader.Read();
 					}
 					else if(reader.Name == "extro1")
 					{
@@ -105,7 +104,6 @@ public class MissionInfo
 							Debug.LogError ( string.Format("Extro1 is only allowed inside a <Mission> structure. {0}:({1},{2})", missionSource.name, reader.LineNumber, reader.LinePosition), missionSource);
 						else
 							curMission.extro1 += text;
-						reader.Read();
 					}
 					else if(reader.Name == "extro2")
 					{
@@ -114,7 +112,6 @@ public class MissionInfo
 							Debug.LogError ( string.Format("Extro2 is only allowed inside a <Mission> structure. {0}:({1},{2})", missionSource.name, reader.LineNumber, reader.LinePosition), missionSource);
 						else
 							curMission.extro2 += text;
-						reader.Read();
 					}
 					else if(reader.Name == "israeliDebrief")
 					{
@@ -123,7 +120,6 @@ public class MissionInfo
 							Debug.LogError ( string.Format("israeliDebrief is only allowed inside a <Mission> structure. {0}:({1},{2})", missionSource.name, reader.LineNumber, reader.LinePosition), missionSource);
 						else
 							AddTextString(text, ref curMission.israeliDebrief);
-						reader.Read();
 					}
 					else if(reader.Name == "neutralDebrief")
 					{
@@ -132,7 +128,6 @@ public class MissionInfo
 							Debug.LogError ( string.Format("neutralDebrief is only allowed inside a <Mission> structure. {0}:({1},{2})", missionSource.name, reader.LineNumber, reader.LinePosition), missionSource);
 						else
 							AddTextString(text, ref curMission.neutralDebrief);
-						reader.Read();
 					}
 					else if(reader.Name == "palestinianDebrief")
 					{
@@ -141,7 +136,6 @@ public class MissionInfo
 							Debug.LogError ( string.Format("palestinianDebrief is only allowed inside a <Mission> structure. {0}:({1},{2})", missionSource.name, reader.LineNumber, reader.LinePosition), missionSource);
 						else
 							AddTextString(text, ref curMission.palestinianDebrief);
-						reader.Read();
 					}
 					else if(reader.Name == "missionlist")
 					{

@@ -85,6 +85,18 @@ public class MenuTests : GameTest
 	}
 
 	[Fact]
+	public void AMissionListWithoutSpacesBetweenItsElementsGivesEveryMissionAndText()
+	{
+		MissionInfo.SetSourceScript(UtilityTests.Text("MissionList", "<missionlist><mission id=\"Checkpoint\"><title>The Checkpoint</title><p>A</p><p>B</p>"
+			+ "<extro1>X</extro1><israeliDebrief>I</israeliDebrief><israeliDebrief>J</israeliDebrief></mission><mission id=\"Martyr\"><title>M</title></mission></missionlist>"));
+		MissionInfo checkpoint = (MissionInfo)MissionInfo.missions[0];
+		Assert.Equal(2, MissionInfo.missions.Count);
+		Assert.Equal("The Checkpoint AB X", checkpoint.title + " " + checkpoint.description + " " + checkpoint.extro1);
+		Assert.Equal(new[] { "I", "J" }, checkpoint.israeliDebrief);
+		Assert.Equal("M", ((MissionInfo)MissionInfo.missions[1]).title);
+	}
+
+	[Fact]
 	public void AMissionIsCreatedChosenAndStartedWithTheMouse()
 	{
 		StartAtMenu();
