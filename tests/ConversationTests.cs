@@ -245,7 +245,7 @@ PASS_CONVERSATION partner</pre>"));
 	public void AScriptWithAnUnreadableArgumentOrConditionStillTalksAndRunsTheRest()
 	{
 		StartMission("The Checkpoint");
-		Talk(Agent("Samira"), Script("Typos", "<h1>start</h1>\n<p> Hello. $</p>\n<h2>On</h2>\n<pre>ANIMATE 3\nGOTO #next IF</pre>\n<h1>next</h1>\n<p> Next. $</p>\n<h2>Bye</h2>\n<pre>END</pre>"));
+		Talk(Agent("Samira"), Script("Typos", "<h1>start</h1>\n<p> Hello. $</p>\n<h2>On</h2>\n<pre>ANIMATE 3\nGOTO #next IF</pre>\n<h2>Not</h2>\n<pre>GOTO #next IF NOT</pre>\n<h1>next</h1>\n<p> Next. $</p>\n<h2>Bye</h2>\n<pre>END</pre>"));
 		Assert.True(Shown("Hello."));
 		Click("On");
 		Assert.True(Shown("Next."));

@@ -373,7 +373,8 @@ namespace Dialogue
 		
 		protected IScriptCommand ParsePNot(IScriptCommand command, Token initialToken) {
 			IScriptCommand p1 = ParsePExpression(command, initialToken);
-			return new P_NOT(p1);
+			// An unreadable inner predicate leaves the whole predicate unread, as without the NOT.
+			return p1 == null ? null : new P_NOT(p1);
 		}
 		
 		/// <summary>
