@@ -116,21 +116,19 @@ public class ConversationTests : GameTest
 		NoErrors();
 	}
 
+	/// Rami, beside Samira: his first reply runs the given talker change, then shows "Talker changed.".
+	static ConversationAgent AddRami(string changeTalker)
+	{
+		return AddAgent("Rami", Script("Rami", "<h1>start</h1>\n<p> I am Rami. $</p>\n<h2>Who is next?</h2>\n<pre>" + changeTalker
+			+ "\nGOTO #next</pre>\n<h1>next</h1>\n<p> Talker changed. $</p>\n<h2>Bye</h2>\n<pre>END</pre>"), new Vector3(-2, 0, 1));
+	}
+
 	[Fact]
 	public void TheScriptCommandsAndConditionsHoldInATalk()
 	{
 		StartMission("The Checkpoint");
 		ConversationAgent samira = Agent("Samira");
-		ConversationAgent rami = AddAgent("Rami", Script("Rami", @"
-<h1>start</h1>
-<p> I am Rami. $</p>
-<h2>Who is next?</h2>
-<pre>CHANGE_TALKER #samira
-GOTO #next</pre>
-<h1>next</h1>
-<p> Talker changed. $</p>
-<h2>Bye</h2>
-<pre>END</pre>"), new Vector3(-2, 0, 1));
+		ConversationAgent rami = AddRami("CHANGE_TALKER #samira");
 		Talk(samira, Script("Rules", @"
 <h1>start</h1>
 <p>@IF NOT SEEN: First visit.</p>
@@ -209,17 +207,7 @@ GOTO #start</pre>"));
 	{
 		StartMission("The Checkpoint");
 		ConversationAgent samira = Agent("Samira");
-		ConversationAgent rami = AddAgent("Rami", Script("Rami", @"
-<h1>start</h1>
-<p> I am Rami. $</p>
-<h2>Who is next?</h2>
-<pre>SET who, #samira
-CHANGE_TALKER who
-GOTO #next</pre>
-<h1>next</h1>
-<p> Talker changed. $</p>
-<h2>Bye</h2>
-<pre>END</pre>"), new Vector3(-2, 0, 1));
+		ConversationAgent rami = AddRami("SET who, #samira\nCHANGE_TALKER who");
 		Talk(samira, Script("Vars", @"
 <h1>start</h1>
 <p> Hello. $</p>
