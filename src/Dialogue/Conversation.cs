@@ -104,7 +104,7 @@ namespace Dialogue {
     public IEnumerator Run() {
       Card card;
       // A missing card name stops the run with a warning instead of throwing.
-      while ((string)next != "") {
+      while (next != "") {
         card = cards[next] as Card;
         if (card == null) {
           Debug.LogWarning(string.Format("No card named {0}", next));
@@ -170,7 +170,7 @@ namespace Dialogue {
             replies = new ArrayList();
             cardName = ParseH1(reader);
             // Only the first h1 in the script becomes the start card used by Rewind.
-            if ((string)firstCard == "") {
+            if (firstCard == "") {
               firstCard = cardName;
             }
           }

@@ -75,7 +75,7 @@ namespace Dialogue {
       { 
         // Mixed types such as a float against a string make CompareTo throw ArgumentException,
         // handled below.
-        result=((System.IComparable)val1).CompareTo((System.IComparable)val2);
+        result=((System.IComparable)val1).CompareTo(val2);
       } else 
       {
         result=val1.ToString().CompareTo(val2.ToString());
@@ -89,7 +89,7 @@ namespace Dialogue {
     // Only the sign of the result is used, so CompareTo returning 5 or 1 counts the same. Example:
     // GE with 3 vs 5 gives sign -1, which equals compareType -1, so the result is negate's value
     // false.
-    return ((int)System.Math.Sign(result)!=compareType)?negate:!negate;
+    return (System.Math.Sign(result)!=compareType)?negate:!negate;
   }  
 }
 
