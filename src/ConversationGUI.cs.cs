@@ -69,7 +69,7 @@ public class ConversationGUI : GUIBehaviour
 				
 				// A quote can be taken only if the card has one, the player does not own it yet,
 				// and fewer than 5 quotes are held.
-				bool canReceiveQuote = (ConversationManager.@get.GetCard.quote != null && !QuoteManager.@get.HasQuote(ConversationManager.@get.GetCard.quote) && QuoteManager.@get.currentQuoteNumber < 5);
+				bool canReceiveQuote = (ConversationManager.@get.GetCard.quote != null && !QuoteManager.@get.HasQuote(ConversationManager.@get.GetCard.quote) && QuoteManager.@get.currentQuoteNumber < Utilities.maxQuotes);
 				
 				if (ConversationManager.@get.GetCard.quote != null && ConversationManager.@get.GetCard.quote .quote != "")
 				{
@@ -80,7 +80,7 @@ public class ConversationGUI : GUIBehaviour
 					{
 						GUI.skin.button.normal.textColor = OverlayGUI.flashingColor;
 					}
-					if ( GUILayout.ActionButton( Local.STR["Quote"] + string.Format(" ({0}/{1})",QuoteManager.@get.currentQuoteNumber,5), (canReceiveQuote ? "Button" : "DisabledButton"),GUILayout.MinWidth(180)) )
+					if ( GUILayout.ActionButton( Local.STR["Quote"] + string.Format(" ({0}/{1})",QuoteManager.@get.currentQuoteNumber,Utilities.maxQuotes), (canReceiveQuote ? "Button" : "DisabledButton"),GUILayout.MinWidth(180)) )
 					{
 						if (canReceiveQuote)
 						{

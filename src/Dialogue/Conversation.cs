@@ -300,11 +300,11 @@ namespace Dialogue {
       if (var.IndexOf("_trust") != -1) {
         // cap trusts at 5 and -5
         if (value is float) {
-          if ((float)value > 5) {
-            value = 5f;
+          if ((float)value > Utilities.maxTrust) {
+            value = Utilities.maxTrust;
           }
-          else if ((float)value < -5) {
-            value = -5f;
+          else if ((float)value < Utilities.minTrust) {
+            value = Utilities.minTrust;
           }
         }
       }
