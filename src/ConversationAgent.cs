@@ -238,9 +238,7 @@ public class ConversationAgent : NPC {
 
   void VerifySpriteName() {
     Hashtable availableNames = new Hashtable();
-    SpriteManagerMesh spriteManager;
-    foreach (SpriteManagerMesh spriteManagerI in FindObjectsOfType(typeof(SpriteManagerMesh))) {
-      spriteManager = spriteManagerI as SpriteManagerMesh;
+    foreach (SpriteManagerMesh spriteManager in FindObjectsOfType(typeof(SpriteManagerMesh))) {
       if (spriteManager.spriteName == spriteName) {
         return;
       }

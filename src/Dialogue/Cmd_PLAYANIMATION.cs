@@ -46,8 +46,7 @@ namespace Dialogue {
 			// Determine if the variable contains a string
 			if (state.variables[varName] is string)
 			{
-				string anim = state.variables[varName] as string;
-				state.PlayAnimation(anim);
+				state.PlayAnimation(state.variables[varName] as string);
 			}
 			else
 				Debug.LogWarning(string.Format("No animation name stored in variable '{0}'. Did you mean ANIMATE #{0} instead?", varName));

@@ -293,8 +293,7 @@ namespace Dialogue {
     public void AssignVariable(string var, object value) {
       // get around XSLT's pain in the ass impersistence of int
       if (value is int) {
-        int n = (int)value;
-        value = (float)n;
+        value = (float)(int)value;
       }
       // Any name containing "_trust" is clamped to the range -5 to 5, e.g. 7 is stored as 5.
       if (var.IndexOf("_trust") != -1) {
