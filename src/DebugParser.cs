@@ -17,17 +17,17 @@ public class DebugParser : MonoBehaviourExt {
 		parser = new Dialogue.Conversation(theDialogue, null);
 		// Each step of the conversation waits for a clicked reply before advancing.
 		for (IEnumerator ienum=parser.Run(); ienum.MoveNext(); ) {
-			var g = ienum.Current as Dialogue.Card;
+			var card = ienum.Current as Dialogue.Card;
 			string links = "";
-			for (int i = 0; i < g.replies.Length; i++)
-				links += "<h2><a href='" + URLForMessage("ReplyClicked", i.ToString()) + "'>" + g.replies[i] + "</a></h2> ";
+			for (int i = 0; i < card.replies.Length; i++)
+				links += "<h2><a href='" + URLForMessage("ReplyClicked", i.ToString()) + "'>" + card.replies[i] + "</a></h2> ";
 			Hashtable data = new Hashtable();
-			data["question"] = g.question;
+			data["question"] = card.question;
 			data["replies"] = links;
 			gt.html = tp.Run(data);
 			yield return StartCoroutine("WaitForReply");
 			if (got_reply>-1)
-				g.SelectReply(got_reply);
+				card.SelectReply(got_reply);
 		}
 		gt.html = "";
 	}
