@@ -99,8 +99,9 @@ namespace Dialogue
 		
 		/// <summary>
 		/// Splits on '$'. Six parts give a quote with three ints, seven parts add one more string
-		/// field, and two parts (a single '$') give an empty quote. Any other count is only warned
-		/// about. The text from the first '$' to the last one it counts is cut out of s.
+		/// field, two parts (a single '$') give an empty quote, and one part (no '$') a generic quote.
+		/// Any other count is only warned about. The text from the first '$' to the last one it
+		/// counts is cut out of s.
 		/// </summary>
 		void GenerateQuote (ref string s)
 		{

@@ -87,8 +87,8 @@ namespace Dialogue {
       return negate;
     }
     // Only the sign of the result is used, so CompareTo returning 5 or 1 counts the same. Example:
-    // GE with 3 vs 5 gives sign -1, which equals compareType -1, so the result is negate's value
-    // false.
+    // GE with 3 vs 5 gives sign -1, which equals compareType -1, so the result is !negate, which
+    // is false.
     return (System.Math.Sign(result)!=compareType)?negate:!negate;
   }  
 }
