@@ -104,7 +104,7 @@ namespace Dialogue {
     public IEnumerator Run() {
       Card card;
       // A missing card name stops the run with a warning instead of throwing.
-      while ((string)next != "") {
+      while (next != "") {
         card = cards[next] as Card;
         if (card == null) {
           Debug.LogWarning(string.Format("No card named {0}", next));
@@ -170,7 +170,7 @@ namespace Dialogue {
             replies = new ArrayList();
             cardName = ParseH1(reader);
             // Only the first h1 in the script becomes the start card used by Rewind.
-            if ((string)firstCard == "") {
+            if (firstCard == "") {
               firstCard = cardName;
             }
           }
@@ -293,18 +293,17 @@ namespace Dialogue {
     public void AssignVariable(string var, object value) {
       // get around XSLT's pain in the ass impersistence of int
       if (value is int) {
-        int n = (int)value;
-        value = (float)n;
+        value = (float)(int)value;
       }
       // Any name containing "_trust" is clamped to the range -5 to 5, e.g. 7 is stored as 5.
       if (var.IndexOf("_trust") != -1) {
         // cap trusts at 5 and -5
         if (value is float) {
-          if ((float)value > 5) {
-            value = 5f;
+          if ((float)value > Utilities.maxTrust) {
+            value = Utilities.maxTrust;
           }
-          else if ((float)value < -5) {
-            value = -5f;
+          else if ((float)value < Utilities.minTrust) {
+            value = Utilities.minTrust;
           }
         }
       }
