@@ -355,8 +355,6 @@ public class DialogueCamera : GUIBehaviour
 	
 	private static bool isAvailable = false;
 	private static bool mirror;
-
-	private static int asdf = 0;
 	
 	/// <summary>
 	/// Walks validateSequence until an enabled angle is found. After a full cycle back to the start,
