@@ -554,10 +554,10 @@ public class PersCamera : MonoBehaviour
 		
 		if(followGroundHeight){
 			// distance from the bottom of the screen at the player height,
-			float screenHeight1 = Vector3.Magnitude(PersPlayer.get.transform.position - m_CenterView) / Mathf.Tan(camera.fieldOfView * Mathf.Deg2Rad);
+			float screenHeight = Vector3.Magnitude(PersPlayer.get.transform.position - m_CenterView) / Mathf.Tan(camera.fieldOfView * Mathf.Deg2Rad);
 			// Eases terrainZoom towards the player's distance from the view centre divided by
 			// tan(fov), at a rate of 3.6 per second.
-			terrainZoom = Mathf.Lerp( terrainZoom, screenHeight1, kZoomSpeed * Time.deltaTime * 2);
+			terrainZoom = Mathf.Lerp( terrainZoom, screenHeight, kZoomSpeed * Time.deltaTime * 2);
 		}
 		
 		
@@ -607,9 +607,7 @@ public class PersCamera : MonoBehaviour
 	/// </summary>
 	public void FadeOut()
 	{
-		float fadeTime = 2f;
-		Color fade = new Color(0f, 0f, 0f, 0f);
-		FadeOut(fadeTime, fade);
+		FadeOut(2f, new Color(0f, 0f, 0f, 0f));
 	}
 
 	/// <summary>
@@ -618,9 +616,7 @@ public class PersCamera : MonoBehaviour
 	/// <param name="fadeTime">Number of seconds for screen to fade.</param>
 	public void FadeOut(float fadeTime)
 	{
-		float fade = fadeTime;
-		Color blackScreen = new Color(0f, 0f, 0f, 0f);
-		FadeOut(fade, blackScreen);
+		FadeOut(fadeTime, new Color(0f, 0f, 0f, 0f));
 	}
 
 	/// <summary>
