@@ -111,7 +111,7 @@ public class CameraAction : WaitAction
         // source.
         Vector3 posOffset = SmoothRandom.GetVector3(kShakeSpeed, 0) - new Vector3(0.35f,0.35f,0.35f);
         Vector3 rotOffset = SmoothRandom.GetVector3(kShakeSpeed, positionShake) - new Vector3(0.35f,0.35f,0.35f);
-        rotOffset.z = 1f / 0.3f;
+        rotOffset.z = 1f / rotationShake;
         
         target.position = sourcePosition + posOffset * positionShake;
         // Rotation is taken from the source only; rotOffset is computed but not applied.
