@@ -70,16 +70,16 @@ public class CubeLightRenderer : MonoBehaviour {
 		LightSettings settings = this.settings [current];
 
 		Component[] components = settings.lights.transform.GetComponentsInChildren (typeof(Light));
-		float grayscaleI = 0.0f;
-		Light firstLight = null;
+		float maxGrayscale = 0.0f;
+		Light brightestLight = null;
 
 		foreach (Light light in components) {
-			if (light.color.grayscale > grayscaleI) {
-				firstLight = light;
-				grayscaleI = light.color.grayscale;
+			if (light.color.grayscale > maxGrayscale) {
+				brightestLight = light;
+				maxGrayscale = light.color.grayscale;
 			}
 		}
-		return firstLight;
+		return brightestLight;
 	}
 
 	private void RenderLightmaps(bool forReal) {
