@@ -50,7 +50,7 @@ public class VisibilityManager : MonoBehaviour
 			RaycastHit hit;
 			// Only layer 9 is tested, and the loop recasts from just past each hit until nothing
 			// is left between player and camera.
-			while( Physics.Raycast(origin, direction, out hit, distance, (1 << 9) ) )
+			while( Physics.Raycast(origin, direction, out hit, distance, (1 << Utilities.buildingLayer) ) )
 	    	{			
 			    
 				Transform t = hit.transform;
