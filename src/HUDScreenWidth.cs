@@ -20,7 +20,7 @@ public class HUDScreenWidth : MonoBehaviour {
             cam = transform.parent.camera;
         }
 
-        float ratio = (float)(cam.pixelWidth) / (float)(cam.pixelHeight);
+        float ratio = cam.pixelWidth / cam.pixelHeight;
         pos.x = pos.x / 1.33f * (ratio);
         transform.localPosition = pos;
     }
