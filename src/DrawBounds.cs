@@ -7,8 +7,8 @@ public class DrawBounds : MonoBehaviour
 	void OnDrawGizmos() { 
 		// mesh chooses between mesh bounds and renderer bounds from Utilities.
 		Bounds b = !mesh ? 
-				b = Utilities.GetRendererBounds (gameObject) : 
-				b = Utilities.GetMeshBounds (gameObject);
+				Utilities.GetRendererBounds (gameObject) : 
+				Utilities.GetMeshBounds (gameObject);
 		
 		Gizmos.DrawWireCube (b.center, b.size); 
 	}
@@ -17,8 +17,8 @@ public class DrawBounds : MonoBehaviour
 	void PrintBoundsInfo() { 
 		// Same bounds choice as the gizmo, logged as center then size.
 		Bounds b = !mesh ? 
-				b = Utilities.GetRendererBounds (gameObject) : 
-				b = Utilities.GetMeshBounds (gameObject);
+				Utilities.GetRendererBounds (gameObject) : 
+				Utilities.GetMeshBounds (gameObject);
 		
 		Debug.Log (b.center + " " + b.size); 
 	}
