@@ -7,7 +7,7 @@ public class FindCubes : MonoBehaviour {
 	/// triggers.
 	/// </summary>
 	[ContextMenu("Show all cube triggers")]
-	private void  Deb () {
+	private void  ShowCubeTriggers () {
 		foreach (BoxCollider trigBox in FindObjectsOfType(typeof(BoxCollider))) {
 			if (trigBox.isTrigger) {
 				// Passing the collider as context lets a click on the log entry select it in the

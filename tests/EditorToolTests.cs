@@ -107,7 +107,7 @@ public class EditorToolTests : GameTest
 		GameObject zone = new GameObject("Zone");
 		((BoxCollider)zone.AddComponent(typeof(BoxCollider))).isTrigger = true;
 		new GameObject("Wall").AddComponent(typeof(BoxCollider));
-		Call(zone.AddComponent(typeof(FindCubes)), "Deb");
+		Call(zone.AddComponent(typeof(FindCubes)), "ShowCubeTriggers");
 		Assert.Contains("Zone", Debug.messages);
 		Assert.DoesNotContain("Wall", Debug.messages);
 		NoErrors();
