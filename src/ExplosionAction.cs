@@ -43,7 +43,7 @@ public class ExplosionAction : Action
 	public bool wakeLatentRigidBodies;
 	
 	/// <summary>
-	/// Keyed by object but never read in the code shown; ExplodeObjectsDelayed replaces it with an
+	/// Keyed by object but never read; ExplodeObjectsDelayed replaces it with an
 	/// empty table on each explosion.
 	/// </summary>
 	private Hashtable objectToColliders;
