@@ -48,7 +48,7 @@ public class _CaptureMovie : MonoBehaviour
      shift++;
     }
     Directory.CreateDirectory(realFolder);
-    Debug.Log(("Created "+realFolder));
+    Debug.Log("Created "+realFolder);
     frameNo = 0;
     capturing = true;
   }
