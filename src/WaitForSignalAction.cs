@@ -62,17 +62,17 @@ public class WaitForSignalAction : Action
         if (IsDirty)
         {
             ArrayList timelineInfoArray = GetTimelineInfoArray();
-            ArrayList timelineInfoArray2 = new ArrayList();
+            ArrayList waitingTimelines = new ArrayList();
 
             //progress each timeline to its nearest wait action to time 0 and save what timeline, time and pos it is at 
             ArrayList signalList = new ArrayList();
             foreach (TimelineInfo timelineInfo in timelineInfoArray)
                 if (Progress(timelineInfo, timelineInfoArray, signalList))
-                    timelineInfoArray2.Add(timelineInfo);
+                    waitingTimelines.Add(timelineInfo);
 
             // Timelines that ran out of actions without blocking on a wait are dropped; they can
             // only contribute signals.
-            timelineInfoArray = timelineInfoArray2;
+            timelineInfoArray = waitingTimelines;
 
             //start from the wait actions with the lowest time and find the timer to matching signal-actions that has the smallest difference.            
             while (timelineInfoArray.Count > 0)
