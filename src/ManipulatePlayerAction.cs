@@ -161,9 +161,8 @@ public class ManipulatePlayerAction : Action
 	/// <param name="adv">If true, outputs an advanced label.</param>
 	public override string GetLabel(bool adv)
 	{
-		// Casting to int 0 presumably matches TELEPORT, which is why the point is shown for it and
-		// WALK_TO.
-		return !adv ? "Manipulate Player" : (actionType.ToString() + " player" + ((int)actionType == 0 || actionType == PlayerManipulationType.WALK_TO ? " " + point : ""));
+		// The point is shown for TELEPORT and WALK_TO.
+		return !adv ? "Manipulate Player" : (actionType.ToString() + " player" + (actionType == PlayerManipulationType.TELEPORT || actionType == PlayerManipulationType.WALK_TO ? " " + point : ""));
 	}
 	
 	/// <summary>
