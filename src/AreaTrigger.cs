@@ -116,8 +116,7 @@ public class AreaTrigger : MonoBehaviour {
         BoxCollider c = GetComponent(typeof(BoxCollider)) as BoxCollider;
         if(c) {
             Color myColor = Gizmos.color;
-            Color invisible = new Color(0.0f, 0.0f, 0.0f, 0.4f);
-            Gizmos.color = invisible;
+            Gizmos.color = new Color(0.0f, 0.0f, 0.0f, 0.4f);
             Vector3 selectionSize = c.size;
             selectionSize.x = c.size.x;
             Vector3 scale = Vector3.one;
@@ -138,7 +137,7 @@ public class AreaTrigger : MonoBehaviour {
         RaycastHit hit;
         // Casts down from 100 units above world height 0, on layer 8 only. If nothing is hit, the
         // original height is kept.
-        if(Physics.Raycast(pos + Vector3.up * 100, Vector3.down, out hit, Mathf.Infinity, 1 << 8)) {
+        if(Physics.Raycast(pos + Vector3.up * 100, Vector3.down, out hit, Mathf.Infinity, 1 << Utilities.groundLayer)) {
             groundY = hit.point.y;
         }
         pos.y = groundY;
