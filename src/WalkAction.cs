@@ -97,7 +97,7 @@ public class WalkAction : Action {
 			// Footsteps are heard only in cut-scenes. Each frame the volume moves 70% of the way
 			// toward the distance-scaled level.
 			if( MissionManager.gameMode == GameMode.CUTSCENE )
-				sound.volume = Mathf.Lerp( sound.volume, maxSoundVolume * GetMovementSoundVolume( npc ), .7f );
+				sound.volume = Mathf.Lerp( sound.volume, maxSoundVolume * GetMovementSoundVolume( npc ), Utilities.soundLerp );
 			else
 				sound.volume = 0;
 		}
@@ -147,7 +147,7 @@ public class WalkAction : Action {
 	/// </summary>
 	float GetMovementSoundVolume( NPC npc ) {
 		float d = (Camera.main.transform.position - npc.cachedTransform.position).magnitude;
-		return Mathf.Max( 1 - (d / 10f), 0 );
+		return Mathf.Max( 1 - (d / Utilities.maxMovementSoundRange), 0 );
 	}
 
 	// Time calculation
