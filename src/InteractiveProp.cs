@@ -48,10 +48,10 @@ public class InteractiveProp : MonoBehaviour {
 			if (!setVariable.StartsWith("g_")) {
 				setVariable = "g_" + setVariable;
 			}
-			ConversationManager.@get.globalVariables[setVariable] = 1.0f;
+			ConversationManager.get.globalVariables[setVariable] = 1.0f;
 		}
 		
-		if (signal != "") MissionManager.@get.FireMissionEvent(signal);
+		if (signal != "") MissionManager.get.FireMissionEvent(signal);
 	}
 
 	/// <summary>
@@ -87,7 +87,7 @@ public class InteractiveProp : MonoBehaviour {
 				
 				// The green and blue channels swing between 0.5 and 1 at 0.5 per second, so one
 				// full sweep takes about one second and the prop pulses toward red.
-				value += Time.deltaTime * 0.5f * (colorDirection[Array.IndexOf(allRenderers, renderer)] ? 1 : -1);
+				value += Time.deltaTime * Utilities.pulseSpeed * (colorDirection[Array.IndexOf(allRenderers, renderer)] ? 1 : -1);
 				if (value > 1.0f) {
 					value = 1.0f;
 					colorDirection[Array.IndexOf(allRenderers, renderer)] = false;
