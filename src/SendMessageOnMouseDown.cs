@@ -20,17 +20,17 @@ public class SendMessageOnMouseDown : MonoBehaviour
 	public void OnMouseEnter()
 	{
 		// Requires a GUITexture on the same object; hover dims it and exit restores gray.
-		GUITexture guiText = ((GUITexture)GetComponent (typeof ( GUITexture )));
+		GUITexture guiTexture = ((GUITexture)GetComponent (typeof ( GUITexture )));
 		Color newColor = new Color(0.6f, 0.6f, 0.6f, 0.5f);
 		
-		guiText.color = newColor;
+		guiTexture.color = newColor;
 	}
 	
 	public void OnMouseExit()
 	{
-		GUITexture guiText = ((GUITexture)GetComponent (typeof ( GUITexture )));
+		GUITexture guiTexture = ((GUITexture)GetComponent (typeof ( GUITexture )));
 		
-		guiText.color = Color.gray;
+		guiTexture.color = Color.gray;
 	}
 	
 }
