@@ -228,7 +228,7 @@ public abstract class Action : MonoBehaviourExt
 
         Gizmos.color = col;
 
-        // Integer division here: offset 2 gives (2-1)/2 = 0, offset 3 gives 1, so odd offsets are
+        // Integer division here: offset 2 gives (2-1)/2 = 0, offset 3 gives 1, so even offsets are
         // rounded down and only the start point is lifted.
         Gizmos.DrawLine(from + Vector3.up * ((offset == 0 ? 0 : offset - 1) / 2), to);
         Gizmos.color = actionCol;
