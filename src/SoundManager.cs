@@ -302,35 +302,35 @@ public class SoundManager : MonoBehaviour
 		Color oldColour = Gizmos.color;
         Gizmos.color = Color.red;
 		//Draw first red line segments
-		Vector3 v1 = new Vector3(palestinianDesertLine-mixingZone,0,(float)zBorder);
-		Gizmos.DrawLine(v1, new Vector3(palestinianDesertLine-mixingZone,0,(float)-zBorder));
+		Vector3 v1 = new Vector3(palestinianDesertLine-mixingZone,0,zBorder);
+		Gizmos.DrawLine(v1, new Vector3(palestinianDesertLine-mixingZone,0,-zBorder));
 		Gizmos.color = Color.white;
-		v1 = new Vector3(palestinianDesertLine,0,(float)zBorder);
-		Gizmos.DrawLine(v1, new Vector3(palestinianDesertLine,0,(float)-zBorder));
+		v1 = new Vector3(palestinianDesertLine,0,zBorder);
+		Gizmos.DrawLine(v1, new Vector3(palestinianDesertLine,0,-zBorder));
 		Gizmos.color = Color.red;
-		v1 = new Vector3(palestinianDesertLine+mixingZone,0,(float)zBorder);
-		Gizmos.DrawLine(v1, new Vector3(palestinianDesertLine+mixingZone,0,(float)-zBorder));
+		v1 = new Vector3(palestinianDesertLine+mixingZone,0,zBorder);
+		Gizmos.DrawLine(v1, new Vector3(palestinianDesertLine+mixingZone,0,-zBorder));
 		// Hatches the mixing band with crossLines diagonals spaced 2*zBorder/crossLines apart, 20
 		// units with the defaults.
 		for(int i=0; i<crossLines; i++)
 		{
-			float z = (float)-zBorder + i*(float)(2*zBorder/crossLines); 
+			float z = -zBorder + i*(2*zBorder/crossLines); 
 			Gizmos.DrawLine(new Vector3(palestinianDesertLine-mixingZone,0,z), new Vector3(palestinianDesertLine+mixingZone,0,z + mixingZone*2));
 		}
 		
 		//Draw second red line segments
 		Gizmos.color = Color.red;
-		v1 = new Vector3(israeliDesertLine-mixingZone,0,(float)zBorder);
-		Gizmos.DrawLine(v1, new Vector3(israeliDesertLine-mixingZone,0,(float)-zBorder));
+		v1 = new Vector3(israeliDesertLine-mixingZone,0,zBorder);
+		Gizmos.DrawLine(v1, new Vector3(israeliDesertLine-mixingZone,0,-zBorder));
 		Gizmos.color = Color.white;
-		v1 = new Vector3(israeliDesertLine,0,(float)zBorder);
-		Gizmos.DrawLine(v1, new Vector3(israeliDesertLine,0,(float)-zBorder));
+		v1 = new Vector3(israeliDesertLine,0,zBorder);
+		Gizmos.DrawLine(v1, new Vector3(israeliDesertLine,0,-zBorder));
 		Gizmos.color = Color.red;
-		v1 = new Vector3(israeliDesertLine+mixingZone,0,(float)zBorder);
-		Gizmos.DrawLine(v1, new Vector3(israeliDesertLine+mixingZone,0,(float)-zBorder));
+		v1 = new Vector3(israeliDesertLine+mixingZone,0,zBorder);
+		Gizmos.DrawLine(v1, new Vector3(israeliDesertLine+mixingZone,0,-zBorder));
 		for(int i=0; i<crossLines; i++)
 		{
-			float z = (float)-zBorder + i*(float)(2*zBorder/crossLines); 
+			float z = -zBorder + i*(2*zBorder/crossLines); 
 			Gizmos.DrawLine(new Vector3(israeliDesertLine-mixingZone,0,z), new Vector3(israeliDesertLine+mixingZone,0,z + mixingZone*2));
 		}
 		Gizmos.color = oldColour;
