@@ -171,10 +171,10 @@ public class SoundManager : MonoBehaviour
 			((SoundZoneRune)allRunes[j]).StopAllCoroutines();
 		}
 		// Destroy all sound source objects
-		GameObject[] temp = GameObject.FindGameObjectsWithTag("Sound");
-		for(int i=0; i<temp.Length;i++)
+		GameObject[] soundObjects = GameObject.FindGameObjectsWithTag("Sound");
+		for(int i=0; i<soundObjects.Length;i++)
 		{
-			Destroy(temp[i]);
+			Destroy(soundObjects[i]);
 		}
 		// Listener volume is restored only after every "Sound" tagged object is destroyed, so
 		// nothing is heard at full volume.
