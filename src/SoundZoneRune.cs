@@ -42,7 +42,7 @@ public class SoundZoneRune : MonoBehaviour {
 		}
 
 		// If there is atleast 1 sound defined start it
-		AudioElementRune sound = sounds.Length > 0 ? (AudioElementRune)sounds[0] : null;
+		AudioElementRune sound = sounds.Length > 0 ? sounds[0] : null;
 		if( sound != null && sound.soundName != "" ) {
 			StartCoroutine("RunZone");
 		}
@@ -72,7 +72,7 @@ public class SoundZoneRune : MonoBehaviour {
 		
 		// Normalize the probability and initialize the other values if not allready set individually
 		for ( int i=0; i<sounds.Length; i++ ) {
-			AudioElementRune sound = (AudioElementRune)sounds[i];
+			AudioElementRune sound = sounds[i];
 			// A total of zero divides to NaN, so no sound is ever picked.
 			sound.probability = sound.probability / totalProb;
 			
@@ -176,13 +176,11 @@ public class SoundZoneRune : MonoBehaviour {
 		{
 			mainSound.volume = maxMainVolume * mainSoundVolume;
 		}else{
-			float ratio = defaultMaxRadius - defaultRadius;
+			float range = defaultMaxRadius - defaultRadius;
 			float distInRange = dist - defaultRadius;
 			// Linear fade: with radii 10 and 20, a player at 15 hears half volume, and 0 from 20
 			// onward.
-			float tmpVol = Mathf.Max(maxMainVolume * (1-distInRange/ratio), 0);
-			
-			mainSound.volume = tmpVol * mainSoundVolume;
+			mainSound.volume = Mathf.Max(maxMainVolume * (1-distInRange/range), 0) * mainSoundVolume;
 		}
 	}
 
@@ -195,11 +193,9 @@ public class SoundZoneRune : MonoBehaviour {
 		}else{
 			// Each element's own radii drive the fade, so random sounds can reach further than the
 			// main sound.
-			float ratio = currentAudioElement.maxRadius - currentAudioElement.radius;
+			float range = currentAudioElement.maxRadius - currentAudioElement.radius;
 			float distInRange = dist - currentAudioElement.radius;
-			float tmpVol = Mathf.Max(maxVolume * (1-distInRange/ratio), 0);
-			
-			currentSound.volume = tmpVol * masterVolume;
+			currentSound.volume = Mathf.Max(maxVolume * (1-distInRange/range), 0) * masterVolume;
 		}
 	}
 	
