@@ -24,10 +24,10 @@ public class CarAccelerationAction : Action
         speed = speed != 0 ? speed : npc.walkSpeed;
         currentSpeed = 0;
         // This is the real distance, not the squared one.
-        float sqrDist = (npc.transform.position - destination).magnitude;
+        float distance = (npc.transform.position - destination).magnitude;
         // Average speed is speed/2 under constant acceleration; for example 20 units at speed 10
         // takes 4 s, so acceleration is 2.5.
-        float time = sqrDist / (speed / 2);
+        float time = distance / (speed / 2);
         acceleration = speed / time;
 
         npc.LookAt(destination);
@@ -52,8 +52,8 @@ public class CarAccelerationAction : Action
             // owner must be an NPC when speed is 0, or the cast fails.
             lastSpeed = speed != 0 ? speed : ((NPC)owner).walkSpeed;
 
-            float sqrDist = (position - destination).magnitude;
-            lastExecutionTime = sqrDist / (lastSpeed / 2);
+            float distance = (position - destination).magnitude;
+            lastExecutionTime = distance / (lastSpeed / 2);
         }
 
         // Passes the end point on so the next action's estimate starts from destination.

@@ -21,9 +21,9 @@ public class CarBrakeAction : Action
     {
         base.StartAction(npc);
         currentSpeed = speed != 0 ? speed : npc.walkSpeed;
-        float sqrDist = (npc.transform.position - destination).magnitude;
+        float distance = (npc.transform.position - destination).magnitude;
         // For example 20 units at speed 10 takes 4 s, giving a deceleration of 2.5 per second.
-        float time = sqrDist / (currentSpeed / 2);
+        float time = distance / (currentSpeed / 2);
         deceleration = currentSpeed / time;
 
         npc.LookAt(destination);
@@ -46,8 +46,8 @@ public class CarBrakeAction : Action
             lastPosition = position;
             lastSpeed = speed != 0 ? speed : ((NPC)owner).walkSpeed;
 
-            float sqrDist = (position - destination).magnitude;
-            lastExecutionTime = sqrDist / (lastSpeed / 2);
+            float distance = (position - destination).magnitude;
+            lastExecutionTime = distance / (lastSpeed / 2);
         }
 
         position = destination;
