@@ -202,7 +202,7 @@ public class CarDriving : MonoBehaviour
         angle = Vector3.AngleBetween(cachedTransform.TransformDirection(Vector3.forward), target.position - cachedTransform.position);
 
         // Converts radians to degrees.
-        angle *= 57.29578f;
+        angle *= Mathf.Rad2Deg;
 
         if (Vector3.Cross(cachedTransform.TransformDirection(Vector3.forward), target.position - cachedTransform.position).y < 0)
         {
