@@ -61,7 +61,7 @@ public class CarSpawnManager : MonoBehaviour {
 		
 					// Layer 15 is the layer CreateCar gives to cars, so this checks only for other
 					// cars within 1.5 m.
-					if(Physics.OverlapSphere(r.transform.position,1.5f,1<<15).Length == 0){
+					if(Physics.OverlapSphere(r.transform.position,1.5f,1<<Utilities.carLayer).Length == 0){
 						// If there's no other car, we can spawn!
 
 						// only spawn cars that are outside the view of the player
@@ -118,22 +118,22 @@ public class CarSpawnManager : MonoBehaviour {
 	/// </summary>
 	CarDriving CreateCar(RoadNode spawnPoint){
 		int carIdx = Random.Range(0,spawnPool.Length);
-		CarDriving tmp = spawnPool[carIdx];
+		CarDriving car = spawnPool[carIdx];
 		
-		tmp = (CarDriving) Instantiate(tmp, spawnPoint.transform.position, spawnPoint.transform.rotation);
-		tmp.transform.parent = transform;
-		tmp.gameObject.layer = 15;
+		car = (CarDriving) Instantiate(car, spawnPoint.transform.position, spawnPoint.transform.rotation);
+		car.transform.parent = transform;
+		car.gameObject.layer = Utilities.carLayer;
 		
-		tmp.owner = this;
+		car.owner = this;
 		currentCars += 1;
 		
-		return tmp;
+		return car;
 	}
 	
 	
 	public void SpawnNewCar(RoadNode spawnPoint){
-		CarDriving tmp = CreateCar(spawnPoint);
-		tmp.SetTargetNode(spawnPoint.GetRandomEdge());
+		CarDriving car = CreateCar(spawnPoint);
+		car.SetTargetNode(spawnPoint.GetRandomEdge());
 	}
 	
 	public void CarDestroyed(){
@@ -154,16 +154,16 @@ public class CarSpawnManager : MonoBehaviour {
 			// in order to spawn a car, the node needs to have nodes to go to
 			// we also don't want to spawn cars within 1.5 meters of other cars.
 			if(	r.GetNrOfEdges() != 0 && 
-				Physics.OverlapSphere(r.transform.position,	1.5f, 1<<15).Length == 0){
+				Physics.OverlapSphere(r.transform.position,	1.5f, 1<<Utilities.carLayer).Length == 0){
 				RoadNode goTo = r.GetRandomEdge();
 				Vector3 pos = r.transform.position;
 		
-				CarDriving tmp = CreateCar(r);
+				CarDriving car = CreateCar(r);
 				// The position is set again after the spawn, and the car is turned toward its
 				// first target node instead of using the node's rotation.
-				tmp.transform.position = pos;
-				tmp.transform.LookAt(goTo.transform);
-				tmp.SetTargetNode(goTo);
+				car.transform.position = pos;
+				car.transform.LookAt(goTo.transform);
+				car.SetTargetNode(goTo);
 			}
 			farEnough.Remove(r);
 		}
