@@ -33,8 +33,7 @@ public class RoadNodeDeactivator : MonoBehaviour
 	   BoxCollider col = GetComponent(typeof(BoxCollider)) as BoxCollider;
 	   if(col)
 	   {
-	      Color col2 = new Color(1.0f, 1.0f, 1.0f, 0.3f);
-         Gizmos.color = col2;
+         Gizmos.color = new Color(1.0f, 1.0f, 1.0f, 0.3f);
          Gizmos.DrawCube(transform.TransformPoint(col.center), col.size);
 	      Gizmos.color = orgC;
 	   }
