@@ -34,7 +34,7 @@ public class PlayerBlocksCar : MonoBehaviour {
 	
 	void OnTriggerEnter (Collider other)
 	{
-		if( ((PersPlayer)other.GetComponent(typeof(PersPlayer))) != null && blockedCar == null )
+		if( other.GetComponent(typeof(PersPlayer)) != null && blockedCar == null )
 		{
 			blockedCar = this;
 
@@ -46,7 +46,7 @@ public class PlayerBlocksCar : MonoBehaviour {
 	void OnTriggerExit (Collider other)
 	{
 		// Only the car that claimed the player releases the lock and silences its horns.
-		if( ((PersPlayer)other.GetComponent(typeof(PersPlayer))) != null && blockedCar == this )
+		if( other.GetComponent(typeof(PersPlayer)) != null && blockedCar == this )
 		{
 			this.StopCoroutine("PlayHorn");
 			blockedCar = null;
