@@ -34,17 +34,17 @@ public struct Line
         //Project the Vector onto a vector, then we'll see if that projection is onto the line or outside it.
         Vector3 vec = point - one; //From one to point
         Vector3 lineVec = other - one; //From one to other
-        Vector3 derp = Vector3.Project(vec, lineVec);
-        Vector3 proj = lineVec + derp;
+        Vector3 alongLine = Vector3.Project(vec, lineVec);
+        Vector3 proj = lineVec + alongLine;
         // Either condition means the projection falls outside the segment; the nearer endpoint
         // distance is then used.
-        if (proj.sqrMagnitude < lineVec.sqrMagnitude || derp.sqrMagnitude > lineVec.sqrMagnitude)
+        if (proj.sqrMagnitude < lineVec.sqrMagnitude || alongLine.sqrMagnitude > lineVec.sqrMagnitude)
         {
             Vector3 vec2 = other - point;
             return System.Math.Min(vec2.sqrMagnitude, (one - point).sqrMagnitude);
         }
         // The perpendicular part of vec, squared, is the distance to the segment's interior.
-        return (vec - derp).sqrMagnitude; //lots easier there.
+        return (vec - alongLine).sqrMagnitude; //lots easier there.
     }
 
     public void Draw(Color c)
