@@ -14,7 +14,7 @@ public class DrawStaticObstacles : MonoBehaviour {
 			foreach(GameObject go in g)
 			{
 				Bounds GObounds = Utilities.GetRendererBounds(go);
-				Gizmos.color = go.layer == 15 ? Color.blue : color;
+				Gizmos.color = go.layer == Utilities.carLayer ? Color.blue : color;
 				Gizmos.DrawCube(new Vector3(GObounds.center.x, GObounds.center.y - GObounds.extents.y, GObounds.center.z), new Vector3(GObounds.size.x, 0, GObounds.size.z));
 				Gizmos.color = Color.black;
 				// The outline is 1.2 units wider than the footprint on each axis, which shows a

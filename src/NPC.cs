@@ -761,7 +761,7 @@ public class NPC : Timeline
 
         // The ray is cast down from far above the NPC's x and z, on layer 8 only. If nothing is
         // hit, the height stays unchanged.
-        if (Physics.Raycast(pos + Vector3.up * 100000.0f, Vector3.down, out hit, float.PositiveInfinity, 1 << 8))
+        if (Physics.Raycast(pos + Vector3.up * 100000.0f, Vector3.down, out hit, float.PositiveInfinity, 1 << Utilities.groundLayer))
         {
             y = hit.point.y;
         }

@@ -314,7 +314,7 @@ public class NPCManager : MonoBehaviourExt
                 RaycastHit hit;
                 // Casts down from far above onto layer 8 only (mask 256), which the warning calls
                 // the Ground layer.
-                if (Physics.Raycast(npc.cachedTransform.position + (Vector3.up * 100000f), Vector3.down, out hit, Mathf.Infinity, 256))
+                if (Physics.Raycast(npc.cachedTransform.position + (Vector3.up * 100000f), Vector3.down, out hit, Mathf.Infinity, 1 << Utilities.groundLayer))
                 {
                     npc.cachedTransform.position = new Vector3(npc.cachedTransform.position.x, hit.point.y, npc.cachedTransform.position.z);
                 }

@@ -179,7 +179,7 @@ public class NavigationNode {
             RaycastHit hit;
             // Casts from 100 units above each vertex straight down against layer 8 only. A vertex
             // with no ground below it gets height 0 and is counted in protrusionError.
-            if (Physics.Raycast(vertices[i] + Vector3.up * 100, Vector3.down, out hit, Mathf.Infinity, 1 << 8)) {
+            if (Physics.Raycast(vertices[i] + Vector3.up * 100, Vector3.down, out hit, Mathf.Infinity, 1 << Utilities.groundLayer)) {
                 verticeHeight[i] = hit.point.y;
             } else {
                 verticeHeight[i] = 0;

@@ -356,7 +356,7 @@ public class PathFinder : MonoBehaviour
         Vector3 point = position;
         position.y = transform.position.y + 100;
         RaycastHit hit;
-        if (Physics.Raycast(position + Vector3.up, Vector3.down, out hit, Mathf.Infinity, 1 << 11) && hit.collider.gameObject == gameObject && hit.triangleIndex < nodes.Length)
+        if (Physics.Raycast(position + Vector3.up, Vector3.down, out hit, Mathf.Infinity, 1 << Utilities.pathFindingLayer) && hit.collider.gameObject == gameObject && hit.triangleIndex < nodes.Length)
         {
             return nodes[hit.triangleIndex];
         }

@@ -374,7 +374,7 @@ public class PersPlayer : MonoBehaviour {
         RaycastHit raycastHit;
         // Casts down from 1000 units above, against layer 8 only; the height is left unchanged if
         // nothing is hit.
-        if (Physics.Raycast(pos+Vector3.up*1000.0f, Vector3.down, out raycastHit, float.PositiveInfinity, 1 << 8)){
+        if (Physics.Raycast(pos+Vector3.up*1000.0f, Vector3.down, out raycastHit, float.PositiveInfinity, 1 << Utilities.groundLayer)){
             pos.y = raycastHit.point.y;
         }
         transform.position = pos;
