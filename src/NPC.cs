@@ -173,7 +173,7 @@ public class NPC : Timeline
             {
                 // Volume eases 70% of the way toward its target each frame, which avoids sudden
                 // jumps as distance changes.
-                sound.volume = Mathf.Lerp(sound.volume, maxSoundVolume * volume, 0.7f);
+                sound.volume = Mathf.Lerp(sound.volume, maxSoundVolume * volume, Utilities.soundLerp);
             }
             else
             {
@@ -225,7 +225,7 @@ public class NPC : Timeline
 	        float volume = GetAnimationSoundVolume();
 	        if (volume > 0)
 	        {
-	            sound.volume = Mathf.Lerp(sound.volume, maxSoundVolume * volume, 0.7f);
+	            sound.volume = Mathf.Lerp(sound.volume, maxSoundVolume * volume, Utilities.soundLerp);
 	        }
 	        else
 	        {
@@ -245,17 +245,17 @@ public class NPC : Timeline
     private float GetAnimationSoundVolume()
     {
         float distance = (Utilities.GetZeroPosition(Camera.main.transform.position) - Utilities.GetZeroPosition(cachedTransform.position)).magnitude;
-        if (distance < 25)
+        if (distance < Utilities.minSoundRange)
         {
             return 1;
         }
-        if (distance > 30)
+        if (distance > Utilities.maxSoundRange)
         {
             return 0;
         }
         // Volume falls linearly from full at 25 units to silent at 30 units of ground-plane
         // distance from the main camera; for example, 27.5 units gives 1 - 2.5/5 = 0.5.
-        return 1 - (distance - 25) / 5;
+        return 1 - (distance - Utilities.minSoundRange) / 5;
     }
 
 	public static void MassPseudoKill()
