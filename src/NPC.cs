@@ -460,7 +460,7 @@ public class NPC : Timeline
         // The walk counts as arrived within 0.2 units of the target, or when distance starts
         // growing again after it has dropped below PONR, which means the target was overshot.
         // lastDistance is reset to infinity so the next straight move starts fresh.
-        if (newDistance.magnitude < 0.2f || ((newDistance.magnitude > lastDistance && lastDistance < PONR)))
+        if (newDistance.magnitude < Utilities.walkPresision || ((newDistance.magnitude > lastDistance && lastDistance < PONR)))
         {
             lastDistance = float.PositiveInfinity;
             return true;
