@@ -65,12 +65,9 @@ public class SpriteManager : MonoBehaviourExt
 		
 		System.Collections.ArrayList tempCollections = new System.Collections.ArrayList();
 		namedSprites = new System.Collections.Hashtable();
-		SpriteManagerMesh tempSprite;
 
-        foreach (SpriteManagerMesh tempSpriteInEditor in GetComponentsInChildren(typeof(SpriteManagerMesh)))
+        foreach (SpriteManagerMesh tempSprite in GetComponentsInChildren(typeof(SpriteManagerMesh)))
 	    {	
-			tempSprite = tempSpriteInEditor;
-			
 			// Special sprites can still be fetched by name but never come back from the random
 			// pickers.
 			if(!tempSprite.isSpecial)
@@ -97,8 +94,7 @@ public class SpriteManager : MonoBehaviourExt
 					(MissionLoader.get.currentProfile.male) :
 					(PersPlayer.get.male);
 					
-			// Relies on the first two SpriteName values being the male and female player sprites.
-			name= (SpriteName)(male ? 0 : 1);
+			name= male ? SpriteName.malePlayer : SpriteName.femalePlayer;
 		}
 		
 		SpriteManagerMesh foundSprite = namedSprites[name] as SpriteManagerMesh;
