@@ -121,19 +121,16 @@ public class PersPlayer : MonoBehaviour {
 		animationController = GetComponentInChildren(typeof(AnimationController)) as AnimationController;
         currentNode = PathFinder.get.GetNodeFromPosition(cachedTransform.position);
 		
-        Renderer renderer;
         // Matches child renderers by exact name; if none match, the show and hide calls for the
         // props do nothing.
-        foreach (Renderer child in GetComponentsInChildren(typeof(Renderer))){
-            renderer = child as Renderer;
+        foreach (Renderer renderer in GetComponentsInChildren(typeof(Renderer))){
             if (renderer.name=="NoteBlock") noteBlock = renderer;
             if (renderer.name=="Pen")    notePen   = renderer;
         }
         
         // Keeps the renderer with the largest bounds diagonal; isVisible reads and writes this
         // one.
-        foreach (Renderer child in GetComponentsInChildren(typeof(Renderer))){
-            renderer = child as Renderer;
+        foreach (Renderer renderer in GetComponentsInChildren(typeof(Renderer))){
             if (largestRenderer){
                 if (renderer.bounds.size.sqrMagnitude > largestRenderer.bounds.size.sqrMagnitude)
                     largestRenderer = renderer;
@@ -340,13 +337,10 @@ public class PersPlayer : MonoBehaviour {
         if (path!=null) path.Draw();
         if (Application.isPlaying && currentNode!=null){
             currentNode.Draw(0.9f, Color.black);
-            NavigationNode node;
-            foreach (NavigationNode _node in currentNode.GetInnerSpawnNodes()){
-                node = _node as NavigationNode;
+            foreach (NavigationNode node in currentNode.GetInnerSpawnNodes()){
                 node.Draw(0.9f, Color.red);
             }
-            foreach (NavigationNode _node in currentNode.GetOuterSpawnNodes()){
-                node = _node as NavigationNode;
+            foreach (NavigationNode node in currentNode.GetOuterSpawnNodes()){
                 node.Draw(0.9f, Color.green);
             }
         }
