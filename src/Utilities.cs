@@ -277,10 +277,8 @@ public static class Utilities
 		// The default starting bounds sit at the origin, so the origin is always inside the
 		// result. Each mesh's bounds are in its own local space.
 		Bounds bounds = new Bounds();
-		MeshFilter mf;
-		foreach (MeshFilter mg in meshes)
+		foreach (MeshFilter mf in meshes)
 		{
-			mf = (MeshFilter)mg;
 			bounds.Encapsulate(mf.mesh.bounds);
 			
 		}
