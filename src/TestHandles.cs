@@ -276,7 +276,7 @@ public class TestHandles : MonoBehaviour
 					// more point; any other click clears it first.
 					if (e.modifiers != Modifiers.Shift && e.modifiers != Modifiers.Command)
 					{	
-						state.selected[idx] = (bool)false;
+						state.selected[idx] = false;
 					}
 					idx++;
 				}
