@@ -318,19 +318,19 @@ public class TestHandles : MonoBehaviour
 		Bounds b = new Bounds();
 		// The first selected point starts the bounds; Encapsulate on the default Bounds would pull
 		// the origin into the box. With nothing selected the result is the zero vector.
-		bool first = false;
+		bool foundFirst = false;
 		
 		for (int i = 0; i < points.Length; i++){
 			if ((bool)selection[i])
 			{
-				if (first)
+				if (foundFirst)
 				{
 					b.Encapsulate(points[i]);
 				}
 				else
 				{
 					b = new Bounds(points[i], Vector3.zero);
-					first = true;
+					foundFirst = true;
 				}
 				
 			}
