@@ -681,7 +681,7 @@ public class PathFinder : MonoBehaviour
     /// </summary>
     void SetupSpawnAreas()
     {
-        ArrayList spot1Nodes = new ArrayList();
+        ArrayList spawnNodes = new ArrayList();
         foreach (NavigationNode node in allNodes) //Check all NodeS
         {
             foreach (SpawnArea area in spawnAreas) //checkall areas
@@ -704,7 +704,7 @@ public class PathFinder : MonoBehaviour
                         if (!isInside)
                         {
                             area.AddNode(node);
-                            spot1Nodes.Add(node);
+                            spawnNodes.Add(node);
                             // The break leaves the area loop, so a node joins at most one area.
                             break;
                         }
