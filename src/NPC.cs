@@ -173,7 +173,7 @@ public class NPC : Timeline
             {
                 // Volume eases 70% of the way toward its target each frame, which avoids sudden
                 // jumps as distance changes.
-                sound.volume = Mathf.Lerp(sound.volume, maxSoundVolume * volume, 0.7f);
+                sound.volume = Mathf.Lerp(sound.volume, maxSoundVolume * volume, Utilities.soundLerp);
             }
             else
             {
@@ -225,7 +225,7 @@ public class NPC : Timeline
 	        float volume = GetAnimationSoundVolume();
 	        if (volume > 0)
 	        {
-	            sound.volume = Mathf.Lerp(sound.volume, maxSoundVolume * volume, 0.7f);
+	            sound.volume = Mathf.Lerp(sound.volume, maxSoundVolume * volume, Utilities.soundLerp);
 	        }
 	        else
 	        {
@@ -245,17 +245,17 @@ public class NPC : Timeline
     private float GetAnimationSoundVolume()
     {
         float distance = (Utilities.GetZeroPosition(Camera.main.transform.position) - Utilities.GetZeroPosition(cachedTransform.position)).magnitude;
-        if (distance < 25)
+        if (distance < Utilities.minSoundRange)
         {
             return 1;
         }
-        if (distance > 30)
+        if (distance > Utilities.maxSoundRange)
         {
             return 0;
         }
         // Volume falls linearly from full at 25 units to silent at 30 units of ground-plane
         // distance from the main camera; for example, 27.5 units gives 1 - 2.5/5 = 0.5.
-        return 1 - (distance - 25) / 5;
+        return 1 - (distance - Utilities.minSoundRange) / 5;
     }
 
 	public static void MassPseudoKill()
@@ -460,7 +460,7 @@ public class NPC : Timeline
         // The walk counts as arrived within 0.2 units of the target, or when distance starts
         // growing again after it has dropped below PONR, which means the target was overshot.
         // lastDistance is reset to infinity so the next straight move starts fresh.
-        if (newDistance.magnitude < 0.2f || ((newDistance.magnitude > lastDistance && lastDistance < PONR)))
+        if (newDistance.magnitude < Utilities.walkPresision || ((newDistance.magnitude > lastDistance && lastDistance < PONR)))
         {
             lastDistance = float.PositiveInfinity;
             return true;
@@ -761,7 +761,7 @@ public class NPC : Timeline
 
         // The ray is cast down from far above the NPC's x and z, on layer 8 only. If nothing is
         // hit, the height stays unchanged.
-        if (Physics.Raycast(pos + Vector3.up * 100000.0f, Vector3.down, out hit, float.PositiveInfinity, 1 << 8))
+        if (Physics.Raycast(pos + Vector3.up * 100000.0f, Vector3.down, out hit, float.PositiveInfinity, 1 << Utilities.groundLayer))
         {
             y = hit.point.y;
         }

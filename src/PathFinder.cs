@@ -356,7 +356,7 @@ public class PathFinder : MonoBehaviour
         Vector3 point = position;
         position.y = transform.position.y + 100;
         RaycastHit hit;
-        if (Physics.Raycast(position + Vector3.up, Vector3.down, out hit, Mathf.Infinity, 1 << 11) && hit.collider.gameObject == gameObject && hit.triangleIndex < nodes.Length)
+        if (Physics.Raycast(position + Vector3.up, Vector3.down, out hit, Mathf.Infinity, 1 << Utilities.pathFindingLayer) && hit.collider.gameObject == gameObject && hit.triangleIndex < nodes.Length)
         {
             return nodes[hit.triangleIndex];
         }
@@ -681,7 +681,7 @@ public class PathFinder : MonoBehaviour
     /// </summary>
     void SetupSpawnAreas()
     {
-        ArrayList spot1Nodes = new ArrayList();
+        ArrayList spawnNodes = new ArrayList();
         foreach (NavigationNode node in allNodes) //Check all NodeS
         {
             foreach (SpawnArea area in spawnAreas) //checkall areas
@@ -704,7 +704,7 @@ public class PathFinder : MonoBehaviour
                         if (!isInside)
                         {
                             area.AddNode(node);
-                            spot1Nodes.Add(node);
+                            spawnNodes.Add(node);
                             // The break leaves the area loop, so a node joins at most one area.
                             break;
                         }
