@@ -69,9 +69,9 @@ public class ConversationGUI : GUIBehaviour
 				
 				// A quote can be taken only if the card has one, the player does not own it yet,
 				// and fewer than 5 quotes are held.
-				bool canReceiveQuote = (ConversationManager.@get.GetCard.quote != null && !QuoteManager.@get.HasQuote(ConversationManager.@get.GetCard.quote) && QuoteManager.@get.currentQuoteNumber < Utilities.maxQuotes);
+				bool canReceiveQuote = (ConversationManager.get.GetCard.quote != null && !QuoteManager.get.HasQuote(ConversationManager.get.GetCard.quote) && QuoteManager.get.currentQuoteNumber < Utilities.maxQuotes);
 				
-				if (ConversationManager.@get.GetCard.quote != null && ConversationManager.@get.GetCard.quote .quote != "")
+				if (ConversationManager.get.GetCard.quote != null && ConversationManager.get.GetCard.quote .quote != "")
 				{
 					GUILayout.Horizontal();
 					GUILayout.FlexiSpace();
@@ -80,16 +80,16 @@ public class ConversationGUI : GUIBehaviour
 					{
 						GUI.skin.button.normal.textColor = OverlayGUI.flashingColor;
 					}
-					if ( GUILayout.ActionButton( Local.STR["Quote"] + string.Format(" ({0}/{1})",QuoteManager.@get.currentQuoteNumber,Utilities.maxQuotes), (canReceiveQuote ? "Button" : "DisabledButton"),GUILayout.MinWidth(180)) )
+					if ( GUILayout.ActionButton( Local.STR["Quote"] + string.Format(" ({0}/{1})",QuoteManager.get.currentQuoteNumber,Utilities.maxQuotes), (canReceiveQuote ? "Button" : "DisabledButton"),GUILayout.MinWidth(180)) )
 					{
 						if (canReceiveQuote)
 						{
 							OverlayGUI.flashQuote = false;
-							QuoteManager.@get.AddQuote(ConversationManager.@get.GetCard.quote);
+							QuoteManager.get.AddQuote(ConversationManager.get.GetCard.quote);
 							
-							if (PersPlayer.@get.AnimationController.IsPlaying(PersPlayer.@get.talkAnimation))
+							if (PersPlayer.get.AnimationController.IsPlaying(PersPlayer.get.talkAnimation))
 							{
-								PersPlayer.@get.StartCoroutine("PlayTakeQuote");
+								PersPlayer.get.StartCoroutine("PlayTakeQuote");
 							}
 						}
 					}
