@@ -20,7 +20,7 @@ internal class LayeredCameraController : MonoBehaviour {
 	private float[] qualityDistanceModifier = new float[] {0.7f,.8f,.9f,1f,1.2f,1.5f};
 	
 	void Start() {
-		ConversationManager.@get.ConversationEvent += OnConversationEvent;
+		ConversationManager.get.ConversationEvent += OnConversationEvent;
 	}
 	
 	public void OnConversationEvent(object sender, ConversationEventArgs arg) {
