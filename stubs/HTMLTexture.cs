@@ -1,4 +1,4 @@
-// Stands in for an outside HTML-rendering texture and its page template filler (GameMasdfenu,
+// Stands in for an outside HTML-rendering texture and its page template filler (GameMenu,
 // DebugParser): nothing is rendered; the page is kept, and a link made by
 // MonoBehaviourExt.URLForMessage ("message:<object id>/<method>/<argument>") is followed by sending
 // that message to that object.

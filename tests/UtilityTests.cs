@@ -54,8 +54,8 @@ public class UtilityTests : GameTest
 		GameObject prefab = Placeholder.Prefab("Test/Checkpoint", Placeholder.Object("Checkpoint"));
 		Player.RegisterLevel(0, "start", () =>
 		{
-			GameObject menu = Placeholder.Object("GameMenu", typeof(GameMasdfenu));
-			GameMasdfenu m = Get<GameMasdfenu>(menu);
+			GameObject menu = Placeholder.Object("GameMenu", typeof(GameMenu));
+			GameMenu m = Get<GameMenu>(menu);
 			m.missionSource = Text("Missions", MissionSource);
 			m.missionListTemplate = Text("List", "<body>{{text}}</body>");
 			m.missionInfoTemplate = Text("Info", "<body>{{text}}<a href='{{beginMissionURL}}'>{{beginMission}}</a></body>");

@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Xml;
 
-public class GameMasdfenu : MonoBehaviourExt {
+public class GameMenu : MonoBehaviourExt {
 
 	class MissionInfo {
 		public string title;
@@ -24,7 +24,7 @@ public class GameMasdfenu : MonoBehaviourExt {
 	GameObject				missionPrefab;
 	private string			playMissionButtonText = "Undefined";
 	
-	public static GameMasdfenu get;
+	public static GameMenu get;
 
 	void Awake () {
 		Time.timeScale = 1.0f;
