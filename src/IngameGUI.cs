@@ -186,8 +186,8 @@ public class IngameGUI : GUIBehaviour
 
 		if(Application.isEditor)
 		{
-			Rect rekt = new Rect(Screen.width / 2, Screen.height - 30, 100, 20);
-			GUI.Label(rekt, MissionManager.gameMode.ToString(), "ConversationDebug");
+			Rect modeRect = new Rect(Screen.width / 2, Screen.height - 30, 100, 20);
+			GUI.Label(modeRect, MissionManager.gameMode.ToString(), "ConversationDebug");
 		}
 
 		return captured;
@@ -684,20 +684,20 @@ public class IngameGUI : GUIBehaviour
 			float inset = Screen.width / aspect;
 			float border = 0.5f - inset / Screen.height * 0.5f;
 
-			Rect leftRegion = new Rect(0f, 0f, width, border * height);
-			GUI.Box(leftRegion, GUI.Content.none, "Black");
-			Rect rightRegion = new Rect(0f, (1f - border) * height, width, border * height);
-			GUI.Box(rightRegion, GUI.Content.none, "Black");
+			Rect bottomRegion = new Rect(0f, 0f, width, border * height);
+			GUI.Box(bottomRegion, GUI.Content.none, "Black");
+			Rect topRegion = new Rect(0f, (1f - border) * height, width, border * height);
+			GUI.Box(topRegion, GUI.Content.none, "Black");
 		}
 		else if (aspect < actualAspect)
 		{
 			float inset = Screen.height * aspect;
 			float border = 0.5f - inset / Screen.width * 0.5f;
 
-			Rect topRegion = new Rect(0f, 0f, border * width, height);
-			GUI.Box(topRegion, GUI.Content.none, "Black");
-			Rect bottomRegion = new Rect((1f - border) * width, 0f, border * width, height);
-			GUI.Box(bottomRegion, GUI.Content.none, "Black");
+			Rect leftRegion = new Rect(0f, 0f, border * width, height);
+			GUI.Box(leftRegion, GUI.Content.none, "Black");
+			Rect rightRegion = new Rect((1f - border) * width, 0f, border * width, height);
+			GUI.Box(rightRegion, GUI.Content.none, "Black");
 		}
 	}
 	
