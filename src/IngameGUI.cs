@@ -292,10 +292,10 @@ public class IngameGUI : GUIBehaviour
 				// Gets the ray between camera and mouse position
 				RaycastHit hit;
 				// If the raycast hit an object in the denoted layers...
-				if(Physics.Raycast(e.mouseRay, out hit, Mathf.Infinity, (1 << 9)|(1 << 12)))
+				if(Physics.Raycast(e.mouseRay, out hit, Mathf.Infinity, (1 << Utilities.buildingLayer)|(1 << Utilities.propLayer)))
 				{
 					// Check if the hit object has the 'Interactable' component
-					InteractiveProp ip = hit.transform.GetComponent<InteractiveProp>() as InteractiveProp;
+					InteractiveProp ip = hit.transform.GetComponent<InteractiveProp>();
 					if (ip != null)
 					{
 						prop = ip;
@@ -395,7 +395,7 @@ public class IngameGUI : GUIBehaviour
 						RaycastHit result;
 						// Clicks that miss people and props move the player to the point where the
 						// ray meets layer 8.
-						if (Physics.Raycast(e.mouseRay, out result, Mathf.Infinity, 1 << 8))
+						if (Physics.Raycast(e.mouseRay, out result, Mathf.Infinity, 1 << Utilities.groundLayer))
 						{
 							PersPlayer.@get.SetTarget(result.point);
 						}
@@ -448,9 +448,9 @@ public class IngameGUI : GUIBehaviour
 		{
 			RaycastHit result;
 
-			if (Physics.Raycast(Camera.main.ScreenPointToRay(Input.mousePosition), out result, Mathf.Infinity, (1 << 9)|(1 << 12)))
+			if (Physics.Raycast(Camera.main.ScreenPointToRay(Input.mousePosition), out result, Mathf.Infinity, (1 << Utilities.buildingLayer)|(1 << Utilities.propLayer)))
 			{
-				InteractiveProp ip = result.transform.GetComponent<InteractiveProp>() as InteractiveProp;
+				InteractiveProp ip = result.transform.GetComponent<InteractiveProp>();
 				if (ip != null)
 				{
 					ip.Activate();
