@@ -27,7 +27,7 @@ public class OverlayGUI : GUIBehaviour
 
 	public GUISkin skin;
 
-	private static bool tempValue = false;
+	private static bool isCurrentQuality = false;
 	private static float audioVolume = 0.5f;
 
 	/// <summary>
@@ -187,8 +187,8 @@ public class OverlayGUI : GUIBehaviour
 					// on, so the toggles act like radio buttons.
 					for (int i = 0; i< 5; i++) 
 					{
-						tempValue = (i == (int)QualitySettings.currentLevel);
-						if (GUILayout.ToggleButton(ref tempValue, Local.GUI["GraphicQuality"+i], settingsToggle))
+						isCurrentQuality = (i == (int)QualitySettings.currentLevel);
+						if (GUILayout.ToggleButton(ref isCurrentQuality, Local.GUI["GraphicQuality"+i], settingsToggle))
 						{
 						QualitySettings.currentLevel = (QualityLevel)i;
 						if(NPCManager.get != null)
