@@ -582,8 +582,7 @@ public class OverlayGUI : GUIBehaviour
 	
 	void Update()
 	{
-		float scale = delta * Time.deltaTime;
-		val += scale;
+		val += delta * Time.deltaTime;
 		// val swings back and forth between 0 and 1; once it leaves that range the direction flips
 		// and val is clamped back to the edge.
 		if (val > 1f || val < 0f)

@@ -67,8 +67,7 @@ public class WriteArticle : GUIBehaviour {
 		GUI.PushClip(r);
 		
 		// Draw paper
-		Article article = qm.article;
-		article.Draw(new Vector2(17,37), qm.GetSelectedPaper());
+		qm.article.Draw(new Vector2(17,37), qm.GetSelectedPaper());
 		
 		// Right-hand Panel
 		Rect r2 = new Rect(525,25,486,717);
