@@ -158,7 +158,7 @@ public class QuoteManager : GUIBehaviour
 		
 		// Sums the best three news values, so at most three quotes count, as an article holds
 		// three. Example: [5, 5, 3] stores 13.
-		ConversationManager.get.parser.variables["g_quote_max_newsvalue"] = (float)totalNewsValue;
+		ConversationManager.get.parser.variables["g_quote_max_newsvalue"] = totalNewsValue;
 	}
 	
 	public string FormatQuote(string quote)

@@ -36,7 +36,7 @@ public class TrustMeter : MonoBehaviour {
 		string msg = "";
 		
 		float temp = 0;
-		object tempPreO = (object)ConversationManager.get.globalVariables["g_temp"];
+		object tempPreO = ConversationManager.get.globalVariables["g_temp"];
 		
 		if (tempPreO != null)
 			temp = (float)tempPreO;
@@ -48,7 +48,7 @@ public class TrustMeter : MonoBehaviour {
 		if (isInConversation)
 		{
 			float trust = 0;
-			object trustPreO = (object)ConversationManager.get.parser.variables[Utilities.FormatVarName("trust")];
+			object trustPreO = ConversationManager.get.parser.variables[Utilities.FormatVarName("trust")];
 			
 			if (trustPreO != null)
 				trust = (float)trustPreO;
