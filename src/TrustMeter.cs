@@ -36,10 +36,10 @@ public class TrustMeter : MonoBehaviour {
 		string msg = "";
 		
 		float temp = 0;
-		object tempPreO = ConversationManager.get.globalVariables["g_temp"];
+		object tempVariable = ConversationManager.get.globalVariables["g_temp"];
 		
-		if (tempPreO != null)
-			temp = (float)tempPreO;
+		if (tempVariable != null)
+			temp = (float)tempVariable;
 		else
 			temp = 0.0f;
 		
@@ -48,10 +48,10 @@ public class TrustMeter : MonoBehaviour {
 		if (isInConversation)
 		{
 			float trust = 0;
-			object trustPreO = ConversationManager.get.parser.variables[Utilities.FormatVarName("trust")];
+			object trustVariable = ConversationManager.get.parser.variables[Utilities.FormatVarName("trust")];
 			
-			if (trustPreO != null)
-				trust = (float)trustPreO;
+			if (trustVariable != null)
+				trust = (float)trustVariable;
 			else
 				trust = 0.0f;
 				
