@@ -139,8 +139,8 @@ public class TextScroller : GUIBehaviour
       Rect backgroundBoxRect = new Rect(147, 102, 732, 620);
       GUI.Box(backgroundBoxRect, title, backgroundBox);
       
-      Rect letsProceedLineRect = new Rect(179, 690, 674, 2);
-      GUI.Box(letsProceedLineRect, "", seperatorLine);
+      Rect separatorLineRect = new Rect(179, 690, 674, 2);
+      GUI.Box(separatorLineRect, "", seperatorLine);
       
       Rect innerBoxRect = new Rect(180, 196, 674, 487);
       GUI.Box(innerBoxRect, "", innerBox);
