@@ -168,11 +168,11 @@ public class PlayIntro : GUIBehaviour {
         float duration    = (float)parameters[1];
         // Alpha rate per second. A duration of 0.75 gives about 1.33, so a full fade from 0 to 1
         // takes the whole duration.
-        float time    = 1.0f/duration;
+        float rate    = 1.0f/duration;
         
         while (duration>0){
             Color col = material.GetColor("_Color");
-            col.a = Mathf.Min(col.a+Time.deltaTime*time, 1.0f);
+            col.a = Mathf.Min(col.a+Time.deltaTime*rate, 1.0f);
             material.SetColor("_Color", col);
             duration-=Time.deltaTime;
             yield return 0;
@@ -182,11 +182,11 @@ public class PlayIntro : GUIBehaviour {
     IEnumerator FadeOut(params object[] parameters){
         Material material = (Material)parameters[0];
         float duration    = (float)parameters[1];
-        float time    = 1.0f/duration;
+        float rate    = 1.0f/duration;
         
         while (duration>0){
             Color col = material.GetColor("_Color");
-            col.a = Mathf.Max(col.a-Time.deltaTime*time, 0f);
+            col.a = Mathf.Max(col.a-Time.deltaTime*rate, 0f);
             material.SetColor("_Color", col);
             duration-=Time.deltaTime;
             yield return 0;
@@ -194,9 +194,9 @@ public class PlayIntro : GUIBehaviour {
     }
     
     IEnumerator FadeBackgroundToBlack(float time){
-        float timeDuration = 1.0f/time;
+        float rate = 1.0f/time;
         while (time>0){
-            Color col = (Camera.main.backgroundColor-(new Color(Time.deltaTime*timeDuration, Time.deltaTime*timeDuration, Time.deltaTime*timeDuration, 0f)));
+            Color col = (Camera.main.backgroundColor-(new Color(Time.deltaTime*rate, Time.deltaTime*rate, Time.deltaTime*rate, 0f)));
             Camera.main.backgroundColor = col;
             col.r = Mathf.Max(col.r, 0);
             col.g = Mathf.Max(col.g, 0);
