@@ -429,13 +429,13 @@ public partial class MainMenu : GUIBehaviour{
             // Blinking cursor: floor(Time.time*2 % 2) flips between 0 and 1 every half second.
             GUI.Label(rName, characterName + (Mathf.Floor(Time.time * 2 % 2) != 0 ? "|" : ""), editField);
             
-            bool isAvailable = GameProfile.GetProfileList().Contains(characterName);
+            bool nameExists = GameProfile.GetProfileList().Contains(characterName);
             // Names made only of spaces are rejected; an existing profile name is allowed only for
             // single missions, which save no profile.
-            bool canContinue = (characterName.Replace(" ", "") != "") && (!isAvailable || MissionLoader.get.singleMission);
+            bool canContinue = (characterName.Replace(" ", "") != "") && (!nameExists || MissionLoader.get.singleMission);
             if (GUI.ActionButton(rContinue,
                 canContinue ? Local.GUI["CreateGame"]
-                : !isAvailable ? Local.GUI["ProfileNameInvalid"]
+                : !nameExists ? Local.GUI["ProfileNameInvalid"]
                 : Local.GUI["ProfileNameExists"], 
                 canContinue ? mmButton : mmButtonDis))
             {
@@ -478,8 +478,8 @@ public partial class MainMenu : GUIBehaviour{
     {
         if (characterName.Replace(" ", "") != "")
         {
-            bool isAvailable = GameProfile.GetProfileList().Contains(characterName);
-            if (!isAvailable || MissionLoader.get.singleMission)
+            bool nameExists = GameProfile.GetProfileList().Contains(characterName);
+            if (!nameExists || MissionLoader.get.singleMission)
             {
                 GameProfile profile = new GameProfile(characterName, male);
                 MissionLoader.get.currentProfile = profile;
