@@ -134,8 +134,8 @@ public class GameProfile {
 		
 	private string SaveGameListToString(ArrayList saveGameList) {
 		string s = "";
-		foreach(string profile in saveGameList)
-			s += profile + "|";
+		foreach(string save in saveGameList)
+			s += save + "|";
 		// The caller always passes a non-empty list, so there is a trailing "|" to remove.
 		s = s.Substring(0, s.Length-1); // remove last "|"
 		return s;
