@@ -287,14 +287,14 @@ public class QuoteManager : GUIBehaviour
 		
 		// Apply the score from this article to the player's level
 		level += (articleNewsValue/9)*modifier;
-		level = Mathf.Clamp(level, 0, 6);
+		level = Mathf.Clamp(level, 0, Utilities.maxLevel);
 		
 		// Apply the alignment influences to the player
 		israeliAlignment += GetAlignmentBonusFromQuotes(Alignment.ISRAELI)/6f;
-		israeliAlignment = Mathf.Clamp(israeliAlignment, 0, 10);
+		israeliAlignment = Mathf.Clamp(israeliAlignment, Utilities.minAlignment, Utilities.maxAlignment);
 		
 		palestinianAlignment += GetAlignmentBonusFromQuotes(Alignment.PALESTINIAN)/6f;
-		palestinianAlignment = Mathf.Clamp(palestinianAlignment, 0, 10);		
+		palestinianAlignment = Mathf.Clamp(palestinianAlignment, Utilities.minAlignment, Utilities.maxAlignment);		
 	}
 	
 	public void SubmitArticle()
