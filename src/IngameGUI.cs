@@ -186,8 +186,8 @@ public class IngameGUI : GUIBehaviour
 
 		if(Application.isEditor)
 		{
-			Rect rekt = new Rect(Screen.width / 2, Screen.height - 30, 100, 20);
-			GUI.Label(rekt, MissionManager.gameMode.ToString(), "ConversationDebug");
+			Rect modeRect = new Rect(Screen.width / 2, Screen.height - 30, 100, 20);
+			GUI.Label(modeRect, MissionManager.gameMode.ToString(), "ConversationDebug");
 		}
 
 		return captured;
@@ -292,10 +292,10 @@ public class IngameGUI : GUIBehaviour
 				// Gets the ray between camera and mouse position
 				RaycastHit hit;
 				// If the raycast hit an object in the denoted layers...
-				if(Physics.Raycast(e.mouseRay, out hit, Mathf.Infinity, (1 << 9)|(1 << 12)))
+				if(Physics.Raycast(e.mouseRay, out hit, Mathf.Infinity, (1 << Utilities.buildingLayer)|(1 << Utilities.propLayer)))
 				{
 					// Check if the hit object has the 'Interactable' component
-					InteractiveProp ip = hit.transform.GetComponent<InteractiveProp>() as InteractiveProp;
+					InteractiveProp ip = hit.transform.GetComponent<InteractiveProp>();
 					if (ip != null)
 					{
 						prop = ip;
@@ -395,7 +395,7 @@ public class IngameGUI : GUIBehaviour
 						RaycastHit result;
 						// Clicks that miss people and props move the player to the point where the
 						// ray meets layer 8.
-						if (Physics.Raycast(e.mouseRay, out result, Mathf.Infinity, 1 << 8))
+						if (Physics.Raycast(e.mouseRay, out result, Mathf.Infinity, 1 << Utilities.groundLayer))
 						{
 							PersPlayer.@get.SetTarget(result.point);
 						}
@@ -448,9 +448,9 @@ public class IngameGUI : GUIBehaviour
 		{
 			RaycastHit result;
 
-			if (Physics.Raycast(Camera.main.ScreenPointToRay(Input.mousePosition), out result, Mathf.Infinity, (1 << 9)|(1 << 12)))
+			if (Physics.Raycast(Camera.main.ScreenPointToRay(Input.mousePosition), out result, Mathf.Infinity, (1 << Utilities.buildingLayer)|(1 << Utilities.propLayer)))
 			{
-				InteractiveProp ip = result.transform.GetComponent<InteractiveProp>() as InteractiveProp;
+				InteractiveProp ip = result.transform.GetComponent<InteractiveProp>();
 				if (ip != null)
 				{
 					ip.Activate();
@@ -684,20 +684,20 @@ public class IngameGUI : GUIBehaviour
 			float inset = Screen.width / aspect;
 			float border = 0.5f - inset / Screen.height * 0.5f;
 
-			Rect leftRegion = new Rect(0f, 0f, width, border * height);
-			GUI.Box(leftRegion, GUI.Content.none, "Black");
-			Rect rightRegion = new Rect(0f, (1f - border) * height, width, border * height);
-			GUI.Box(rightRegion, GUI.Content.none, "Black");
+			Rect bottomRegion = new Rect(0f, 0f, width, border * height);
+			GUI.Box(bottomRegion, GUI.Content.none, "Black");
+			Rect topRegion = new Rect(0f, (1f - border) * height, width, border * height);
+			GUI.Box(topRegion, GUI.Content.none, "Black");
 		}
 		else if (aspect < actualAspect)
 		{
 			float inset = Screen.height * aspect;
 			float border = 0.5f - inset / Screen.width * 0.5f;
 
-			Rect topRegion = new Rect(0f, 0f, border * width, height);
-			GUI.Box(topRegion, GUI.Content.none, "Black");
-			Rect bottomRegion = new Rect((1f - border) * width, 0f, border * width, height);
-			GUI.Box(bottomRegion, GUI.Content.none, "Black");
+			Rect leftRegion = new Rect(0f, 0f, border * width, height);
+			GUI.Box(leftRegion, GUI.Content.none, "Black");
+			Rect rightRegion = new Rect((1f - border) * width, 0f, border * width, height);
+			GUI.Box(rightRegion, GUI.Content.none, "Black");
 		}
 	}
 	

@@ -158,7 +158,7 @@ public class QuoteManager : GUIBehaviour
 		
 		// Sums the best three news values, so at most three quotes count, as an article holds
 		// three. Example: [5, 5, 3] stores 13.
-		ConversationManager.get.parser.variables["g_quote_max_newsvalue"] = (float)totalNewsValue;
+		ConversationManager.get.parser.variables["g_quote_max_newsvalue"] = totalNewsValue;
 	}
 	
 	public string FormatQuote(string quote)
@@ -287,14 +287,14 @@ public class QuoteManager : GUIBehaviour
 		
 		// Apply the score from this article to the player's level
 		level += (articleNewsValue/9)*modifier;
-		level = Mathf.Clamp(level, 0, 6);
+		level = Mathf.Clamp(level, 0, Utilities.maxLevel);
 		
 		// Apply the alignment influences to the player
 		israeliAlignment += GetAlignmentBonusFromQuotes(Alignment.ISRAELI)/6f;
-		israeliAlignment = Mathf.Clamp(israeliAlignment, 0, 10);
+		israeliAlignment = Mathf.Clamp(israeliAlignment, Utilities.minAlignment, Utilities.maxAlignment);
 		
 		palestinianAlignment += GetAlignmentBonusFromQuotes(Alignment.PALESTINIAN)/6f;
-		palestinianAlignment = Mathf.Clamp(palestinianAlignment, 0, 10);		
+		palestinianAlignment = Mathf.Clamp(palestinianAlignment, Utilities.minAlignment, Utilities.maxAlignment);		
 	}
 	
 	public void SubmitArticle()
