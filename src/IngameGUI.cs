@@ -44,7 +44,7 @@ public class IngameGUI : GUIBehaviour
 	// Use this for initialization
 	void Start()
 	{
-		MissionManager.@get.MissionEvent += OnMissionEvents;
+		MissionManager.get.MissionEvent += OnMissionEvents;
 	}
 	
 	// Update is called once per frame
@@ -55,11 +55,11 @@ public class IngameGUI : GUIBehaviour
 			case GameMode.PLAYING:
 				// The notebook and map keys work only while the player exists and is not disabled,
 				// so they cannot open on top of another screen.
-				if(PersPlayer.@get != null && !PersPlayer.@get.Disabled)
+				if(PersPlayer.get != null && !PersPlayer.get.Disabled)
 				{
 					if(Application.isEditor && Input.GetKeyDown(KeyCode.Backspace))
 					{
-						PersCamera.@get.ZoomTo(PersCamera.@get.maxZoom);
+						PersCamera.get.ZoomTo(PersCamera.get.maxZoom);
 					}
 
 					// The keyboard input is collected into a buffer of up to 11 characters.
@@ -70,17 +70,17 @@ public class IngameGUI : GUIBehaviour
 					if(Input.GetKeyDown(KeyCode.N))
 					{
 						OverlayGUI.flashNotebook = false;
-						PersPlayer.@get.Disabled = true;
+						PersPlayer.get.Disabled = true;
 						MissionManager.gameMode = GameMode.NOTEBOOK;
 					}
 
 					if(Input.GetKeyDown(KeyCode.M))
 					{
 						// The map can only open when a MiniMap exists in the scene.
-						if(MiniMap.@get != null)
+						if(MiniMap.get != null)
 						{
 							OverlayGUI.flashMap = false;
-							PersPlayer.@get.Disabled = true;
+							PersPlayer.get.Disabled = true;
 							MissionManager.gameMode = GameMode.MINIMAP;
 						}
 					}
@@ -93,7 +93,7 @@ public class IngameGUI : GUIBehaviour
 			case GameMode.NOTEBOOK:
 				if (Input.GetKeyDown(KeyCode.Escape))
 				{
-					PersPlayer.@get.Disabled = false;
+					PersPlayer.get.Disabled = false;
 					MissionManager.gameMode = GameMode.PLAYING;
 				}
 				break;
@@ -101,14 +101,14 @@ public class IngameGUI : GUIBehaviour
 				// Outside the editor, leaving the article screen with Escape is not possible.
 				if(Input.GetKeyDown(KeyCode.Escape) && Application.isEditor)
 				{
-					PersPlayer.@get.Disabled = false;
+					PersPlayer.get.Disabled = false;
 					MissionManager.gameMode = GameMode.PLAYING;
 				}
 				break;
 			case GameMode.MINIMAP:
 				if (Input.GetKeyDown(KeyCode.Escape))
 				{
-					PersPlayer.@get.Disabled = false;
+					PersPlayer.get.Disabled = false;
 					MissionManager.gameMode = GameMode.PLAYING;
 				}
 				break;
@@ -117,11 +117,11 @@ public class IngameGUI : GUIBehaviour
 			case GameMode.EXTRO:
 				if (Input.GetKeyDown(KeyCode.Escape))
 				{
-					TextScroller.@get.Skip();
+					TextScroller.get.Skip();
 				}
 				if (Input.GetKeyDown(KeyCode.Space))
 				{
-					TextScroller.@get.TogglePause();
+					TextScroller.get.TogglePause();
 				}
 				break;
 			case GameMode.GAMEOVER:
@@ -129,7 +129,7 @@ public class IngameGUI : GUIBehaviour
 			case GameMode.MENU:
 				if(Input.GetKeyDown(KeyCode.Escape))
 				{
-					PersPlayer.@get.Disabled = false;
+					PersPlayer.get.Disabled = false;
 					MissionManager.gameMode = GameMode.PLAYING;
 				}
 				break;
@@ -141,11 +141,11 @@ public class IngameGUI : GUIBehaviour
 		// The volume keys are read in every mode, not only during play.
 		if (Input.GetKeyDown(KeyCode.PageUp))
 		{
-			SoundManager.@get.IncreaseVolume(.2f);
+			SoundManager.get.IncreaseVolume(.2f);
 		}
 		if (Input.GetKeyDown(KeyCode.PageDown))
 		{
-			SoundManager.@get.DecreaseVolume(.2f);
+			SoundManager.get.DecreaseVolume(.2f);
 		}
 	}
 	
@@ -202,7 +202,7 @@ public class IngameGUI : GUIBehaviour
 		switch (MissionManager.gameMode)
 		{
 			case GameMode.PLAYING:
-				if (!PersPlayer.@get.Disabled)
+				if (!PersPlayer.get.Disabled)
 				{
 					captured |= GetComponent<OverlayGUI>().DoPlaying();
 
@@ -211,7 +211,7 @@ public class IngameGUI : GUIBehaviour
 						myRect = new Rect(250, 50, quoteButtonWidth, quoteButtonHeight);
 						if (GUI.ActionButton(myRect, "Submit Article", "button"))
 						{
-							MissionManager.@get.FireMissionEvent("e_article");
+							MissionManager.get.FireMissionEvent("e_article");
 						}
 					}
 				}
@@ -229,13 +229,13 @@ public class IngameGUI : GUIBehaviour
 				DrawLetterBox();
 				break;
 			case GameMode.NOTEBOOK:
-				QuoteManager.@get.DoNotebook();
+				QuoteManager.get.DoNotebook();
 				break;
 			case GameMode.ARTICLE:
-				QuoteManager.@get.DrawArticle();
+				QuoteManager.get.DrawArticle();
 				break;
 			case GameMode.MINIMAP:
-				MiniMap.@get.DrawMap();
+				MiniMap.get.DrawMap();
 				break;
 			case GameMode.BACKGROUND:
 				if (background)
@@ -246,7 +246,7 @@ public class IngameGUI : GUIBehaviour
 			case GameMode.EXTRO:
 				break;
 			case GameMode.GAMEOVER:
-				FailedScreen.@get.DrawFailedScreen();
+				FailedScreen.get.DrawFailedScreen();
 				break;
 			default:
 				Debug.LogWarning("Unknown game mode: " + MissionManager.gameMode);
@@ -306,7 +306,7 @@ public class IngameGUI : GUIBehaviour
 			case GameMode.TALKING:
                 if (Application.isEditor)
                 {
-                    ConversationManager.@get.PrintDebugToScreen();
+                    ConversationManager.get.PrintDebugToScreen();
 				}
 				break;
 			case GameMode.CUTSCENE:
@@ -360,15 +360,15 @@ public class IngameGUI : GUIBehaviour
 		switch (MissionManager.gameMode)
 		{
 			case GameMode.PLAYING:
-				if (!PersPlayer.@get.Disabled)
+				if (!PersPlayer.get.Disabled)
 				{
 					if (Input.GetKey(KeyCode.LeftShift) || Input.GetKey(KeyCode.RightShift))
 					{
-						PersPlayer.@get.SetState(PlayerState.WALK);
+						PersPlayer.get.SetState(PlayerState.WALK);
 					}
 					else
 					{
-						PersPlayer.@get.SetState(PlayerState.RUN);
+						PersPlayer.get.SetState(PlayerState.RUN);
 					}
 
 					if(HitNPC(e))
@@ -379,16 +379,16 @@ public class IngameGUI : GUIBehaviour
 
 						// A target closer than 5 units is approached at walking speed, overriding
 						// the run or walk choice made above.
-						if((agent.transform.position - PersPlayer.@get.transform.position).magnitude < 5.0f)
+						if((agent.transform.position - PersPlayer.get.transform.position).magnitude < 5.0f)
 						{
-							PersPlayer.@get.SetState(PlayerState.WALK);
+							PersPlayer.get.SetState(PlayerState.WALK);
 						}
 
-						PersPlayer.@get.SetTarget(agent);
+						PersPlayer.get.SetTarget(agent);
 					}
 					else if(HitInteractiveProps(e))
 					{
-						PersPlayer.@get.SetState(PlayerState.IDLE);
+						PersPlayer.get.SetState(PlayerState.IDLE);
 					}
 					else
 					{
@@ -397,7 +397,7 @@ public class IngameGUI : GUIBehaviour
 						// ray meets layer 8.
 						if (Physics.Raycast(e.mouseRay, out result, Mathf.Infinity, 1 << Utilities.groundLayer))
 						{
-							PersPlayer.@get.SetTarget(result.point);
+							PersPlayer.get.SetTarget(result.point);
 						}
 						else
 						{
@@ -470,7 +470,7 @@ public class IngameGUI : GUIBehaviour
 		nametags.Clear();
 		activeNametag = -1;
 
-		ArrayList agents = NPCManager.@get.GetConversationAgents();
+		ArrayList agents = NPCManager.get.GetConversationAgents();
 
 		foreach(ConversationAgent agent in agents)
 		{
@@ -582,40 +582,40 @@ public class IngameGUI : GUIBehaviour
 
 	public IEnumerator DoExtro()
 	{
-		SoundTrackManager.@get.ChangeMode(SoundTrack.EXTRO, 2.0f);
+		SoundTrackManager.get.ChangeMode(SoundTrack.EXTRO, 2.0f);
 
 		string extroText;
 
 		// One of the two extro texts is picked at random, with equal odds.
 		if(UnityEngine.Random.value < 0.5f)
 		{
-			extroText = MissionLoader.@get.currentMissionInfo.extro1;
+			extroText = MissionLoader.get.currentMissionInfo.extro1;
 		}
 		else
 		{
-			extroText = MissionLoader.@get.currentMissionInfo.extro2;
+			extroText = MissionLoader.get.currentMissionInfo.extro2;
 		}
 
-		yield return TextScroller.@get.StartCoroutine("PlayText", extroText);
+		yield return TextScroller.get.StartCoroutine("PlayText", extroText);
 
-		if(MissionLoader.@get.IsLastMission())
+		if(MissionLoader.get.IsLastMission())
 		{
-			SoundTrackManager.@get.ChangeMode(SoundTrack.CREDITS, 2.0f);
-			yield return TextScroller.@get.StartCoroutine("PlayText", LocalizationManager.@get.GetCredits());
+			SoundTrackManager.get.ChangeMode(SoundTrack.CREDITS, 2.0f);
+			yield return TextScroller.get.StartCoroutine("PlayText", LocalizationManager.get.GetCredits());
 		}
 
 		// The mission info is cleared before the menu loads so that no finished mission carries
 		// over.
-		MissionLoader.@get.currentMissionInfo = null;
+		MissionLoader.get.currentMissionInfo = null;
 		// Single-mission play returns to the main menu. Otherwise the player returns to mission
 		// selection.
-		if(MissionLoader.@get.singleMission)
+		if(MissionLoader.get.singleMission)
 		{
-			MissionLoader.@get.LoadMenu(MenuPlace.mainMenu);
+			MissionLoader.get.LoadMenu(MenuPlace.mainMenu);
 		}
 		else
 		{
-			MissionLoader.@get.LoadMenu(MenuPlace.chooseMission);
+			MissionLoader.get.LoadMenu(MenuPlace.chooseMission);
 		}
 	}
 
@@ -628,27 +628,27 @@ public class IngameGUI : GUIBehaviour
 		}
 		if(signalName.ToLower() == "e_gameover")
 		{
-			PersPlayer.@get.Disabled = true;
+			PersPlayer.get.Disabled = true;
 			MissionManager.gameMode = GameMode.GAMEOVER;
 		}
 	}
 
 	private IEnumerator GoToArticle()
 	{
-		PersPlayer.@get.Disabled = true;
+		PersPlayer.get.Disabled = true;
 		// This behaviour stays disabled during the fade and wait so that Update ignores key input
 		// and mode changes. It is enabled again only after the NPCs are shut down and the mode is
 		// switched to ARTICLE.
 		enabled = false;
-		PersCamera.@get.FadeOut(2.0f, new Color(0.0f, 0.0f, 0.0f, 0.0f));
-		SoundManager.@get.StartCoroutine("StopAllSounds", 2.0f);
+		PersCamera.get.FadeOut(2.0f, new Color(0.0f, 0.0f, 0.0f, 0.0f));
+		SoundManager.get.StartCoroutine("StopAllSounds", 2.0f);
 
 		// The wait is one second longer than the two-second fade and sound stop, so the screen is
 		// already black when the NPC scripts are disabled.
 		yield return new WaitForSeconds(3.0f);
 
 		// Disable all npc scripts
-		foreach (NPC npc in NPCManager.@get.GetNPCs())
+		foreach (NPC npc in NPCManager.get.GetNPCs())
 		{
 			// Every MonoBehaviour under each NPC is disabled, including those on child objects, so
 			// nothing moves or talks while the article is written.
@@ -663,7 +663,7 @@ public class IngameGUI : GUIBehaviour
 			}
 		}
 		// Disable the npc manager
-		NPCManager.@get.enabled = false;
+		NPCManager.get.enabled = false;
 
 		enabled = true;
 
@@ -703,10 +703,10 @@ public class IngameGUI : GUIBehaviour
 	
 	private IEnumerator GameOver()
 	{
-		PersCamera.@get.FadeOut(4.0f);
+		PersCamera.get.FadeOut(4.0f);
 
 		yield return new WaitForSeconds(4.0f);
 
-		MissionLoader.@get.LoadMenu(MenuPlace.chooseMission);
+		MissionLoader.get.LoadMenu(MenuPlace.chooseMission);
 	}
 }
