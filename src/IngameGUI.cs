@@ -32,7 +32,7 @@ public class IngameGUI : GUIBehaviour
 	private int quoteButtonHeight = 30;
 	private string articlesSubmissionButtonCheat = "";
 
-	public static IngameGUI @get { get{return instance;}}
+	public static IngameGUI get { get{return instance;}}
 
 	void Awake()
 	{
